@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class AdminInformData
+	{
+		public int RemainingMinutes;
+		public string Content;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class AdminNewHTMLEvent
+	{
+		public int ID;
+		public int DisplayCount;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class AssignAsTableOwnerData
+	{
+		public byte NumberOfAllowedPlayers;
+		public string Password;
+	}
+}

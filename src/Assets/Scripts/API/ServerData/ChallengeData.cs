@@ -1,0 +1,9 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class ChallengeData
+	{
+		public string PlayerName;
+		public int PlayerElo;
+		public int BetMoney;
+	}
+}

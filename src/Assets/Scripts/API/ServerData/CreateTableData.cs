@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class CreateTableData
+	{
+		public byte RoomId;
+		public int TableId;
+	}
+}

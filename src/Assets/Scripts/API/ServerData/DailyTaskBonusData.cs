@@ -1,0 +1,9 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class DailyTaskBonusData
+	{
+		public byte TaskId;
+		public int BonusMoney;
+		public DailyTaskData NextTask;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class FacebookBonusStatusData
+	{
+		public bool IsLikeBonusTaken;
+		public bool IsAllowPostOnWallBonusTaken;
+		public bool IsConnectBonusTaken;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class FriendRequestData
+	{
+		public string UserId;
+		public string Username;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class PlayerAvatarUpdateData
+	{
+		public string PlayerName;
+		public byte AvatarId;
+	}
+}

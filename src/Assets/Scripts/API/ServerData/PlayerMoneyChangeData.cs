@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class PlayerMoneyChangeData
+	{
+		public string PlayerName;
+		public int BonusCoins;
+	}
+}

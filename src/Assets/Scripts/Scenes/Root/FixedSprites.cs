@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Scenes.Root
+{
+    public class FixedSprites : MonoBehaviour
+    {
+        public Sprite[] avatars;
+        public Sprite[] wands;
+        public Sprite[] fastWinTrophies;
+        public Sprite[] bigWinTrophies;
+        public Sprite[] toughWinTrophies;
+    }
+}

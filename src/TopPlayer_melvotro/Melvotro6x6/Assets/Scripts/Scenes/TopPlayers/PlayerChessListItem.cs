@@ -1,0 +1,17 @@
+using Assets.Scripts.API.ServerData;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Scenes.TopPlayers
+{
+    public class PlayerChessListItem : PlayerListItem
+    {
+        public Text lblRank;
+        public Text lblElo;
+        public Text lblGameCount;
+
+        public override void Bind(TopPlayersData.PlayerData data, int index)
+        {
+            base.Bind(data, index);
+        }
+    }
+}

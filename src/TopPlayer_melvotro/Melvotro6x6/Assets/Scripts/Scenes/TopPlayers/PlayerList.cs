@@ -1,0 +1,8 @@
+using Assets.Scripts.Scenes.Shared.SimpleList;
+
+namespace Assets.Scripts.Scenes.TopPlayers
+{
+    public class PlayerList : ListBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.API {
+    public class ApiRequestProcessor {
+        public ApiRequestProcessor() {
+        }
+    }
+}
