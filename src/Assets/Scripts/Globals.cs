@@ -1332,22 +1332,22 @@ namespace Assets.Scripts
             // IAP Receipts
             // ============================================
 
-            public List<Forms.IAPReceiptForm> IAPPendingReceipts
+            public List<Forms::IAPReceiptForm> IAPPendingReceipts
             {
-                get { return GetList(LocalKeys.IAP_PENDING_RECEIPTS, new List<Forms.IAPReceiptForm>()); }
+                get { return GetList(LocalKeys.IAP_PENDING_RECEIPTS, new List<Forms::IAPReceiptForm>()); }
                 set { Set(LocalKeys.IAP_PENDING_RECEIPTS, value); }
             }
 
-            public Forms.IAPReceiptForm[] GetIAPReceipts(string playerName)
+            public Forms::IAPReceiptForm[] GetIAPReceipts(string playerName)
             {
                 var items = IAPPendingReceipts;
-                return (items != null) ? items.Where(m => string.Compare(m.PlayerName, playerName, StringComparison.OrdinalIgnoreCase) == 0).ToArray() : new Forms.IAPReceiptForm[] { };
+                return (items != null) ? items.Where(m => string.Compare(m.PlayerName, playerName, StringComparison.OrdinalIgnoreCase) == 0).ToArray() : new Forms::IAPReceiptForm[] { };
             }
 
-            public Forms.IAPReceiptForm AddIAPReceipt(Forms.IAPReceiptForm item)
+            public Forms::IAPReceiptForm AddIAPReceipt(Forms::IAPReceiptForm item)
             {
                 var items = IAPPendingReceipts;
-                var list = new List<Forms.IAPReceiptForm>();
+                var list = new List<Forms::IAPReceiptForm>();
                 if (items != null)
                 {
                     list.AddRange(items);
@@ -1358,18 +1358,18 @@ namespace Assets.Scripts
                 return item;
             }
 
-            public void RemoveIAPReceipt(Forms.IAPReceiptForm item)
+            public void RemoveIAPReceipt(Forms::IAPReceiptForm item)
             {
                 var items = IAPPendingReceipts;
                 if (items != null)
                 {
-                    var list = new List<Forms.IAPReceiptForm>(items);
+                    var list = new List<Forms::IAPReceiptForm>(items);
                     list.Remove(item);
                     IAPPendingReceipts = list;
                 }
             }
 
-            public Forms.IAPReceiptForm PopAPReceipt(string playerName)
+            public Forms::IAPReceiptForm PopAPReceipt(string playerName)
             {
                 var obj = GetIAPReceipts(playerName).FirstOrDefault();
                 if (obj != null)

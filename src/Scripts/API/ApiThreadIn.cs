@@ -93,7 +93,7 @@ namespace Assets.Scripts.API {
             var args = new SocketAsyncEventArgs();
             args.RemoteEndPoint = this.socket.Socket.RemoteEndPoint;
             args.SetBuffer(new byte[1024], 0, 1024);
-            args.Completed += (o, e) => {
+            EventHandler<SocketAsyncEventArgs> received = (o, e) => {
                 // got data
                 if (e.SocketError == SocketError.Success && e.BytesTransferred > 0) {
                     try {
@@ -136,11 +136,12 @@ namespace Assets.Scripts.API {
                 // proceed
                 this.receiveDone.Set();
             };
+            args.Completed += received;
 
             while (true) {
                 // receive packet
                 this.receiveDone.Reset();
-                this.socket.Socket.ReceiveAsync(args);
+                if (!this.socket.Socket.ReceiveAsync(args)) received(this, args);
                 this.receiveDone.WaitOne();
 
                 // check app is closed
@@ -175,6 +176,7 @@ namespace Assets.Scripts.API {
                     break;
                 }
             }               
+            args.Completed -= received;
         }
 
 

@@ -25,5 +25,12 @@ namespace Assets.Scripts.API {
         /// </summary>
         public ApiEventScenarios(bool hasTimeout = true) : this(hasTimeout ? DEFAULT_TIMEOUT : 0f) {
         }
+
+        /// <summary>
+        /// constructor with the handler of one event type
+        /// </summary>
+        public ApiEventScenarios(bool hasTimeout, ApiEventTypes type, Action<ApiEvent> handler) : this(hasTimeout) {
+            this.Add(type, handler);
+        }
     }
 }

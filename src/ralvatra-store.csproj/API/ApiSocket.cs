@@ -52,7 +52,7 @@ namespace Assets.Scripts.API {
             // socket args
             var args             = new SocketAsyncEventArgs();
             args.RemoteEndPoint  = endpoint;
-            args.Completed      += (o, e) => {
+            EventHandler<SocketAsyncEventArgs> connected = (o, e) => {
                 // done
                 this.connectDone.Set();
 
@@ -66,9 +66,10 @@ namespace Assets.Scripts.API {
                     failure.Raise();
                 }
             };
+            args.Completed += connected;
 
             // connect
-            this.client.ConnectAsync(args);
+            if (!this.client.ConnectAsync(args)) connected(this, args);
         }
 
         /// <summary>
@@ -112,7 +113,7 @@ namespace Assets.Scripts.API {
                 var args             = new SocketAsyncEventArgs();
                 args.RemoteEndPoint  = this.client.RemoteEndPoint;
                 args.UserToken       = null;
-                args.Completed      += (o, e) => {
+                EventHandler<SocketAsyncEventArgs> sent = (o, e) => {
                     // done
                     this.sendDone.Set();
 
@@ -122,13 +123,14 @@ namespace Assets.Scripts.API {
                     // reset last sent time
                     this.LastSentAt = DateTime.Now;
                 };
+                args.Completed += sent;
 
                 // packet
                 args.SetBuffer(p.Packet, 0, p.Packet.Length);
 
                 // send
                 this.sendDone.Reset();
-                this.client.SendAsync(args);
+                if (!this.client.SendAsync(args)) sent(this, args);
                 this.sendDone.WaitOne();
 
                 // success

@@ -87,7 +87,6 @@ namespace Assets.Scripts.API {
             while (this.IsAlive) {
                 var elapsed = DateTime.Now.Subtract(start);
                 if (elapsed.TotalSeconds > 1) {
-                    this.thread.Abort();
                     break;
                 }
                 Thread.Sleep(100);

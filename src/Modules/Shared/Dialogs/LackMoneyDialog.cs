@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Scenes.Shared.Layouts;
 using Assets.Scripts.API.Enums;
-using Assets.Scripts.Singletons;
 using Assets.Scripts.Scenes.Root;
 
 namespace Assets.Scripts.Scenes.Shared.Dialogs
@@ -43,7 +42,7 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs
                                 {
                                     Globals.Net.Out.LeaveGame(() =>
                                     {
-                                        UI.LoadScene(Scenes.SceneIds.Rewards);
+                                        UI.LoadScene(SceneIds.Rewards);
                                     });
                                 });
                             }
@@ -58,13 +57,13 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs
                         {
                             Globals.Net.Out.LeaveGame(() =>
                             {
-                                UI.LoadScene(Scenes.SceneIds.Rewards);
+                                UI.LoadScene(SceneIds.Rewards);
                             });
                         });
 
                         break;
                     default:
-                        UI.LoadScene(Scenes.SceneIds.Rewards);
+                        UI.LoadScene(SceneIds.Rewards);
                         break;
                 }
 			});

@@ -1,7 +1,7 @@
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.Forms;
-using Assets.Scripts.Globals.GameResource;
+using static Assets.Scripts.Globals.GameResource;
 using Assets.Scripts.Unity;
 using UnityEngine;
 using UnityEngine.UI;

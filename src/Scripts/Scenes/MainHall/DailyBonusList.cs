@@ -1,4 +1,3 @@
-using Assets.Scripts.Datastores;
 using Assets.Scripts.Scenes.Shared.Lists;
 using Assets.Scripts.Unity;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared.Lists;
-using Stores;
 
 namespace Assets.Scripts.Scenes.Shop
 {

@@ -2,7 +2,6 @@ using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.Forms;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared.Lists;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

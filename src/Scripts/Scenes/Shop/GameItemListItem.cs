@@ -1,8 +1,6 @@
 using Assets.Scripts.Forms;
-using Assets.Scripts.Models.ClientData;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared.Lists;
-using Stores;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Scenes.Shop

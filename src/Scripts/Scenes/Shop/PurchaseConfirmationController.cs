@@ -1,10 +1,10 @@
 using System;
 using Assets.Scripts.Common.Extensions;
+using Assets.Scripts.Unity;
 using Assets.Scripts.Forms;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -73,13 +73,32 @@ namespace Assets.Scripts.API
         public void Start(ApiSocket socket)
         {
             this.socket = socket;
+            this.Start();
         }
         public override void DoWork()
         {
+            while (!IsAbortPending && !Globals.App.IsClosed)
+            {
+                var request = DequeueEvent();
+                if (request == null)
+                {
+                    System.Threading.Thread.Sleep(10);
+                    continue;
+                }
+
+                Send(request);
+                lock (lo)
+                {
+                    var scenario = GetScenario(request);
+                    if (scenario != null)
+                        scenario.UpdateTimeout();
+                }
+            }
         }
         public override void OnCompleted(Exception e = null)
         {
             Globals.Debug.Log("Thread out ended.");
+            base.OnCompleted(e);
         }
 
         public void RemoveRequest(ApiRequestScenarios request)
@@ -2701,7 +2720,7 @@ namespace Assets.Scripts.API
             , string[] friendFacebookNames
             , ApiEventScenarios scenarios = null)
         {
-            var tempParams = new List<Object>();
+            var tempParams = new List<object>();
             tempParams.Add(privateKey);
             tempParams.Add(playerFacebookId);
             tempParams.AddRange(friendFacebookNames);

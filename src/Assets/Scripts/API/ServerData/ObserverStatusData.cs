@@ -1,6 +1,5 @@
 namespace Assets.Scripts.API.ServerData
 {
-	using Scripts.Services;
 
 	public class ObserverStatusData
 	{

@@ -1,6 +1,5 @@
 namespace Assets.Scripts.API.ServerData
 {
-	using Scripts.Common.Controls.MessageBoxes;
 
 	public class OutboxData : MailData
 	{

@@ -10,7 +10,6 @@ using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared.Tabs;
 using Assets.Scripts.Scenes.Shared.Lists;
 using Assets.Scripts.Unity;
-using Assets.Scripts.Scenes.Shared.ModalDialogs;
 using Assets.Scripts.Scenes.Events;
 
 namespace Assets.Scripts.Scenes.Events

@@ -1,8 +1,8 @@
 using System;
 using Assets.Scripts.API.ServerData;
+using Assets.Scripts.API.Enums;
 using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.Scenes.Shared;
-using Assets.Scripts.Scenes.Shared.ModalDialogs;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared.Lists;
 using Assets.Scripts.Unity;

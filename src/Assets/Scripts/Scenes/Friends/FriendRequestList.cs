@@ -1,6 +1,7 @@
 using System;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Common.Extensions;
+using Assets.Scripts.Unity;
 using Assets.Scripts.Scenes.Shared.SimpleList;
 using UnityEngine;
 

@@ -223,7 +223,7 @@ namespace Assets.Scripts.Scenes.GameHall
         {
             items.Init(scrollRect,
                 itemContainer.GetChildren<RectTransform>(),
-                onInstanceCreated: (item) =>
+                bindFunc: (item) =>
                 {
                     item.GetComponent<Button>().OnClick(item, () =>
                     {
@@ -234,7 +234,7 @@ namespace Assets.Scripts.Scenes.GameHall
                         }
                     });
                 },
-                updateItemView: (target, index) =>
+                callback: (target, index) =>
                 {
                     if (index >= 0 && index < tables.Count)
                     {
@@ -250,15 +250,15 @@ namespace Assets.Scripts.Scenes.GameHall
                         }
                     }
                 },
-                getTotalCells: () =>
+                countFunc: () =>
                 {
                     return tables.Count;
                 },
-                getNumberOfPerPage: () =>
+                sizeFunc: () =>
                 {
                     return columns * (rows + 1);
                 },
-                getPosition: (index) =>
+                posFunc: (index) =>
                 {
                     int y = index / columns;
                     int x = index % columns;
@@ -266,7 +266,7 @@ namespace Assets.Scripts.Scenes.GameHall
                     var yi = (padding.top + y * (itemHeight + itemSpaceY));
                     return new Vector2(xi, yi);
                 },
-                yPositionToIndex: (y) =>
+                indexFunc: (y) =>
                 {
                     int yi = (int)(Mathf.Floor((y - padding.top) / (itemHeight + itemSpaceY)));
                     if (yi < 0) yi = 0;
@@ -276,21 +276,21 @@ namespace Assets.Scripts.Scenes.GameHall
 
             separators.Init(scrollRect,
                 separatorContainer.GetChildren<RectTransform>(),
-                updateItemView: null,
-                getTotalCells: () =>
+                callback: null,
+                countFunc: () =>
                 {
                     return (tables.Count - 1) / columns;
                 },
-                getNumberOfPerPage: () =>
+                sizeFunc: () =>
                 {
                     return rows + 1;
                 },
-                getPosition: (index) =>
+                posFunc: (index) =>
                 {
                     var y = padding.top + (index + 1) * (itemHeight + itemSpaceY) - itemSpaceY / 2f - 5;
                     return new Vector2(0, y);
                 },
-                yPositionToIndex: (y) =>
+                indexFunc: (y) =>
                 {
                     int yi = (int)(Mathf.Floor((y + itemSpaceY / 2 - padding.top) / (itemHeight + itemSpaceY))) - 1;
                     if (yi < 0) yi = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Scenes.Shared;
-using Assets.Scripts.Scenes.Shared.Dialogs.AlertForms;
 using Assets.Scripts.Unity;
 using UnityEngine;
 using UnityEngine.UI;

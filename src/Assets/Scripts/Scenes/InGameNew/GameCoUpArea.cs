@@ -5,6 +5,7 @@ using Assets.Scripts.GameLogic;
 using Assets.Scripts.GameLogic.Xiangqi;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Scenes.Shared;
+using Assets.Scripts.Unity;
 using Assets.Scripts.Scenes.Shared.Layouts;
 
 namespace Assets.Scripts.Scenes.InGameNew

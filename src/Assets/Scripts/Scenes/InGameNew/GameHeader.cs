@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Scenes.Shared;
-using Balloon = Assets.Scripts.Scenes.Shared.Balloons.Balloon;
+using Assets.Scripts.Unity;
 
 namespace Assets.Scripts.Scenes.InGameNew
 {

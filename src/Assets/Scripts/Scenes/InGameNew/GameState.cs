@@ -7,7 +7,6 @@ using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.GameLogic;
 using Assets.Scripts.GameLogic.Xiangqi;
-using GameFramework;
 
 namespace Assets.Scripts.Scenes.InGameNew
 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Forms;
-using Assets.Scripts.Networking;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Unity;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using Assets.Scripts.Datastores;
 using Assets.Scripts.Forms;
-using Assets.Scripts.Networking;
 using Assets.Scripts.Unity;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Forms;
-using Assets.Scripts.Networking;
 using Assets.Scripts.Scenes.Shared.Layouts;
 using Assets.Scripts.Scenes.Shared.SimpleList;
 using Assets.Scripts.Unity;

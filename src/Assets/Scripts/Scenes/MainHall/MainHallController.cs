@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 
 using Assets.Scripts.Scenes.Shared;
+using Assets.Scripts.Unity;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.API.Enums;
@@ -13,7 +14,6 @@ using System.Linq;
 using System;
 using System.Collections;
 using Assets.Scripts.API;
-using Assets.Scripts.Scenes.Administrative;
 
 namespace Assets.Scripts.Scenes.MainHall
 {
@@ -114,7 +114,7 @@ namespace Assets.Scripts.Scenes.MainHall
 
                     var onClose = new Action(() => ShowNews());
 
-                    CommonDialogs.Alert("Bạn đăng ký nhiều hơn 1 tài khoản trên cùng 1 thiết bị. Các tài khoản đăng ký sau sẽ không được áp dụng bất cứ loại điểm thưởng nào.", onClose: onClose);
+                    CommonDialogs.Alert("Bạn đăng ký nhiều hơn 1 tài khoản trên cùng 1 thiết bị. Các tài khoản đăng ký sau sẽ không được áp dụng bất cứ loại điểm thưởng nào.", ok: onClose);
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.API.ServerData;
-using Assets.Scripts.Common.Utils;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Unity;
@@ -133,7 +132,7 @@ namespace Assets.Scripts.Scenes.Rewards
 
         public override void GoBack()
         {
-            this.GoBackToScene(SceneIds.MainHall, null, null);
+            this.GoBackToScene(SceneIds.MainHall, null, (Action)null);
         }
     }
 }

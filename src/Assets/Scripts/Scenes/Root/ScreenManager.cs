@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Common.Extensions;
-using Assets.Scripts.Networking.Actions.GameHall.Commands;
-using Assets.Scripts.Scenes.Dispatching.Actions;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Unity;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Scenes.Shared.Controls;
 using UnityEngine;
 
 namespace Assets.Scripts.Scenes.Root

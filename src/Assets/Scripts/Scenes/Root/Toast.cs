@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.Scenes.Shared.Callouts;
-using Assets.Scripts.Scenes.Shared.Controls;
 
 namespace Assets.Scripts.Scenes.Root
 {

@@ -9,7 +9,7 @@ using Assets.Scripts.Scenes.Payment;
 using Assets.Scripts.Scenes.Profile;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared.Dialogs;
-using Globals;
+using static Assets.Scripts.Globals;
 
 namespace Assets.Scripts.Scenes.Shared
 {

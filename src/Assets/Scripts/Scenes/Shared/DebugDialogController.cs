@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Unity;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Scenes.Shared

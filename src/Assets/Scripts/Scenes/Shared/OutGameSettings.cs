@@ -8,7 +8,6 @@ using Assets.Scripts.Scenes.Shared.Popups;
 using Assets.Scripts.Unity;
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 
 #endregion
 

@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using Assets.Scripts.Scenes.Shared.Callouts;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.Scenes.Login;
-using Stores;
 
 namespace Assets.Scripts.Scenes.Shared
 {

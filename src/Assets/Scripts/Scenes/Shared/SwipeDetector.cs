@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.Unity;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

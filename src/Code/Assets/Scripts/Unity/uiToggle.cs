@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Linq;
 using Assets.Scripts.Unity;
 using Assets.Scripts.Forms;
-using Assets.Scripts.StdLib;
 
 namespace Assets.Scripts.Forms {
     public class uiToggle : MonoBehaviour, IAppliable {

@@ -61,7 +61,7 @@ namespace Assets.Scripts.Scenes.InGameNew.Dialogs
 
             foreach (var betMoney in betMoneyOptions.OrderBy(m => m))
             {
-                var chkBetOption = UI.Create<Toggle>(prefabBetOption, betOptionsContainer, isActive: true);
+                var chkBetOption = UI.Create<Toggle>(prefabBetOption, betOptionsContainer);
                 this.Show(chkBetOption);
 
                 chkBetOption.group = group;

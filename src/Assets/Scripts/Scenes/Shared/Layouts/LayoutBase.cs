@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Logic;
 using Assets.Scripts.Unity;
 using Assets.Scripts.Common.Extensions;
 

@@ -1,7 +1,7 @@
 using static Assets.Scripts.API.Logics.AchievementLogics;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Unity;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
-using Assets.Scripts.API.ServerData.PlayerItemsData;
+using static Assets.Scripts.API.ServerData.PlayerItemsData;
 using Assets.Scripts.Scenes.Shared.SimpleList;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,7 @@
 using System.Linq;
 using Assets.Scripts.API.ServerData;
-using Assets.Scripts.OpenXibGame;
 using Assets.Scripts.Scenes.Shared;
-using Globals;
+using static Assets.Scripts.Globals;
 
 namespace Assets.Scripts.Scenes.Rewards
 {

@@ -1,7 +1,7 @@
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared.Lists;
 using Assets.Scripts.Unity;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine.UI;
 using TMPro;
 using Assets.Scripts.Forms;

@@ -5,11 +5,10 @@ using System.Linq;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Common.Extensions;
 using Assets.Scripts.Forms;
-using Assets.Scripts.OpenXibGame;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Unity;
 using Facebook.Unity;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

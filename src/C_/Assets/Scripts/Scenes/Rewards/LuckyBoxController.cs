@@ -1,8 +1,7 @@
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Forms;
-using Assets.Scripts.OpenXibGame;
 using Assets.Scripts.Scenes.Shared;
-using Globals;
+using static Assets.Scripts.Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.Scenes.Shared.Layouts;
 using Assets.Scripts.Unity;
-using Globals;
+using static Assets.Scripts.Globals;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,7 +37,7 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs.Debug
 
         private void AddLog(DebugLog log)
         {
-            var item = layout.AddItem(prefabLogItem, autoArrange: true);
+            var item = layout.AddItem(prefabLogItem);
             var component = item.GetComponent<Text>();
             if (component != null)
             {

@@ -8,14 +8,12 @@ using Assets.Scripts.GameLogic.Xiangqi;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Scenes.GameHall;
 using Assets.Scripts.Scenes.InGameNew.Dialogs;
-using Assets.Scripts.Scenes.InGameNew.GameCoups;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Scenes.Shared.Callouts;
 using Assets.Scripts.Scenes.Shared.Dialogs;
 using Assets.Scripts.Scenes.Shared.Popups;
 using Assets.Scripts.Unity;
-using Assets.Scripts.Unity.Resources;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -176,7 +174,7 @@ namespace Assets.Scripts.Scenes.InGameNew
                             if (state.AutoRejectDrawRequest)
                             {
                                 //Push data to server
-                                Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_REFUSE, null);
+                                Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_REFUSE);
                             }
                             else
                             {
@@ -192,14 +190,14 @@ namespace Assets.Scripts.Scenes.InGameNew
                                 CommonDialogs.ConfirmRemember(options, () =>
                                 {
                                     //Push data to server
-                                    Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_ACCEPT, null);
+                                    Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_ACCEPT);
                                 }, (remember) =>
                                 {
                                     //Keep the setting
                                     state.AutoRejectDrawRequest = remember;
 
                                     //Push data to server
-                                    Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_REFUSE, null);
+                                    Globals.Net.Out.ChessOffer(ChessOfferCodes.DRAW_REFUSE);
                                 });
                             }
                         }
@@ -844,14 +842,14 @@ namespace Assets.Scripts.Scenes.InGameNew
                         //Bet may reset to zero because may not ready.
                         //=> Need to use accepted bet here to bypass checking logic on server.
                         acceptedBetMoney = maxBet;
-                        Globals.Net.Out.SetupTable(maxBet, 2);
+                        Globals.Net.Out.SetupTable(maxBet, 2, "");
                     };
 
                     CommonDialogs.Confirm("Bạn có chắc chắn muốn cược tất tiền không?", "Xác nhận", callback);
                 }
                 else
                 {
-                    Globals.Net.Out.SetupTable(maxBet, 2);
+                    Globals.Net.Out.SetupTable(maxBet, 2, "");
                 }
             });
 
@@ -1421,7 +1419,7 @@ namespace Assets.Scripts.Scenes.InGameNew
                         Globals.Settings.PrefBetMoney = dlg.SelectedAmount;
 
                         //Push to server
-                        Globals.Net.Out.SetupTable(dlg.SelectedAmount, 2);
+                        Globals.Net.Out.SetupTable(dlg.SelectedAmount, 2, "");
                     }
                 };
 

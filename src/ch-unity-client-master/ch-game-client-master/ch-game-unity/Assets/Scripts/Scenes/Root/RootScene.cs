@@ -1,7 +1,6 @@
 using Assets.Scripts.API;
 using Assets.Scripts.Common;
 using Assets.Scripts.Common.Extensions;
-using Assets.Scripts.Datas;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Scenes.GameHall;
 using Assets.Scripts.Scenes.InGameNew;
@@ -10,7 +9,6 @@ using Assets.Scripts.Scenes.Shared.Callouts;
 using Assets.Scripts.Scenes.Shared.Layouts;
 using Assets.Scripts.Scenes.Shared.Notifications;
 using Assets.Scripts.Unity;
-using Assets.Scripts.Unity.Extensions;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -139,6 +137,10 @@ namespace Assets.Scripts.Scenes.Root {
             screens.LoadScene(SceneIds.Login);
         }
 
+        void Update() {
+            Globals.Net.OutEvents.Update();
+        }
+
         public void UpdateServerSettings(Action callback = null) {
             uiDialog dlg = null;
             if (Versions.CompareVersion(Application.version, Globals.Settings.AppVersion) > 0) {
@@ -148,7 +150,7 @@ namespace Assets.Scripts.Scenes.Root {
 
             var s = Globals.Settings.Server;
             StartCoroutine(s.LoadSettings(
-                onSuccess: () => {
+                success: () => {
                     Globals.Resource.UpdateItems();
                     Globals.Resource.UpdateTrophies();
 
@@ -172,7 +174,7 @@ namespace Assets.Scripts.Scenes.Root {
                         dlg.Close(false);
                     }
                 },
-                onFailure: () => {
+                failure: () => {
                     callback.Raise();
                     Globals.Events.RaiseServerSettingsReady();
                     if (dlg != null) {
@@ -184,7 +186,7 @@ namespace Assets.Scripts.Scenes.Root {
         void OnApplicationQuit() {
             Globals.App.IsClosed = true;
             Globals.Settings.Save();
-            Globals.Net.StopNetwork(force: true);
+            Globals.Net.StopNetwork(true);
             Application.logMessageReceived -= GlobalLog;
         }
 
@@ -277,7 +279,7 @@ namespace Assets.Scripts.Scenes.Root {
         public void Callout(CalloutOptions options) {
             ClearCallouts(options.Target);
             var prefab = Globals.Resource.GetCallout(options.Type);
-            var comp = ExGameObject.Create<Callout>(layers.Notifications, prefab, cached: true);
+            var comp = ExGameObject.Create<Callout>(layers.Notifications, prefab, active: true);
             comp.Show(options);
         }
 

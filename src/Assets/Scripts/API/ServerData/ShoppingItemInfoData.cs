@@ -1,0 +1,10 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class ShoppingItemInfoData
+	{
+		public byte ID;
+		public int DaysToLive;
+		public int Price;
+		public bool Owned;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class TableChatData
+	{
+		public byte Position;
+		public string Message;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.API.ServerData
+{
+	public class TableStatusData
+	{
+		public int TableId;
+		public bool IsPlaying;
+	}
+}

@@ -1,0 +1,15 @@
+namespace Assets.Scripts.Scenes.Login
+{
+    /// <summary>
+    /// The strength of a password, as PasswordAdvisor.CheckStrength scores it.
+    /// </summary>
+    public enum PasswordScore
+    {
+        Blank = 0,
+        VeryWeak = 1,
+        Weak = 2,
+        Medium = 3,
+        Strong = 4,
+        VeryStrong = 5
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Scenes.Root
+{
+    public enum ToastAlignments
+    {
+        Top,
+        Middle,
+        Bottom
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Scenes.Shared
+{
+    public enum SwipeDirection
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

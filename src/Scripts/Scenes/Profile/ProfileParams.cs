@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Scenes.Profile
+{
+	public class ProfileParams
+	{
+		public string PlayerName;
+	}
+}

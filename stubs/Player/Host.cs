@@ -1,0 +1,80 @@
+// Stand-in for the Unity player: what the built player and the Root scene's file would do at start.
+// It points the data folder, hands the engine the scene table, gives PlayerPrefs the local settings
+// when they are not yet set, and creates the Root scene object with its RootScene component.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Assets.Scripts.Scenes.Root;
+using UnityEngine;
+
+namespace KyVuong.Player
+{
+    public static class Host
+    {
+        public const int SettingsPort = 18080;
+        public const int ServerPort = 18090;
+
+        // What the Unity scene files say: scene name, the tag of its root object, the controller of its first child
+        static readonly (string name, string id, Type controller)[] Scenes =
+        {
+            ("Login",              "Login",              typeof(Assets.Scripts.Scenes.Login.LoginScene)),
+            ("MainHall",           "MainHall",           typeof(Assets.Scripts.Scenes.MainHall.MainHallController)),
+            ("GameHallNew",        "GameHall",           typeof(Assets.Scripts.Scenes.GameHall.GameHallNewScene)),
+            ("InGameNew",          "InGame",             typeof(Assets.Scripts.Scenes.InGameNew.GameScene)),
+            ("ProfileNew",         "Profile",            typeof(Assets.Scripts.Scenes.Profile.ProfileController)),
+            ("Friends",            "Friends",            typeof(Assets.Scripts.Scenes.Friends.FriendsController)),
+            ("Mailbox",            "Mailbox",            typeof(Assets.Scripts.Scenes.Mailbox.MailboxController)),
+            ("TopPlayers",         "TopPlayers",         typeof(Assets.Scripts.Scenes.TopPlayers.TopPlayersController)),
+            ("Shop",               "Shop",               typeof(Assets.Scripts.Scenes.Shop.ShopController)),
+            ("Rewards",            "Rewards",            typeof(Assets.Scripts.Scenes.Rewards.RewardsController)),
+            ("DailyQuests",        "DailyQuests",        typeof(Assets.Scripts.Scenes.Rewards.DailyQuestController)),
+            ("FacebookInvitation", "FacebookInvitation", typeof(Assets.Scripts.Scenes.Rewards.FBInviteController)),
+            ("LuckyBox",           "LuckyBox",           typeof(Assets.Scripts.Scenes.Rewards.LuckyBoxController)),
+            ("Events",             "Events",             typeof(Assets.Scripts.Scenes.Events.EventController)),
+        };
+
+        /// <summary>
+        /// Starts the client as the player does: returns the Root scene object.
+        /// </summary>
+        public static GameObject Start(string dataDir, int settingsPort = SettingsPort, int serverPort = ServerPort)
+        {
+            Engine.Reset();
+            Directory.CreateDirectory(dataDir);
+            Engine.DataPath = Path.GetFullPath(dataDir);
+
+            foreach (var s in Scenes)
+            {
+                Engine.RegisterScene(s.name, "Scene_" + s.id, s.controller);
+            }
+
+            // Local settings: the settings page and the game server on this machine, so that the code's own
+            // defaults, which name a fixed address, are never used
+            var web = "http://127.0.0.1:" + settingsPort + "/";
+            var local = new Dictionary<string, string>
+            {
+                { "S_settingurls",     "[\"" + web + "settings\"]" },
+                { "S_fallbackurl",     web },
+                { "S_serveripaddress", "127.0.0.1" },
+                { "S_port",            serverPort.ToString() },
+                { "S_eventurl",        web + "events" },
+                { "S_guideurl",        web + "guides" },
+                { "D_serverip1",       "127.0.0.1" },
+                { "D_serverip2",       "127.0.0.1" },
+                { "D_serverip3",       "127.0.0.1" },
+                { "L_APP_VERSION",     Application.version },
+            };
+            foreach (var item in local)
+            {
+                if (!PlayerPrefs.HasKey(item.Key))
+                {
+                    PlayerPrefs.SetString(item.Key, item.Value);
+                }
+            }
+            PlayerPrefs.Save();
+
+            var root = Engine.CreateBlank("Root");
+            root.AddComponent<RootScene>();
+            return root;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using System.Linq;
+using KyVuong.Player;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one per process, as Unity is: the tests that start the client take turns
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace KyVuong.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartWithNoServerShowsTheLoginScreen()
+        {
+            // Nothing listens on port 1: the settings download and the connection fail as they would offline
+            Host.Start(Path.Combine(Path.GetTempPath(), "kv-start-" + Guid.NewGuid().ToString("N")), 1, 1);
+            Engine.RunFor(2f);
+
+            var screen = new KyVuong.Player.Touch(TextWriter.Null).Screen();
+            Assert.Contains(screen, l => l.EndsWith("LoginScene/login/txtUsername [input] "));
+            Assert.Contains(screen, l => l.EndsWith("LoginScene/register/txtPasswordRetype [input] "));
+            Assert.Contains(screen, l => l.EndsWith("LoginScene/btnLoginRegister [button] Đăng ký"));
+        }
+    }
+}
