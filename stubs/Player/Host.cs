@@ -4,6 +4,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts;
+using Assets.Scripts.API.Logics;
 using Assets.Scripts.Scenes.Root;
 using UnityEngine;
 
@@ -39,6 +43,7 @@ namespace KyVuong.Player
         public static GameObject Start(string dataDir, int settingsPort = SettingsPort, int serverPort = ServerPort)
         {
             Engine.Reset();
+            FreshDomain(typeof(RootScene).Assembly);
             Directory.CreateDirectory(dataDir);
             Engine.DataPath = Path.GetFullPath(dataDir);
 
@@ -74,7 +79,38 @@ namespace KyVuong.Player
 
             var root = Engine.CreateBlank("Root");
             root.AddComponent<RootScene>();
+
+            // The Root scene's resource data: an entry for each item and trophy the game knows (their art is blank)
+            var resource = Globals.Resource;
+            foreach (var item in Globals.Settings.ItemsInfo)
+            {
+                var list = item.Id < resource.knownItems.PREVENT_KICK_WAND ? resource.avatars : resource.wands;
+                list.Add(new Globals.GameResource.ShoppingLookupItem { id = item.Id });
+            }
+            foreach (AchievementLogics.TrophyTypes id in Enum.GetValues(typeof(AchievementLogics.TrophyTypes)))
+            {
+                resource.trophies.Add(new Globals.GameResource.TrophyLookupItem { id = id });
+            }
             return root;
+        }
+
+        /// <summary>
+        /// Each start of the player loads the game anew: the game's objects that its static fields hold
+        /// (the managers of Globals, the active scenes) are dropped, so that a process that starts the client
+        /// twice (the tests) sees what a new player would.
+        /// </summary>
+        static void FreshDomain(Assembly game)
+        {
+            foreach (var type in game.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly && field.FieldType.Assembly == game)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
         }
     }
 }

@@ -716,9 +716,18 @@ namespace UnityEngine
 			return go;
 		}
 
+		const int ArtSetSize = 16;
+
 		static object Placeholder(Type type, string name, GameObject owner, int depth)
 		{
 			if (type == typeof(string)) return "";
+			if (type.IsArray && NewAsset(type.GetElementType(), name) != null)
+			{
+				// a set of art (sprites, sounds): blank pieces, as many as a set in the game's scenes holds at most
+				var set = Array.CreateInstance(type.GetElementType(), ArtSetSize);
+				for (int i = 0; i < ArtSetSize; i++) set.SetValue(NewAsset(type.GetElementType(), name + i), i);
+				return set;
+			}
 			if (type.IsArray) return Serializable(type.GetElementType()) ? Array.CreateInstance(type.GetElementType(), 0) : null;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Serializable(type.GetGenericArguments()[0]) ? Activator.CreateInstance(type) : null;
