@@ -1,7 +1,6 @@
 using Assets.Scripts.Scenes.Shared.Lists;
 using Assets.Scripts.Unity;
 using UnityEngine;
-using UnityEngine.Purchasing;
 
 namespace Assets.Scripts.Scenes.Payment
 {
