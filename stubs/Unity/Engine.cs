@@ -742,7 +742,7 @@ namespace UnityEngine
 				fillCount++;
 				var holder = BlankChild(name, owner);
 				var label = LabelName(type);
-				if (label != null) BlankChild(label, holder);
+				if (label != null) AddComponent(BlankChild(label, holder), typeof(UnityEngine.UI.Text));
 				var comp = AddComponent(holder, type);
 				if (comp != null) fillMade[type] = comp;
 				return comp;

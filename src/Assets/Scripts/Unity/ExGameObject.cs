@@ -112,8 +112,7 @@ namespace Assets.Scripts.Unity
         #region Children
 
         /// <summary>
-        /// Gets the component T of the first child that has one. When no child carries a T, a child with no
-        /// behaviour of its own (such as the label of a button) answers GetComponent&lt;T&gt;().
+        /// Gets the component T of the first child that has one.
         /// </summary>
         public static T GetFirstChild<T>(this GameObject parent)
         {
@@ -123,14 +122,6 @@ namespace Assets.Scripts.Unity
                 var components = child.GetComponents<T>();
                 if (components.Length > 0)
                     return components[0];
-            }
-            foreach (var child in children)
-            {
-                if (child.GetComponents<MonoBehaviour>().Length > 0)
-                    continue;
-                var component = child.GetComponent<T>();
-                if (component != null)
-                    return component;
             }
             return default(T);
         }
