@@ -9,6 +9,7 @@ using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.API.Logics;
 using Assets.Scripts.Scenes.Root;
+using Assets.Scripts.Scenes.Shared.Layouts;
 using UnityEngine;
 
 namespace KyVuong.Player
@@ -51,6 +52,8 @@ namespace KyVuong.Player
             {
                 Engine.RegisterScene(s.name, "Scene_" + s.id, s.controller);
             }
+            // The scenes' lists are laid out by a stack layout
+            Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
 
             // Local settings: the settings page and the game server on this machine, so that the code's own
             // defaults, which name a fixed address, are never used
