@@ -9,8 +9,10 @@ using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.API.Logics;
 using Assets.Scripts.Scenes.Root;
+using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Scenes.Shared.Layouts;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace KyVuong.Player
 {
@@ -50,10 +52,12 @@ namespace KyVuong.Player
 
             foreach (var s in Scenes)
             {
-                Engine.RegisterScene(s.name, "Scene_" + s.id, s.controller);
+                Engine.RegisterScene(s.name, "Scene_" + s.id, s.controller, BuildScene);
             }
             // The scenes' lists are laid out by a stack layout
             Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
+            // The settings menu's switches are buttons with a label
+            Engine.RegisterLabeled(typeof(Assets.Scripts.Forms.uiToggle));
 
             // Local settings: the settings page and the game server on this machine, so that the code's own
             // defaults, which name a fixed address, are never used
@@ -95,6 +99,52 @@ namespace KyVuong.Player
                 resource.trophies.Add(new Globals.GameResource.TrophyLookupItem { id = id });
             }
             return root;
+        }
+
+        /// <summary>
+        /// What each scene file holds beside its controller's own fields: the header's back button, wired to the
+        /// scene's GoBack (the phone's back key does the same), and the footer bar of the main hall.
+        /// </summary>
+        static void BuildScene(Component controller)
+        {
+            var scene = (SceneBase)controller;
+            var back = Engine.CreateBlank("btnBack");
+            back.transform.SetParent(scene.transform, false);
+            back.AddComponent<Button>().onClick.AddListener(scene.GoBack);
+
+            if (scene.SceneId == SceneIds.MainHall)
+            {
+                var footer = Engine.CreateBlank("footer");
+                footer.transform.SetParent(scene.transform, false);
+                footer.AddComponent<FooterPanelController>();
+            }
+
+            var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
+            if (login != null)
+            {
+                Tabs(login.tabs, new[] { "tabLogin", "tabRegister" }, Child(scene, "login"), Child(scene, "register"));
+            }
+        }
+
+        static GameObject Child(Component parent, string name)
+        {
+            return parent.transform.Find(name).gameObject;
+        }
+
+        /// <summary>
+        /// A tab bar's buttons, each opening its panel (the scene file lists them and wires their clicks).
+        /// </summary>
+        static void Tabs(Assets.Scripts.Scenes.Shared.Tabs.TabBase bar, string[] names, params GameObject[] panels)
+        {
+            bar.panels = panels;
+            bar.tabs = names.Select((name, index) =>
+            {
+                var tab = Engine.CreateBlank(name);
+                tab.transform.SetParent(bar.transform, false);
+                var button = tab.AddComponent<Button>();
+                button.onClick.AddListener(() => bar.OpenTab(index));
+                return button;
+            }).ToArray();
         }
 
         /// <summary>

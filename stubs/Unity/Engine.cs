@@ -23,6 +23,8 @@ namespace UnityEngine
 		static readonly List<Timer> timers = new List<Timer>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, KeyValuePair<string, Type>> scenes = new Dictionary<string, KeyValuePair<string, Type>>();
+		static readonly HashSet<Type> labeled = new HashSet<Type>();
+		static readonly Dictionary<string, Action<Component>> sceneBuilds = new Dictionary<string, Action<Component>>();
 		static readonly List<KeyValuePair<string, AsyncOperation>> pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
 		static readonly Dictionary<string, List<GameObject>> loadedScenes = new Dictionary<string, List<GameObject>>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
@@ -63,16 +65,24 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Names the placeholder scene that LoadSceneAsync(sceneName) makes: a root tagged tag whose first child carries controller.</summary>
-		public static void RegisterScene(string sceneName, string tag, Type controller)
+		/// <summary>Names the placeholder scene that LoadSceneAsync(sceneName) makes: a root tagged tag whose first child carries controller;
+		/// build, if given, adds to the controller's object what else the scene file holds.</summary>
+		public static void RegisterScene(string sceneName, string tag, Type controller, Action<Component> build = null)
 		{
 			scenes[sceneName] = new KeyValuePair<string, Type>(tag, controller);
+			sceneBuilds[sceneName] = build;
 		}
 
 		/// <summary>Which component a placeholder for an abstract component type carries (what the prefabs would say), e.g. a list's layout.</summary>
 		public static void RegisterConcrete(Type abstractType, Type concreteType)
 		{
 			concreteTypes[abstractType] = concreteType;
+		}
+
+		/// <summary>A placeholder for a component of this type carries a label child, as a button does (what the prefabs say of the game's own controls).</summary>
+		public static void RegisterLabeled(Type type)
+		{
+			labeled.Add(type);
 		}
 
 		internal static Type Concrete(Type type)
@@ -647,7 +657,8 @@ namespace UnityEngine
 				Stretch(child);
 				if (!loadedScenes.TryGetValue(load.Key, out var roots)) loadedScenes[load.Key] = roots = new List<GameObject>();
 				roots.Add(root);
-				AddComponent(child, scene.Value);
+				var component = AddComponent(child, scene.Value);
+				if (sceneBuilds.TryGetValue(load.Key, out var build) && build != null) build(component);
 				load.Value.done = true;
 			}
 		}
@@ -764,7 +775,7 @@ namespace UnityEngine
 		{
 			for (var t = type; t != null; t = t.BaseType)
 			{
-				if (t.FullName == "UnityEngine.UI.Button") return "Text";
+				if (t.FullName == "UnityEngine.UI.Button" || labeled.Contains(t)) return "Text";
 				if (t.FullName == "UnityEngine.UI.Toggle") return "Label";
 			}
 			return null;

@@ -84,20 +84,6 @@ namespace KyVuong.Tests
             Assert.Equal("Bảo trì lúc 23:00", message);
         }
 
-        [Fact]
-        public void ClosedLinkSendsThePlayerBackToLogin()
-        {
-            ScreenManager.Active.GetCurrentScene<LoginScene>().Login("an", "pw");
-            Accept();
-            ReadFrame();
-            peer.Send(new ApiEvent(ApiEventTypes.LOGIN_SUCCESS, 0,
-                new object[] { (sbyte)0, AddMoneyBonusTypes.ZERO_PERCENT, 1000, "an", "1.0", "pw" }).Packet);
-            Assert.True(Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.MainHall));
-
-            peer.Close();
-            Assert.True(Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.Login && Shows("Mất kết nối đến máy chủ")));
-        }
-
         /// <summary>
         /// Runs frames until done or the time is up.
         /// </summary>

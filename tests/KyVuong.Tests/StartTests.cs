@@ -20,7 +20,7 @@ namespace KyVuong.Tests
             Engine.RunFor(2f);
 
             var screen = new KyVuong.Player.Touch(TextWriter.Null).Screen();
-            Assert.Contains(screen, l => l.EndsWith("LoginScene/login/txtUsername [input] "));
+            Assert.Contains(screen, l => l.EndsWith("LoginScene/tabs/tabLogin [button]"));
             Assert.Contains(screen, l => l.EndsWith("LoginScene/register/txtPasswordRetype [input] "));
             Assert.Contains(screen, l => l.EndsWith("LoginScene/btnLoginRegister [button] Đăng ký"));
         }

@@ -24,6 +24,16 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
         public OutEventProcessor()
         {
             PushEvents = new ApiPushEvents();
+
+            // the account logged in elsewhere, or the server ended the session: back to Login, as RootScene.Unpause does
+            PushEvents.Disconnect += EndSession;
+            PushEvents.SessionTerminated += EndSession;
+        }
+
+        private void EndSession()
+        {
+            running = false;
+            ForceLogin(string.Empty);
         }
 
         /// <summary>
@@ -124,8 +134,16 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
 
             if (!net.In.IsAlive)
             {
+                // the server closed the link: a player who is logged in resumes the session on a new one
                 running = false;
-                UI.ForceLogin(LINK_LOST);
+                if (Globals.App.User != null)
+                {
+                    Reconnect();
+                }
+                else
+                {
+                    UI.ForceLogin(LINK_LOST);
+                }
                 return;
             }
 

@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Assets.Scripts.API;
+using KyVuong.GameServer;
+using KyVuong.Player;
+using UnityEngine;
+using Xunit;
+
+namespace KyVuong.Tests
+{
+    /// <summary>
+    /// The game server stand-in, in-process on free loopback ports, and the client started as the Player starts it,
+    /// touched as a user would.
+    /// </summary>
+    public sealed class Game : IDisposable
+    {
+        public readonly StringWriter Log = new StringWriter();
+        public readonly Server Server;
+        public readonly string DataDir;
+        readonly Web web;
+        readonly int http;
+        KyVuong.Player.Touch touch;
+
+        public Game(Action<string> editData = null)
+        {
+            DataDir = Temp("kv-server");
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+            {
+                File.Copy(file, Path.Combine(DataDir, Path.GetFileName(file)));
+            }
+            editData?.Invoke(DataDir);
+
+            Server = new Server(0, Log);
+            Server.State.Seed(Path.Combine(DataDir, "accounts.json"));
+            Server.Start();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            http = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            web = new Web(Server, http, DataDir);
+            web.Start();
+        }
+
+        public void Dispose()
+        {
+            Assets.Scripts.Globals.Net.OutEvents.Idle();
+            web.Stop();
+            Server.Stop();
+        }
+
+        public static string Temp(string name)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// Starts the client on a device (its data folder; a new one when null) and waits for the Login screen.
+        /// </summary>
+        public string Start(string device = null)
+        {
+            device = device ?? Temp("kv-device");
+            Host.Start(device, http, Server.Port);
+            touch = new KyVuong.Player.Touch(TextWriter.Null);
+            Assert.True(Run(() => Shows("btnLoginRegister")));
+            Run(() => false, 0.5);
+            return device;
+        }
+
+        public void Click(string name)
+        {
+            touch.Click(name);
+        }
+
+        public void Type(string name, string text)
+        {
+            touch.Type(name, text);
+        }
+
+        /// <summary>
+        /// Registers a new account from the client's register tab and waits for the main hall.
+        /// </summary>
+        public void Register(string name, string password)
+        {
+            Click("tabRegister");
+            Type("register/txtUsername", name);
+            Type("register/txtPassword", password);
+            Type("register/txtPasswordRetype", password);
+            Click("btnLoginRegister");
+            Assert.True(Run(() => Shows("MainHallController/lblUserName " + name)));
+        }
+
+        public void LogIn(string name, string password)
+        {
+            Click("tabLogin");
+            Type("login/txtUsername", name);
+            Type("login/txtPassword", password);
+            Click("btnLoginRegister");
+        }
+
+        /// <summary>
+        /// Whether a line of the screen contains the text.
+        /// </summary>
+        public bool Shows(string text)
+        {
+            return touch.Screen().Any(m => m.Contains(text));
+        }
+
+        /// <summary>
+        /// Runs frames until the screen shows the text.
+        /// </summary>
+        public bool WaitFor(string text)
+        {
+            return Run(() => Shows(text));
+        }
+
+        /// <summary>
+        /// Runs frames until done or the time is up.
+        /// </summary>
+        public static bool Run(Func<bool> done, double seconds = 10)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < end)
+            {
+                Engine.Frame();
+                Thread.Sleep(5);
+            }
+            return done();
+        }
+
+        public Account Account(string name)
+        {
+            lock (Server.Lock)
+                return Server.State.Find(name);
+        }
+
+        /// <summary>
+        /// A second player's connection, played through the project's own ApiEvent.
+        /// </summary>
+        public Socket Connect()
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket.Connect(IPAddress.Loopback, Server.Port);
+            socket.ReceiveTimeout = 10000;
+            return socket;
+        }
+
+        public static ApiEvent Receive(Socket socket)
+        {
+            var header = Read(socket, 3);
+            var body = Read(socket, ((header[0] << 8) | header[1]) - 1);
+            return ApiEvent.FromPacket(header.Concat(body).ToArray());
+        }
+
+        static byte[] Read(Socket socket, int count)
+        {
+            var data = new byte[count];
+            for (int read = 0; read < count;)
+            {
+                var n = socket.Receive(data, read, count - read, SocketFlags.None);
+                Assert.True(n > 0, "link closed");
+                read += n;
+            }
+            return data;
+        }
+    }
+}
