@@ -1,5 +1,8 @@
 // Stand-in for the Kỳ Vương game server: accounts and sessions (log in, register, Facebook, forgotten
-// password, keep-alive, reconnect, password and linked-account changes, log out, the main hall's profile).
+// password, keep-alive, reconnect, password and linked-account changes, log out, the main hall's profile and
+// the daily login bonus).
+using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Scripts.API;
 using Assets.Scripts.API.Enums;
@@ -122,8 +125,24 @@ namespace KyVuong.GameServer
 
             On(ApiEventTypes.GET_MAIN_PROFILE, (s, p) =>
             {
+                var account = s.Account;
+                var unreadMails = State.Mails.Count(m => m.To == account.Name && !m.IsRead);
+                var unreadEvents = State.EventIds.Count(m => !account.ReadEvents.Contains(m));
+                // the days of the daily bonus, until it is claimed that day
+                var days = account.BonusClaimedDay == DateTime.Today ? 0 : account.ContinuousDays;
                 s.Send(ApiEventTypes.GET_MAIN_PROFILE_RETURN,
-                    (byte)0, s.Account.Avatar, 0, (sbyte)0, 0);
+                    (byte)unreadMails, account.Avatar, unreadEvents, (sbyte)days, account.FriendRequests.Count);
+            });
+
+            On(ApiEventTypes.CLAIM_CONTINOUS_DAILY_BONUS_REQUEST, (s, p) =>
+            {
+                var account = s.Account;
+                if (account.BonusClaimedDay == DateTime.Today || account.ContinuousDays == 0 || account.IsFake)
+                {
+                    return;
+                }
+                account.BonusClaimedDay = DateTime.Today;
+                account.Coins += State.DailyBonusAmount[Math.Min(account.ContinuousDays, State.DailyBonusAmount.Length) - 1];
             });
 
             On(ApiEventTypes.GET_BONUS_PERCENT_REQUEST, (s, p) => s.Send(ApiEventTypes.GET_BONUS_PERCENT_REQUEST, 0));
@@ -147,6 +166,11 @@ namespace KyVuong.GameServer
         void LogIn(Session session, Account account, string version)
         {
             Attach(session, account);
+            if (account.LastLoginDay != DateTime.Today)
+            {
+                account.ContinuousDays = account.LastLoginDay == DateTime.Today.AddDays(-1) ? account.ContinuousDays + 1 : 1;
+                account.LastLoginDay = DateTime.Today;
+            }
             session.Send(ApiEventTypes.LOGIN_SUCCESS,
                 (sbyte)0, AddMoneyBonusTypes.ZERO_PERCENT, account.Coins, account.Name, version,
                 account.Password, account.CanUpdateProfile, account.EloCoTuong, account.EloCoUp, account.IsFake);

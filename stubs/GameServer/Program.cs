@@ -23,7 +23,7 @@ namespace KyVuong.GameServer
             }
 
             var server = new Server(port, Console.Out);
-            server.State.Seed(Path.Combine(data, "accounts.json"));
+            server.Load(data);
             var web = new Web(server, http, data);
             server.Start();
             web.Start();

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Assets.Scripts.API;
 
@@ -26,6 +27,9 @@ namespace KyVuong.GameServer
         }
 
         public Account Account { get; set; }
+
+        /// <summary>The room the player is in, if any.</summary>
+        public Room Room { get; set; }
 
         public string Name
         {
@@ -128,6 +132,18 @@ namespace KyVuong.GameServer
             this.log = log;
             listener = new TcpListener(IPAddress.Loopback, port);
             AccountHandlers();
+            HallHandlers();
+            MailHandlers();
+        }
+
+        /// <summary>
+        /// Reads what the server needs of its data folder: the accounts it starts with and the events of its news page.
+        /// </summary>
+        public void Load(string dataDir)
+        {
+            State.Seed(Path.Combine(dataDir, "accounts.json"));
+            State.EventIds = Regex.Matches(File.ReadAllText(Path.Combine(dataDir, "events.html")), "id=\"eventTitleId(\\d+)\"")
+                .Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         }
 
         public int Port

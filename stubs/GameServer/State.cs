@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using Assets.Scripts.API.Enums;
 using Assets.Scripts.API.Logics;
 
 namespace KyVuong.GameServer
@@ -26,11 +27,62 @@ namespace KyVuong.GameServer
         public int EloCoTuong = ServerConstants.DEFAULT_ELO;
         public int EloCoUp = ServerConstants.DEFAULT_ELO;
         public byte Avatar;
+        /// <summary>Days logged in one after another, the last of them, and the day the daily bonus was last claimed.</summary>
+        public int ContinuousDays;
+        public DateTime LastLoginDay;
+        public DateTime BonusClaimedDay;
+        /// <summary>The players who asked to be this account's friend.</summary>
+        public readonly List<string> FriendRequests = new List<string>();
+        /// <summary>The events of the news page this account has read.</summary>
+        public readonly HashSet<int> ReadEvents = new HashSet<int>();
+    }
+
+    public class Mail
+    {
+        public string Id;
+        public string From;
+        public string To;
+        public string Subject;
+        public string Content;
+        public DateTime Date;
+        public bool IsRead;
+        /// <summary>A notice from the game (SystemMail) or a player's mail (Personal).</summary>
+        public MailBoxTypes Type;
+    }
+
+    /// <summary>
+    /// A room: one for each game and speed.
+    /// </summary>
+    public class Room
+    {
+        public byte Id;
+        public GameIds Game;
+        public GameModes Mode;
     }
 
     public class State
     {
         public readonly List<Account> Accounts = new List<Account>();
+        public readonly List<Mail> Mails = new List<Mail>();
+        public readonly List<Room> Rooms = new List<Room>();
+
+        /// <summary>The amounts of the 7 days of the daily login bonus: the client's default of S_dailybonusamount,
+        /// which the settings page leaves as it is.</summary>
+        public readonly int[] DailyBonusAmount = { 100, 200, 300, 500, 700, 1000, 1500 };
+
+        /// <summary>The events of the news page.</summary>
+        public int[] EventIds = new int[0];
+
+        public State()
+        {
+            foreach (GameIds game in new[] { GameIds.CoTuong, GameIds.CoUp })
+            {
+                foreach (GameModes mode in new[] { GameModes.Slow, GameModes.Fast })
+                {
+                    Rooms.Add(new Room { Id = (byte)(Rooms.Count + 1), Game = game, Mode = mode });
+                }
+            }
+        }
 
         /// <summary>
         /// The accounts the server starts with (the testers' accounts of the debug dialog): [{"name":…,"password":…}].

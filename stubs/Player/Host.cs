@@ -56,6 +56,8 @@ namespace KyVuong.Player
             }
             // The scenes' lists are laid out by a stack layout
             Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
+            // The items each list's prefab carries
+            Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsItem), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsDialog));
             // The settings menu's switches are buttons with a label
             Engine.RegisterLabeled(typeof(Assets.Scripts.Forms.uiToggle));
 

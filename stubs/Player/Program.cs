@@ -197,8 +197,8 @@ namespace KyVuong.Player
         // A button's or toggle's caption is the text of its children
         static string Label(GameObject go)
         {
-            var text = go.GetComponentInChildren<Text>();
-            return text != null && !string.IsNullOrEmpty(text.text) ? " " + text.text : "";
+            var text = go.GetComponentsInChildren<Text>().FirstOrDefault(m => !string.IsNullOrEmpty(m.text));
+            return text != null ? " " + text.text : "";
         }
 
         // Text inside a button, toggle or input field is printed with that control

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 
@@ -24,6 +25,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, KeyValuePair<string, Type>> scenes = new Dictionary<string, KeyValuePair<string, Type>>();
 		static readonly HashSet<Type> labeled = new HashSet<Type>();
+		static readonly List<KeyValuePair<Type, KeyValuePair<Type, Type>>> contextTypes = new List<KeyValuePair<Type, KeyValuePair<Type, Type>>>();
 		static readonly Dictionary<string, Action<Component>> sceneBuilds = new Dictionary<string, Action<Component>>();
 		static readonly List<KeyValuePair<string, AsyncOperation>> pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
 		static readonly Dictionary<string, List<GameObject>> loadedScenes = new Dictionary<string, List<GameObject>>();
@@ -85,8 +87,19 @@ namespace UnityEngine
 			labeled.Add(type);
 		}
 
-		internal static Type Concrete(Type type)
+		/// <summary>Which component a blank object under a component of type within carries for an abstract type, e.g. the items of one list.</summary>
+		public static void RegisterConcrete(Type abstractType, Type concreteType, Type within)
 		{
+			var context = new KeyValuePair<Type, KeyValuePair<Type, Type>>(abstractType, new KeyValuePair<Type, Type>(within, concreteType));
+			if (!contextTypes.Contains(context)) contextTypes.Add(context);
+		}
+
+		internal static Type Concrete(Type type, GameObject go = null)
+		{
+			for (var t = go != null ? go.transform : null; t != null; t = t.parent)
+				foreach (var context in contextTypes)
+					if (context.Key == type && t.gameObject.GetComponents<Component>().Any(c => context.Value.Key.IsInstanceOfType(c)))
+						return context.Value.Value;
 			return concreteTypes.TryGetValue(type, out var concrete) ? concrete : type;
 		}
 

@@ -77,7 +77,7 @@ namespace UnityEngine
 		{
 			foreach (var c in components)
 				if (c is T t && Object.IsAlive(c)) return t;
-			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T)))) return (T)(object)AddComponent(Engine.Concrete(typeof(T)));
+			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T), this))) return (T)(object)AddComponent(Engine.Concrete(typeof(T), this));
 			return default(T);
 		}
 
@@ -85,7 +85,7 @@ namespace UnityEngine
 		{
 			foreach (var c in components)
 				if (type.IsInstanceOfType(c) && Object.IsAlive(c)) return c;
-			if (blank && Engine.CanAdd(Engine.Concrete(type))) return AddComponent(Engine.Concrete(type));
+			if (blank && Engine.CanAdd(Engine.Concrete(type, this))) return AddComponent(Engine.Concrete(type, this));
 			return null;
 		}
 
@@ -103,7 +103,7 @@ namespace UnityEngine
 		{
 			var all = GetComponentsInChildren<T>(includeInactive);
 			if (all.Length > 0) return all[0];
-			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T))) && (includeInactive || activeInHierarchy)) return (T)(object)AddComponent(Engine.Concrete(typeof(T)));
+			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T), this)) && (includeInactive || activeInHierarchy)) return (T)(object)AddComponent(Engine.Concrete(typeof(T), this));
 			return default(T);
 		}
 

@@ -35,7 +35,7 @@ namespace KyVuong.Tests
             editData?.Invoke(DataDir);
 
             Server = new Server(0, Log);
-            Server.State.Seed(Path.Combine(DataDir, "accounts.json"));
+            Server.Load(DataDir);
             Server.Start();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
