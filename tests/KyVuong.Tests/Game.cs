@@ -157,7 +157,7 @@ namespace KyVuong.Tests
             return ApiEvent.FromPacket(header.Concat(body).ToArray());
         }
 
-        static byte[] Read(Socket socket, int count)
+        public static byte[] Read(Socket socket, int count)
         {
             var data = new byte[count];
             for (int read = 0; read < count;)

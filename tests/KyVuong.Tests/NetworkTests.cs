@@ -50,7 +50,7 @@ namespace KyVuong.Tests
 
             Assert.Equal(new ApiEvent(ApiEventTypes.FORGOT_PASSWORD, 0, new object[] { "an", "ADR_1" }).Packet, ReadFrame());
             peer.Send(new ApiEvent(ApiEventTypes.FORGOT_PASSWORD_SUCCESS, 0, new object[] { "an@example.com" }).Packet);
-            Assert.True(Run(() => email != null));
+            Assert.True(Game.Run(() => email != null));
             Assert.Equal("an@example.com", email);
         }
 
@@ -64,10 +64,10 @@ namespace KyVuong.Tests
             });
             ReadFrame();
 
-            Assert.True(Run(() => Globals.Net.Out.Scenarios.All(m => m.Request.Type != ApiEventTypes.FORGOT_PASSWORD)));
+            Assert.True(Game.Run(() => Globals.Net.Out.Scenarios.All(m => m.Request.Type != ApiEventTypes.FORGOT_PASSWORD)));
             Assert.Equal(new ApiEvent(ApiEventTypes.PING).Packet, ReadFrame());
             peer.Send(new ApiEvent(ApiEventTypes.FORGOT_PASSWORD_SUCCESS, 0, new object[] { "late" }).Packet);
-            Run(() => false, 0.3);
+            Game.Run(() => false, 0.3);
             Assert.False(answered);
         }
 
@@ -79,23 +79,9 @@ namespace KyVuong.Tests
             Globals.Net.OutEvents.PushEvents.AdminSendMessageToClient += handler;
 
             peer.Send(new ApiEvent(ApiEventTypes.ADMIN_NOTIFY_MESSAGE, 0, new object[] { "Bảo trì lúc 23:00" }).Packet);
-            Assert.True(Run(() => message != null));
+            Assert.True(Game.Run(() => message != null));
             Globals.Net.OutEvents.PushEvents.AdminSendMessageToClient -= handler;
             Assert.Equal("Bảo trì lúc 23:00", message);
-        }
-
-        /// <summary>
-        /// Runs frames until done or the time is up.
-        /// </summary>
-        static bool Run(Func<bool> done, double seconds = 10)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end)
-            {
-                Engine.Frame();
-                Thread.Sleep(5);
-            }
-            return done();
         }
 
         /// <summary>
@@ -103,10 +89,10 @@ namespace KyVuong.Tests
         /// </summary>
         void Accept()
         {
-            Assert.True(Run(() => listener.Pending()));
+            Assert.True(Game.Run(() => listener.Pending()));
             peer = listener.AcceptSocket();
             peer.ReceiveTimeout = 10000;
-            Assert.True(Run(() => Globals.Net.IsListening && Globals.Net.Client.Socket.Socket.LocalEndPoint.Equals(peer.RemoteEndPoint)));
+            Assert.True(Game.Run(() => Globals.Net.IsListening && Globals.Net.Client.Socket.Socket.LocalEndPoint.Equals(peer.RemoteEndPoint)));
         }
 
         /// <summary>
@@ -114,26 +100,8 @@ namespace KyVuong.Tests
         /// </summary>
         byte[] ReadFrame()
         {
-            var header = Read(2);
-            return header.Concat(Read((header[0] << 8) | header[1])).ToArray();
-        }
-
-        byte[] Read(int count)
-        {
-            var data = new byte[count];
-            for (int read = 0; read < count;)
-            {
-                var n = peer.Receive(data, read, count - read, SocketFlags.None);
-                Assert.True(n > 0, "link closed");
-                read += n;
-            }
-            return data;
-        }
-
-        static bool Shows(string text)
-        {
-            return Engine.RootObjects.SelectMany(m => m.GetComponentsInChildren<UnityEngine.UI.Text>())
-                .Any(m => m.text != null && m.text.Contains(text));
+            var header = Game.Read(peer, 2);
+            return header.Concat(Game.Read(peer, (header[0] << 8) | header[1])).ToArray();
         }
     }
 }
