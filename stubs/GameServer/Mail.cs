@@ -1,5 +1,8 @@
-// Stand-in for the Kỳ Vương game server: mail between players (and to the admin account, the players' feedback).
+// Stand-in for the Kỳ Vương game server: mail between players (and to the admin account, the players' feedback):
+// sending, the inbox of each kind, the sent box, reading and deleting.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.API;
 using Assets.Scripts.API.Enums;
 
@@ -31,6 +34,59 @@ namespace KyVuong.GameServer
                 });
                 s.Send(ApiEventTypes.SEND_MAIL_SUCCESS);
             });
+
+            On(ApiEventTypes.GET_INBOX_MAILS, (s, p) =>
+            {
+                var type = p.Read<MailBoxTypes>();
+                var data = new List<object>();
+                foreach (var mail in State.Mails.Where(m => m.To == s.Account.Name && m.Type == type && !m.DeletedByRecipient))
+                {
+                    data.AddRange(new object[] { mail.Id, mail.Date, mail.From, mail.Subject, mail.IsRead, mail.Content });
+                }
+                s.Send(ApiEventTypes.GET_INBOX_MAILS_RETURN, data.ToArray());
+            });
+
+            On(ApiEventTypes.GET_OUTBOX_MAILS, (s, p) =>
+            {
+                var data = new List<object>();
+                foreach (var mail in State.Mails.Where(m => m.From == s.Account.Name && !m.DeletedBySender))
+                {
+                    data.AddRange(new object[] { mail.Id, mail.Date, mail.To, mail.Subject, mail.Content });
+                }
+                s.Send(ApiEventTypes.GET_OUTBOX_MAILS_RETURN, data.ToArray());
+            });
+
+            On(ApiEventTypes.GET_MAIL, (s, p) =>
+            {
+                var mail = Mine(s, p.Read<string>());
+                if (mail == null)
+                {
+                    return;
+                }
+                if (mail.To == s.Account.Name)
+                {
+                    mail.IsRead = true;
+                }
+                s.Send(ApiEventTypes.GET_MAIL_RETURN, mail.Date, mail.From, mail.To, mail.Subject, mail.Content);
+            });
+
+            On(ApiEventTypes.DELETE_MAIL, (s, p) =>
+            {
+                var mail = Mine(s, p.Read<string>());
+                if (mail != null)
+                {
+                    mail.DeletedByRecipient |= mail.To == s.Account.Name;
+                    mail.DeletedBySender |= mail.From == s.Account.Name;
+                }
+            });
+        }
+
+        /// <summary>
+        /// A mail the player sent or received.
+        /// </summary>
+        Mail Mine(Session session, string id)
+        {
+            return State.Mails.FirstOrDefault(m => m.Id == id && (m.To == session.Account.Name || m.From == session.Account.Name));
         }
     }
 }

@@ -46,6 +46,9 @@ namespace KyVuong.GameServer
         public string Content;
         public DateTime Date;
         public bool IsRead;
+        /// <summary>Deleted from the recipient's inbox, from the sender's sent box.</summary>
+        public bool DeletedByRecipient;
+        public bool DeletedBySender;
         /// <summary>A notice from the game (SystemMail) or a player's mail (Personal).</summary>
         public MailBoxTypes Type;
     }

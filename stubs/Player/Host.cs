@@ -105,7 +105,8 @@ namespace KyVuong.Player
 
         /// <summary>
         /// What each scene file holds beside its controller's own fields: the header's back button, wired to the
-        /// scene's GoBack (the phone's back key does the same), and the footer bar of the main hall.
+        /// scene's GoBack (the phone's back key does the same), the footer bar of the main hall, the tabs of the
+        /// Login screen and the mailbox, and the mailbox's compose button.
         /// </summary>
         static void BuildScene(Component controller)
         {
@@ -119,6 +120,16 @@ namespace KyVuong.Player
                 var footer = Engine.CreateBlank("footer");
                 footer.transform.SetParent(scene.transform, false);
                 footer.AddComponent<FooterPanelController>();
+            }
+
+            var mailbox = scene as Assets.Scripts.Scenes.Mailbox.MailboxController;
+            if (mailbox != null)
+            {
+                Tabs(mailbox.gameObject.AddComponent<Assets.Scripts.Scenes.Shared.Tabs.TabBase>(), new[] { "tabInbox", "tabAdmin", "tabSent" },
+                    mailbox.lstInbox.gameObject, mailbox.lstAdmin.gameObject, mailbox.lstSent.gameObject);
+                var compose = Engine.CreateBlank("btnCompose");
+                compose.transform.SetParent(scene.transform, false);
+                compose.AddComponent<Button>().onClick.AddListener(mailbox.ComposeMail);
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
