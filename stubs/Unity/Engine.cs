@@ -96,9 +96,10 @@ namespace UnityEngine
 
 		internal static Type Concrete(Type type, GameObject go = null)
 		{
-			for (var t = go != null ? go.transform : null; t != null; t = t.parent)
-				foreach (var context in contextTypes)
-					if (context.Key == type && t.gameObject.GetComponents<Component>().Any(c => context.Value.Key.IsInstanceOfType(c)))
+			var contexts = contextTypes.Where(m => m.Key == type).ToList();
+			for (var t = contexts.Count > 0 && go != null ? go.transform : null; t != null; t = t.parent)
+				foreach (var context in contexts)
+					if (t.gameObject.GetComponents<Component>().Any(c => context.Value.Key.IsInstanceOfType(c)))
 						return context.Value.Value;
 			return concreteTypes.TryGetValue(type, out var concrete) ? concrete : type;
 		}

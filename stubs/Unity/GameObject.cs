@@ -73,20 +73,26 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
 
+		// A blank object gives a component it lacks: the concrete type that stands for type where it stands
+		Component AddBlank(Type type, bool allowed)
+		{
+			if (!allowed) return null;
+			var concrete = Engine.Concrete(type, this);
+			return Engine.CanAdd(concrete) ? AddComponent(concrete) : null;
+		}
+
 		public T GetComponent<T>()
 		{
 			foreach (var c in components)
 				if (c is T t && Object.IsAlive(c)) return t;
-			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T), this))) return (T)(object)AddComponent(Engine.Concrete(typeof(T), this));
-			return default(T);
+			return blank ? (T)(object)AddBlank(typeof(T), true) : default(T);
 		}
 
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in components)
 				if (type.IsInstanceOfType(c) && Object.IsAlive(c)) return c;
-			if (blank && Engine.CanAdd(Engine.Concrete(type, this))) return AddComponent(Engine.Concrete(type, this));
-			return null;
+			return blank ? AddBlank(type, true) : null;
 		}
 
 		public T[] GetComponents<T>()
@@ -103,8 +109,7 @@ namespace UnityEngine
 		{
 			var all = GetComponentsInChildren<T>(includeInactive);
 			if (all.Length > 0) return all[0];
-			if (blank && Engine.CanAdd(Engine.Concrete(typeof(T), this)) && (includeInactive || activeInHierarchy)) return (T)(object)AddComponent(Engine.Concrete(typeof(T), this));
-			return default(T);
+			return blank ? (T)(object)AddBlank(typeof(T), includeInactive || activeInHierarchy) : default(T);
 		}
 
 		public T GetComponentInParent<T>()
