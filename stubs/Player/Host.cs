@@ -111,15 +111,11 @@ namespace KyVuong.Player
         static void BuildScene(Component controller)
         {
             var scene = (SceneBase)controller;
-            var back = Engine.CreateBlank("btnBack");
-            back.transform.SetParent(scene.transform, false);
-            back.AddComponent<Button>().onClick.AddListener(scene.GoBack);
+            Blank(scene, "btnBack").AddComponent<Button>().onClick.AddListener(scene.GoBack);
 
             if (scene.SceneId == SceneIds.MainHall)
             {
-                var footer = Engine.CreateBlank("footer");
-                footer.transform.SetParent(scene.transform, false);
-                footer.AddComponent<FooterPanelController>();
+                Blank(scene, "footer").AddComponent<FooterPanelController>();
             }
 
             var mailbox = scene as Assets.Scripts.Scenes.Mailbox.MailboxController;
@@ -127,9 +123,7 @@ namespace KyVuong.Player
             {
                 Tabs(mailbox.gameObject.AddComponent<Assets.Scripts.Scenes.Shared.Tabs.TabBase>(), new[] { "tabInbox", "tabAdmin", "tabSent" },
                     mailbox.lstInbox.gameObject, mailbox.lstAdmin.gameObject, mailbox.lstSent.gameObject);
-                var compose = Engine.CreateBlank("btnCompose");
-                compose.transform.SetParent(scene.transform, false);
-                compose.AddComponent<Button>().onClick.AddListener(mailbox.ComposeMail);
+                Blank(scene, "btnCompose").AddComponent<Button>().onClick.AddListener(mailbox.ComposeMail);
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
@@ -137,6 +131,14 @@ namespace KyVuong.Player
             {
                 Tabs(login.tabs, new[] { "tabLogin", "tabRegister" }, Child(scene, "login"), Child(scene, "register"));
             }
+        }
+
+        // A blank object of the scene file under parent
+        static GameObject Blank(Component parent, string name)
+        {
+            var go = Engine.CreateBlank(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
         }
 
         static GameObject Child(Component parent, string name)
@@ -152,9 +154,7 @@ namespace KyVuong.Player
             bar.panels = panels;
             bar.tabs = names.Select((name, index) =>
             {
-                var tab = Engine.CreateBlank(name);
-                tab.transform.SetParent(bar.transform, false);
-                var button = tab.AddComponent<Button>();
+                var button = Blank(bar, name).AddComponent<Button>();
                 button.onClick.AddListener(() => bar.OpenTab(index));
                 return button;
             }).ToArray();
