@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Assets.Scripts.API;
+using Assets.Scripts.Scenes.Root;
+using Assets.Scripts.Scenes.Shared;
 using KyVuong.GameServer;
 using KyVuong.Player;
 using UnityEngine;
@@ -101,6 +103,16 @@ namespace KyVuong.Tests
             Type("login/txtUsername", name);
             Type("login/txtPassword", password);
             Click("btnLoginRegister");
+        }
+
+        /// <summary>
+        /// Logs out from the main hall (its back button, then yes) and waits for the Login screen.
+        /// </summary>
+        public void LogOut()
+        {
+            Click("MainHallController/btnBack");
+            Click("btnYes");
+            Assert.True(Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.Login && !ScreenManager.Active.isSwitching));
         }
 
         /// <summary>

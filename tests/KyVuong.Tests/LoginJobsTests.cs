@@ -85,7 +85,7 @@ namespace KyVuong.Tests
                 game.Register("an", "secret1");
                 game.Account("an").Coins = 12345;
                 game.Account("an").EloCoUp = 1234;
-                Logout(game);
+                game.LogOut();
 
                 game.Type("login/txtUsername", "");
                 game.Click("btnLoginRegister");
@@ -140,7 +140,7 @@ namespace KyVuong.Tests
             {
                 var device = game.Start();
                 game.Register("an", "secret1");
-                Logout(game);
+                game.LogOut();
 
                 game.Click("btnForgotPassword");
                 game.Type("dialog-forget-password(Clone)/txtUsername", "an");
@@ -199,7 +199,7 @@ namespace KyVuong.Tests
                 Assert.True(game.WaitFor("Tài khoản liên kết đã được tạo thành công."));
                 Assert.True(game.Shows("lblUserName binh"));
 
-                Logout(game);
+                game.LogOut();
                 game.LogIn("binh", "linked1");
                 Assert.True(game.WaitFor("lblUserName binh"));
                 Assert.Equal(facebookId, game.Account("binh").FacebookId);
@@ -215,7 +215,7 @@ namespace KyVuong.Tests
                 game.Start();
                 game.Register("an", "secret1");
 
-                Logout(game);
+                game.LogOut();
                 Assert.True(Game.Run(() => game.Log.ToString().Contains("an LOGOUT -> (no reply)")));
                 lock (game.Server.Lock)
                     Assert.Null(game.Server.Online("an"));
@@ -255,7 +255,7 @@ namespace KyVuong.Tests
                 ChangePassword(game, "wrong1", "secret2");
                 Assert.True(game.WaitFor("Mật khẩu cũ không đúng. Vui lòng thử lại."));
                 Assert.Equal("secret1", game.Account("an").Password);
-                Logout(game);
+                game.LogOut();
 
                 game.LogIn("an", "secret9");
                 Assert.True(game.WaitFor("Tên đăng nhập hoặc mật khẩu không hợp lệ. Vui lòng kiểm tra lại."));
@@ -275,13 +275,6 @@ namespace KyVuong.Tests
                 game.Click("dialog-forget-password(Clone)/btnOK");
                 Assert.True(game.WaitFor("Bạn cần nhập chính xác tên đăng nhập đã đăng kí ở trên thiết bị này."));
             }
-        }
-
-        static void Logout(Game game)
-        {
-            game.Click("MainHallController/btnBack");
-            game.Click("btnYes");
-            Assert.True(Game.Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.Login && !ScreenManager.Active.isSwitching));
         }
 
         static void ChangePassword(Game game, string oldPassword, string newPassword)

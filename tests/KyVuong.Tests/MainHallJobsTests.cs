@@ -153,9 +153,7 @@ namespace KyVuong.Tests
         /// </summary>
         static void ReturnToMainHall(Game game)
         {
-            game.Click("MainHallController/btnBack");
-            game.Click("btnYes");
-            Assert.True(Game.Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.Login && !ScreenManager.Active.isSwitching));
+            game.LogOut();
             game.LogIn("an", "secret1");
             Assert.True(Game.Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.MainHall && !ScreenManager.Active.isSwitching));
         }
