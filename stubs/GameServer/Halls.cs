@@ -13,8 +13,8 @@ namespace KyVuong.GameServer
             {
                 var game = p.Read<GameIds>();
                 var mode = p.Read<GameModes>();
-                s.Room = State.Rooms.First(m => m.Game == game && m.Mode == mode);
-                s.Send(ApiEventTypes.JOIN_ROOM_SUCCESS, s.Room.Game, s.Room.Id);
+                s.Account.Room = State.Rooms.First(m => m.Game == game && m.Mode == mode);
+                s.Send(ApiEventTypes.JOIN_ROOM_SUCCESS, s.Account.Room.Game, s.Account.Room.Id);
             });
 
             // the tables of the room: none is set up yet
@@ -23,7 +23,7 @@ namespace KyVuong.GameServer
 
             On(ApiEventTypes.LEAVE_ROOM_REQUEST, (s, p) =>
             {
-                s.Room = null;
+                s.Account.Room = null;
                 s.Send(ApiEventTypes.LEAVE_ROOM_SUCCESS);
             });
             On(ApiEventTypes.LEAVE_GAME_REQUEST, (s, p) => s.Send(ApiEventTypes.LEAVE_GAME_SUCCESS));

@@ -28,9 +28,6 @@ namespace KyVuong.GameServer
 
         public Account Account { get; set; }
 
-        /// <summary>The room the player is in, if any.</summary>
-        public Room Room { get; set; }
-
         public string Name
         {
             get { return Account != null ? Account.Name : "-"; }

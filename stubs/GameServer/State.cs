@@ -35,6 +35,16 @@ namespace KyVuong.GameServer
         public readonly List<string> FriendRequests = new List<string>();
         /// <summary>The events of the news page this account has read.</summary>
         public readonly HashSet<int> ReadEvents = new HashSet<int>();
+        /// <summary>The items (avatars, wands) the account owns: item id → when it runs out (DateTime.MaxValue: never).</summary>
+        public readonly Dictionary<int, DateTime> Items = new Dictionary<int, DateTime>();
+        /// <summary>Where the player is: the room, and the table in it, if any.</summary>
+        public Room Room;
+        public Table Table;
+
+        public int Elo(GameIds game)
+        {
+            return game == GameIds.CoUp ? EloCoUp : EloCoTuong;
+        }
     }
 
     public class Mail
@@ -61,6 +71,42 @@ namespace KyVuong.GameServer
         public byte Id;
         public GameIds Game;
         public GameModes Mode;
+        public readonly List<Table> Tables = new List<Table>();
+    }
+
+    /// <summary>
+    /// A table of a room: two seats, the first player in is its owner; who else comes watches.
+    /// </summary>
+    public class Table
+    {
+        public int Id;
+        public Room Room;
+        public int BetMoney;
+        public CoUpRules Rule;
+        public Account Owner;
+        /// <summary>The two seats (null: free).</summary>
+        public readonly Account[] Players = new Account[2];
+        public readonly List<Account> Observers = new List<Account>();
+        public bool IsPlaying;
+
+        public int PlayerCount
+        {
+            get { return Players.Count(m => m != null); }
+        }
+    }
+
+    /// <summary>
+    /// A finished match: the server's record of play (the revenge list, profiles, quests and leaderboards read it).
+    /// </summary>
+    public class Result
+    {
+        public GameIds Game;
+        public string Winner;
+        public string Loser;
+        /// <summary>A draw: Winner and Loser are then just the two players.</summary>
+        public bool Draw;
+        public int BetMoney;
+        public DateTime Date;
     }
 
     public class State
@@ -68,6 +114,8 @@ namespace KyVuong.GameServer
         public readonly List<Account> Accounts = new List<Account>();
         public readonly List<Mail> Mails = new List<Mail>();
         public readonly List<Room> Rooms = new List<Room>();
+        public readonly List<Result> Results = new List<Result>();
+        public int LastTableId;
 
         /// <summary>The amounts of the 7 days of the daily login bonus: the client's default of S_dailybonusamount,
         /// which the settings page leaves as it is.</summary>

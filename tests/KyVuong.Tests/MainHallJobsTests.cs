@@ -99,7 +99,7 @@ namespace KyVuong.Tests
                 Assert.True(game.WaitFor("gameModeController/btnMode" + (mode == GameModes.Fast ? 1 : 2) + " [button] " + label));
                 lock (game.Server.Lock)
                 {
-                    var room = game.Server.Online("an").Room;
+                    var room = game.Server.Online("an").Account.Room;
                     Assert.Equal(id, room.Game);
                     Assert.Equal(mode, room.Mode);
                 }
