@@ -88,7 +88,12 @@ namespace KyVuong.GameServer
                 s.Send(ApiEventTypes.RESUME_GAME_RECONNECT_SUCCESS);
             });
 
-            On(ApiEventTypes.LOGOUT, (s, p) => s.Account = null);
+            On(ApiEventTypes.LOGOUT, (s, p) =>
+            {
+                Stand(s.Account);
+                s.Account.Room = null;
+                s.Account = null;
+            });
 
             On(ApiEventTypes.UPDATE_PASSWORD_FROM_PROFILE_REQUEST, (s, p) =>
             {
@@ -166,6 +171,8 @@ namespace KyVuong.GameServer
         void LogIn(Session session, Account account, string version)
         {
             Attach(session, account);
+            Stand(account);
+            account.Room = null;
             if (account.LastLoginDay != DateTime.Today)
             {
                 account.ContinuousDays = account.LastLoginDay == DateTime.Today.AddDays(-1) ? account.ContinuousDays + 1 : 1;

@@ -243,6 +243,19 @@ namespace KyVuong.GameServer
         }
 
         /// <summary>
+        /// Sends an event to another player, when it is online, and prints it.
+        /// </summary>
+        void Push(Account to, ApiEventTypes type, params object[] data)
+        {
+            var session = Online(to.Name);
+            if (session != null)
+            {
+                session.Send(type, data);
+                Log("{0} <- {1}", to.Name, session.TakeAnswered());
+            }
+        }
+
+        /// <summary>
         /// An operator's line: what a real server's admin does.
         /// </summary>
         public void Operator(string line)

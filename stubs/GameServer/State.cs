@@ -71,11 +71,14 @@ namespace KyVuong.GameServer
         public byte Id;
         public GameIds Game;
         public GameModes Mode;
+        /// <summary>Each player's time for a match, and for a move.</summary>
+        public TimeSpan GameTime;
+        public TimeSpan MoveTime;
         public readonly List<Table> Tables = new List<Table>();
     }
 
     /// <summary>
-    /// A table of a room: two seats, the first player in is its owner; who else comes watches.
+    /// A table of a room: the first player in is its owner, the second its challenger; who else comes watches.
     /// </summary>
     public class Table
     {
@@ -83,16 +86,35 @@ namespace KyVuong.GameServer
         public Room Room;
         public int BetMoney;
         public CoUpRules Rule;
-        public Account Owner;
-        /// <summary>The two seats (null: free).</summary>
-        public readonly Account[] Players = new Account[2];
-        public readonly List<Account> Observers = new List<Account>();
         public bool IsPlaying;
+        public readonly List<Guest> Guests = new List<Guest>();
 
-        public int PlayerCount
+        public Guest Owner
         {
-            get { return Players.Count(m => m != null); }
+            get { return Guests.FirstOrDefault(m => m.Status == PlayerGameStatus.TableOwner); }
         }
+
+        /// <summary>The two who play (not watching), the owner first.</summary>
+        public List<Guest> Players
+        {
+            get { return Guests.Where(m => !m.IsObserver).OrderBy(m => m.Status == PlayerGameStatus.TableOwner ? 0 : 1).ToList(); }
+        }
+
+        public Guest Find(Account account)
+        {
+            return Guests.FirstOrDefault(m => m.Account == account);
+        }
+    }
+
+    /// <summary>
+    /// One at a table: a player or an observer, at a position of its own.
+    /// </summary>
+    public class Guest
+    {
+        public Account Account;
+        public byte Position;
+        public bool IsObserver;
+        public PlayerGameStatus Status;
     }
 
     /// <summary>
@@ -130,7 +152,12 @@ namespace KyVuong.GameServer
             {
                 foreach (GameModes mode in new[] { GameModes.Slow, GameModes.Fast })
                 {
-                    Rooms.Add(new Room { Id = (byte)(Rooms.Count + 1), Game = game, Mode = mode });
+                    var fast = mode == GameModes.Fast;
+                    Rooms.Add(new Room
+                    {
+                        Id = (byte)(Rooms.Count + 1), Game = game, Mode = mode,
+                        GameTime = TimeSpan.FromMinutes(fast ? 10 : 20), MoveTime = TimeSpan.FromMinutes(fast ? 1 : 3)
+                    });
                 }
             }
         }

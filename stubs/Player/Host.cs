@@ -57,7 +57,22 @@ namespace KyVuong.Player
             // The scenes' lists are laid out by a stack layout
             Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
             // The items each list's prefab carries
-            Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsItem), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsDialog));
+            var listItem = typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase);
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.MainHall.DailyNewsItem), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsDialog));
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.GameHall.RoomTable), typeof(Assets.Scripts.Scenes.GameHall.Room));
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.GameHall.RevengeGame), typeof(Assets.Scripts.Scenes.GameHall.RevengeRoom));
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.Friends.FriendRequestListItem), typeof(Assets.Scripts.Scenes.Friends.FriendRequestList));
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.InGameNew.Dialogs.InvitePlayerListItem), typeof(Assets.Scripts.Scenes.InGameNew.Dialogs.InvitePlayerList));
+            Engine.RegisterConcrete(listItem, typeof(Assets.Scripts.Scenes.TopPlayers.TopPlayerSimpleListItem), typeof(Assets.Scripts.Scenes.TopPlayers.PlayerList));
+            // A table grid holds its tiles in the scene: a column of them, as many as one page of it shows
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.GameHall.RoomList), list =>
+            {
+                var tiles = ((Assets.Scripts.Scenes.GameHall.RoomList)list).itemContainer;
+                for (int i = 1; i <= 7; i++)
+                {
+                    Blank(tiles.transform, "table" + i).AddComponent<Assets.Scripts.Scenes.GameHall.RoomTable>();
+                }
+            });
             // The settings menu's switches are buttons with a label
             Engine.RegisterLabeled(typeof(Assets.Scripts.Forms.uiToggle));
 
@@ -124,6 +139,12 @@ namespace KyVuong.Player
                 Tabs(mailbox.gameObject.AddComponent<Assets.Scripts.Scenes.Shared.Tabs.TabBase>(), new[] { "tabInbox", "tabAdmin", "tabSent" },
                     mailbox.lstInbox.gameObject, mailbox.lstAdmin.gameObject, mailbox.lstSent.gameObject);
                 Blank(scene, "btnCompose").AddComponent<Button>().onClick.AddListener(mailbox.ComposeMail);
+            }
+
+            var hall = scene as Assets.Scripts.Scenes.GameHall.GameHallNewScene;
+            if (hall != null)
+            {
+                Tabs(hall.tabs, new[] { "tabWaiting", "tabHot", "tabRevenge" }, hall.waitingRoom.gameObject, hall.hotRoom.gameObject, hall.revengeRoom.gameObject);
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;

@@ -156,7 +156,7 @@ namespace KyVuong.Player
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
             else index = 1;
 
-            var found = Active().Where(g => kind(g) && (g.name == name || Path(g).EndsWith("/" + name))).ToList();
+            var found = Active().Where(g => kind(g) && (g.name == name || ("/" + Path(g)).EndsWith("/" + name))).ToList();
             if (found.Count < index)
             {
                 output.WriteLine("(no " + name + (index > 1 ? " #" + index : "") + " on screen)");
@@ -181,9 +181,16 @@ namespace KyVuong.Player
                 for (int i = t.childCount - 1; i >= 0; i--)
                 {
                     var c = t.GetChild(i);
-                    if (c != null && c.gameObject.activeSelf) stack.Push(c);
+                    if (c != null && c.gameObject.activeSelf && !OffScreen(c)) stack.Push(c);
                 }
             }
+        }
+
+        // A list's spare tiles are parked far outside the screen (OptimizedLayout moves them 9999 up)
+        static bool OffScreen(Transform t)
+        {
+            var rect = t as RectTransform;
+            return rect != null && (Math.Abs(rect.anchoredPosition.x) > 5000 || Math.Abs(rect.anchoredPosition.y) > 5000);
         }
 
         static string Path(GameObject go)

@@ -27,6 +27,7 @@ namespace UnityEngine
 		static readonly HashSet<Type> labeled = new HashSet<Type>();
 		static readonly List<KeyValuePair<Type, KeyValuePair<Type, Type>>> contextTypes = new List<KeyValuePair<Type, KeyValuePair<Type, Type>>>();
 		static readonly Dictionary<string, Action<Component>> sceneBuilds = new Dictionary<string, Action<Component>>();
+		static readonly Dictionary<Type, Action<Component>> contents = new Dictionary<Type, Action<Component>>();
 		static readonly List<KeyValuePair<string, AsyncOperation>> pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
 		static readonly Dictionary<string, List<GameObject>> loadedScenes = new Dictionary<string, List<GameObject>>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
@@ -79,6 +80,13 @@ namespace UnityEngine
 		public static void RegisterConcrete(Type abstractType, Type concreteType)
 		{
 			concreteTypes[abstractType] = concreteType;
+		}
+
+		/// <summary>What the scene or prefab file holds under a blank object that carries a component of this type, beside
+		/// the objects its fields name (e.g. a pool of list tiles): build adds it before the component wakes.</summary>
+		public static void RegisterContent(Type type, Action<Component> build)
+		{
+			contents[type] = build;
 		}
 
 		/// <summary>A placeholder for a component of this type carries a label child, as a button does (what the prefabs say of the game's own controls).</summary>
@@ -259,13 +267,14 @@ namespace UnityEngine
 			go.components.Add(c);
 			live.Add(c);
 			Fill(c);
+			if (go.blank && contents.TryGetValue(type, out var content)) content(c);
 			if (go.Live) Wake(c);
 			return c;
 		}
 
 		internal static Object NewAsset(Type type, string name)
 		{
-			if (type.IsAbstract || type == typeof(Object) || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return null;
+			if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return null;
 			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
 			var asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
@@ -765,10 +774,7 @@ namespace UnityEngine
 				if (fillPath.TryGetValue(type, out var ancestor) && Object.IsAlive(ancestor)) return ancestor;
 				if (fillCount > 2000 && fillMade.TryGetValue(type, out var made) && Object.IsAlive(made)) return made;
 				fillCount++;
-				var holder = BlankChild(name, owner);
-				var label = LabelName(type);
-				if (label != null) AddComponent(BlankChild(label, holder), typeof(UnityEngine.UI.Text));
-				var comp = AddComponent(holder, type);
+				var comp = AddLabeled(BlankChild(name, owner), type);
 				if (comp != null) fillMade[type] = comp;
 				return comp;
 			}
@@ -782,6 +788,14 @@ namespace UnityEngine
 				return data;
 			}
 			return null;
+		}
+
+		/// <summary>Adds a component to a blank object; a control's label child comes with it, as in scene and prefab data.</summary>
+		internal static Component AddLabeled(GameObject go, Type type)
+		{
+			var label = LabelName(type);
+			if (label != null && go.transform.childCount == 0) AddComponent(BlankChild(label, go), typeof(UnityEngine.UI.Text));
+			return AddComponent(go, type);
 		}
 
 		/// <summary>A button or toggle in scene data has a child that carries its label (the game reads it with GetFirstChild&lt;Text&gt;).</summary>

@@ -78,7 +78,7 @@ namespace UnityEngine
 		{
 			if (!allowed) return null;
 			var concrete = Engine.Concrete(type, this);
-			return Engine.CanAdd(concrete) ? AddComponent(concrete) : null;
+			return Engine.CanAdd(concrete) ? Engine.AddLabeled(this, concrete) : null;
 		}
 
 		public T GetComponent<T>()

@@ -124,6 +124,15 @@ namespace KyVuong.Tests
         }
 
         /// <summary>
+        /// The first line of the screen that contains the text, without what the control shows after its name.
+        /// </summary>
+        public string Line(string text)
+        {
+            var line = touch.Screen().FirstOrDefault(m => m.Contains(text));
+            return line != null ? line.Split(" [")[0] : null;
+        }
+
+        /// <summary>
         /// Runs frames until the screen shows the text.
         /// </summary>
         public bool WaitFor(string text)
@@ -160,6 +169,36 @@ namespace KyVuong.Tests
             socket.Connect(IPAddress.Loopback, Server.Port);
             socket.ReceiveTimeout = 10000;
             return socket;
+        }
+
+        /// <summary>
+        /// A second player logged in on its own connection (its account is made when new).
+        /// </summary>
+        public Socket Other(string name)
+        {
+            lock (Server.Lock)
+                if (Server.State.Find(name) == null) Server.State.Add(name, "secret1", "ADR_" + name);
+            var socket = Connect();
+            Send(socket, ApiEventTypes.LOGIN, name, "secret1", "ADR_" + name, "1.0");
+            Expect(socket, ApiEventTypes.LOGIN_SUCCESS);
+            return socket;
+        }
+
+        public static void Send(Socket socket, ApiEventTypes type, params object[] data)
+        {
+            socket.Send(new ApiEvent(type, 0, data).Packet);
+        }
+
+        /// <summary>
+        /// Reads events until one of the type (those before it are pushes the test does not wait for).
+        /// </summary>
+        public static ApiEventParser Expect(Socket socket, ApiEventTypes type)
+        {
+            ApiEvent e;
+            while ((e = Receive(socket)).Type != type)
+            {
+            }
+            return new ApiEventParser(e);
         }
 
         public static ApiEvent Receive(Socket socket)
