@@ -131,6 +131,9 @@ namespace KyVuong.GameServer
             AccountHandlers();
             HallHandlers();
             MailHandlers();
+            ShopHandlers();
+            PaymentHandlers();
+            RewardHandlers();
         }
 
         /// <summary>

@@ -40,6 +40,12 @@ namespace KyVuong.GameServer
         /// <summary>Where the player is: the room, and the table in it, if any.</summary>
         public Room Room;
         public Table Table;
+        /// <summary>The rewards taken: the day each daily task's bonus was claimed (task id → day), the day the lucky box
+        /// was opened, the Facebook friends invited (by name, as the client sends them), the app rating's bonus.</summary>
+        public readonly Dictionary<byte, DateTime> TaskClaimedDays = new Dictionary<byte, DateTime>();
+        public DateTime LuckyBoxDay;
+        public readonly HashSet<string> InvitedFriends = new HashSet<string>();
+        public bool RateAppPaid;
 
         public int Elo(GameIds game)
         {

@@ -58,6 +58,9 @@ namespace KyVuong.Player
             Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
             // The items each list's prefab carries
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsItem), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsDialog));
+            // The shop's purchase dialog and the payment dialog, as their prefabs wire them
+            Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shop.PurchaseComfirmationController), typeof(PurchaseConfirmationPrefab));
+            Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Payment.PaymentController), typeof(PaymentPrefab));
             // The settings menu's switches are buttons with a label
             Engine.RegisterLabeled(typeof(Assets.Scripts.Forms.uiToggle));
 
@@ -130,6 +133,55 @@ namespace KyVuong.Player
             if (login != null)
             {
                 Tabs(login.tabs, new[] { "tabLogin", "tabRegister" }, Child(scene, "login"), Child(scene, "register"));
+            }
+
+            // The shop's tabs, the lucky box's five boxes (each a button that opens it) and the invite button
+            var shop = scene as Assets.Scripts.Scenes.Shop.ShopController;
+            if (shop != null)
+            {
+                Tabs(shop.tabs, new[] { "tabAvatars", "tabWands" }, shop.lstAvatar.gameObject, shop.lstGameItem.gameObject);
+            }
+            var luckyBox = scene as Assets.Scripts.Scenes.Rewards.LuckyBoxController;
+            if (luckyBox != null)
+            {
+                luckyBox.boxes = Enumerable.Range(1, 5).Select(i =>
+                {
+                    var box = Blank(scene, "box" + i).AddComponent<Assets.Scripts.Forms.uiToggle>();
+                    box.gameObject.AddComponent<Button>().onClick.AddListener(() => luckyBox.OnBoxClicked(box));
+                    return box;
+                }).ToArray();
+            }
+            var invitation = scene as Assets.Scripts.Scenes.Rewards.FBInviteController;
+            if (invitation != null)
+            {
+                Blank(scene, "btnInvite").AddComponent<Button>().onClick.AddListener(invitation.btnInvite_Clicked);
+            }
+        }
+
+        /// <summary>
+        /// The shop's purchase dialog as its prefab gives it: the confirm button, which carries its label, buys the item.
+        /// </summary>
+        class PurchaseConfirmationPrefab : Assets.Scripts.Scenes.Shop.PurchaseComfirmationController
+        {
+            protected override void OnAwake()
+            {
+                btnConfirmedText.transform.SetParent(btnConfirmed.transform, false);
+                btnConfirmed.onClick.AddListener(btnConfirm_Click);
+            }
+        }
+
+        /// <summary>
+        /// The payment dialog as its prefab gives it: a tab for each way to pay, and the carriers' toggles in one group
+        /// (it opens before it wakes: it shows once its data has come).
+        /// </summary>
+        class PaymentPrefab : Assets.Scripts.Scenes.Payment.PaymentController
+        {
+            protected override void OnOpening()
+            {
+                Tabs(gameObject.AddComponent<Assets.Scripts.Scenes.Shared.Tabs.TabBase>(), new[] { "tabCard", "tabSms", "tabIap" },
+                    Child(this, "Card"), Child(this, "Sms"), Child(this, "Iap"));
+                Card.VTE.group = Card.VMS.group = Card.VNP.group = Child(this, "Card").AddComponent<ToggleGroup>();
+                base.OnOpening();
             }
         }
 

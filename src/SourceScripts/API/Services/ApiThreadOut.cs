@@ -2377,6 +2377,7 @@ namespace Assets.Scripts.API
                             m.ID = p.Read<byte>();
                             m.DaysToLive = p.Read<int>();
                             m.Price = p.Read<int>();
+                            m.Owned = p.Read<bool>();
                         });
                         success.Raise(shoppingItemInfoDataArray);
                     }

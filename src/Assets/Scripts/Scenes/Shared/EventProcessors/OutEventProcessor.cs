@@ -28,6 +28,9 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
             // the account logged in elsewhere, or the server ended the session: back to Login, as RootScene.Unpause does
             PushEvents.Disconnect += EndSession;
             PushEvents.SessionTerminated += EndSession;
+
+            // the key the player's Facebook invitations carry
+            PushEvents.FacebookPrivateKeyUpdated += key => Globals.App.User.FacebookPrivateKey = key;
         }
 
         private void EndSession()
