@@ -1,10 +1,14 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using Assets.Scripts.API.ClientForms;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.API.ServerData;
 using Assets.Scripts.Scenes.Shared;
 using Assets.Scripts.Scenes.Shared.SimpleList;
 using Assets.Scripts.Scenes.Shared.Tabs;
 using Assets.Scripts.Unity;
+using UnityEngine;
 using UnityEngine.UI;
 using static Assets.Scripts.API.Logics.AchievementLogics;
 using PlayerItem = Assets.Scripts.API.ServerData.PlayerItemsData.PlayerItem;
@@ -41,13 +45,16 @@ namespace Assets.Scripts.Scenes.Profile
 		public Text lblPlayerName;
 		public Text lblCoins;
 		public FormField fldFullName;
-		public FormField fldGender;
+		public FormFieldGender fldGender;
 		public FormField fldEmail;
 		public FormField fldBirthDate;
 		public FormField fldHomeTown;
 		public FormField fldStatus;
 		public ListBase lstAvatars;
 		public ListBase lstWands;
+		public Button btnEdit;
+		public Button btnSave;
+		public Button btnRemoveFriend;
 
 		// Achievements
 		public Text lblGame;
@@ -57,6 +64,13 @@ namespace Assets.Scripts.Scenes.Profile
 		public Text lblLoseCount;
 		public Text lblDrawCount;
 		public TrophyList lstTrophies;
+		public GameObject prefabTrophyDialog;
+		#endregion
+
+		#region Internal Fields
+
+		// The points of each trophy (by TrophyTypes) of the achievements shown
+		private int[] trophyPoints;
 		#endregion
 
 		#region Life
@@ -80,6 +94,72 @@ namespace Assets.Scripts.Scenes.Profile
 				var wand = (PlayerItem)item.Data;
 				CommonDialogs.WandDetail(wand.ItemId, wand.RemainTime);
 			};
+
+			lstTrophies.ItemSelected += item =>
+			{
+				var dialog = UI.CreateDialog<TrophyDialog>(prefabTrophyDialog, true, false);
+				if (dialog != null)
+				{
+					dialog.Open(item.Data.Type, trophyPoints[(int)item.Data.Type]);
+				}
+			};
+
+			this.OnClick(btnEdit, StartEdit);
+			this.OnClick(btnSave, Save);
+			this.OnClick(btnRemoveFriend, () =>
+			{
+				UI.StartLoading();
+				Globals.Net.Out.RemoveFriend(Params.PlayerName, message =>
+				{
+					UI.FinishLoading();
+					UI.Toast("{0}", message);
+					OnClosed();
+				});
+			});
+		}
+
+		/// <summary>
+		/// The personal info's fields turn to their editors.
+		/// </summary>
+		public void StartEdit()
+		{
+			foreach (var field in Fields)
+			{
+				field.StartEdit();
+			}
+			btnEdit.Hide();
+			btnSave.Show();
+		}
+
+		/// <summary>
+		/// Saves what the fields' editors hold (UPDATE_PROFILE_REQUEST), then shows it.
+		/// </summary>
+		public void Save()
+		{
+			DateTime birthDate;
+			DateTime.TryParseExact(fldBirthDate.GetEditValue(), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out birthDate);
+			var form = new ProfileForm
+			{
+				FullName = fldFullName.GetEditValue(),
+				Gender = (Genders)Globals.Convert.To<byte>(fldGender.GetEditValue(), (byte)Genders.Unknown),
+				Email = fldEmail.GetEditValue(),
+				BirthDate = birthDate,
+				HomeTown = fldHomeTown.GetEditValue(),
+				Status = fldStatus.GetEditValue()
+			};
+
+			UI.StartLoading();
+			Globals.Net.Out.UpdateProfile(form, () =>
+			{
+				foreach (var field in Fields)
+				{
+					field.SetValue(field.GetEditValue());
+					field.EndEdit();
+				}
+				btnSave.Hide();
+				btnEdit.Show();
+				UI.FinishLoading();
+			});
 		}
 
 		public override void OnInit()
@@ -115,6 +195,11 @@ namespace Assets.Scripts.Scenes.Profile
 
 		#region Utilities
 
+		private FormField[] Fields
+		{
+			get { return new[] { fldFullName, fldGender, fldEmail, fldBirthDate, fldHomeTown, fldStatus }; }
+		}
+
 		private void BindProfile(ProfileData profile)
 		{
 			imgAvatar.sprite = Globals.Resource.GetAvatarImage(profile.AvatarId);
@@ -125,6 +210,13 @@ namespace Assets.Scripts.Scenes.Profile
 			fldBirthDate.SetValue(Globals.Formats.IsNull(profile.BirthDate, "{0:dd/MM/yyyy}", string.Empty));
 			fldHomeTown.SetValue(profile.HomeTown);
 			fldStatus.SetValue(profile.Status);
+			foreach (var field in Fields)
+			{
+				field.EndEdit();
+			}
+			btnEdit.gameObject.SetActive(!Params.ReadOnly);
+			btnSave.Hide();
+			btnRemoveFriend.gameObject.SetActive(Params.ReadOnly && profile.IsFriend);
 		}
 
 		private void BindAchievement(PlayerArchivementData data)
@@ -140,6 +232,7 @@ namespace Assets.Scripts.Scenes.Profile
 			lblWinCount.text = Globals.Formats.Number(data.WinCount);
 			lblLoseCount.text = Globals.Formats.Number(data.LoseCount);
 			lblDrawCount.text = Globals.Formats.Number(data.DrawCount);
+			trophyPoints = new[] { data.BigWinCountRecord, data.FastWinCountRecord, data.ToughWinCountRecord };
 
 			lstTrophies.Bind(new[]
 			{

@@ -1,10 +1,12 @@
 namespace Assets.Scripts.API.Enums
 {
 	/// <summary>
-	/// Gender of a profile.
+	/// Gender of a profile (FormFieldGender's values: "0" female, "1" male, anything else unknown).
 	/// </summary>
 	public enum Genders : byte
 	{
-		Male = 0
+		Female = 0,
+		Male = 1,
+		Unknown = 2
 	}
 }

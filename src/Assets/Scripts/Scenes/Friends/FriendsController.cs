@@ -26,7 +26,8 @@ namespace Assets.Scripts.Scenes.Friends
 
         protected override void RegisterUIEvents()
         {
-            lstFriends.ItemSelected += item => CommonDialogs.Profile(item.Data.PlayerName);
+            // a friend removed from the profile leaves the list
+            lstFriends.ItemSelected += item => CommonDialogs.Profile(item.Data.PlayerName).Closed += _ => Globals.Net.Out.GetFriends(Bind);
             lstFriends.FirstAction += friend => CommonDialogs.SendMail(friend.PlayerName);
             lstFriends.SecondAction += JoinTable;
 

@@ -96,7 +96,7 @@ namespace Assets.Scripts.Scenes.Mailbox
                             },
                             failureType =>
                             {
-                                if(failureType == ApiEventTypes.PLAYER_NOT_EXIST)
+                                if(failureType == ApiEventTypes.SEND_MAIL_FAILURE)
                                 {
 
                                     UI.Callout(new CalloutOptions
