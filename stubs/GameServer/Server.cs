@@ -131,6 +131,8 @@ namespace KyVuong.GameServer
             AccountHandlers();
             HallHandlers();
             MailHandlers();
+            FriendHandlers();
+            ProfileHandlers();
         }
 
         /// <summary>

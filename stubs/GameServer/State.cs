@@ -40,6 +40,11 @@ namespace KyVuong.GameServer
         /// <summary>Where the player is: the room, and the table in it, if any.</summary>
         public Room Room;
         public Table Table;
+        /// <summary>The account's friends, and the personal info its profile shows.</summary>
+        public readonly List<string> Friends = new List<string>();
+        public string FullName = "", Email = "", HomeTown = "", Status = "";
+        public Genders Gender = Genders.Unknown;
+        public DateTime BirthDate = DateTime.MinValue;
 
         public int Elo(GameIds game)
         {
