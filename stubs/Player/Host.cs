@@ -58,8 +58,13 @@ namespace KyVuong.Player
             Engine.RegisterConcrete(typeof(LayoutBase), typeof(StackLayout));
             // The items each list's prefab carries
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsItem), typeof(Assets.Scripts.Scenes.MainHall.DailyNewsDialog));
+            Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shared.SimpleList.ListItemBase), typeof(Assets.Scripts.Scenes.Friends.FriendRequestListItem), typeof(Assets.Scripts.Scenes.Friends.FriendRequestList));
             // The settings menu's switches are buttons with a label
             Engine.RegisterLabeled(typeof(Assets.Scripts.Forms.uiToggle));
+            // The prefabs loaded from Resources that hold more than a blank: the toast's (made once and kept, its callout
+            // hides when its time is up) and the profile dialog's (its page as the Profile scene's)
+            Resources.Load<GameObject>("prefabs/callout-toast").AddComponent<Toast>().callout.destroyWhenHide = false;
+            BuildProfile(Resources.Load<GameObject>("dialogs/dialog-profile-update").AddComponent<Assets.Scripts.Scenes.Profile.ProfileDialogNew>().profile);
 
             // Local settings: the settings page and the game server on this machine, so that the code's own
             // defaults, which name a fixed address, are never used
@@ -126,6 +131,21 @@ namespace KyVuong.Player
                 Blank(scene, "btnCompose").AddComponent<Button>().onClick.AddListener(mailbox.ComposeMail);
             }
 
+            // The Friends scene's tabs (the search's panel holds its box, button and list) and its search list's kind;
+            // the Profile scene's page (BuildProfile)
+            var friends = scene as Assets.Scripts.Scenes.Friends.FriendsController;
+            if (friends != null)
+            {
+                friends.lstSearch.ListType = Assets.Scripts.Scenes.Friends.FriendList.ItemType.Invite;
+                Tabs(friends.tabs, new[] { "tabFriends", "tabRequests", "tabSearch" }, friends.lstFriends.gameObject, friends.lstRequests.gameObject,
+                    Panel(friends, "search", friends.txtSearch, friends.btnSearch, friends.lstSearch));
+            }
+            var profile = scene as Assets.Scripts.Scenes.Profile.ProfileController;
+            if (profile != null)
+            {
+                BuildProfile(profile.profile);
+            }
+
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
             if (login != null)
             {
@@ -144,6 +164,54 @@ namespace KyVuong.Player
         static GameObject Child(Component parent, string name)
         {
             return parent.transform.Find(name).gameObject;
+        }
+
+        /// <summary>
+        /// What the Profile scene and the profile dialog's prefab hold around a profile page: its tabs (the personal
+        /// info and the achievements), the items of its avatar and wand lists, the gender field's toggles (in its editor, one group).
+        /// </summary>
+        static void BuildProfile(Assets.Scripts.Scenes.Profile.ProfilePage page)
+        {
+            Tabs(page.tabs, new[] { "tabProfile", "tabAchievements" },
+                Panel(page, "info", page.fldFullName, page.fldGender, page.fldEmail, page.fldBirthDate, page.fldHomeTown,
+                    page.fldStatus, page.btnEdit, page.btnSave, page.lstAvatars, page.lstWands),
+                Panel(page, "achievements", page.lblGame, page.lblElo, page.lblRank, page.lblWinCount, page.lblLoseCount,
+                    page.lblDrawCount, page.lstTrophies));
+            Items(page.lstAvatars, typeof(Assets.Scripts.Scenes.Profile.AvatarListItem));
+            Items(page.lstWands, typeof(Assets.Scripts.Scenes.Profile.WandListItem));
+            var gender = page.fldGender;
+            var group = gender.edit.AddComponent<ToggleGroup>();
+            foreach (var toggle in new[] { gender.chkMale, gender.chkFemale, gender.chkUnknown })
+            {
+                toggle.transform.SetParent(gender.edit.transform, false);
+                toggle.group = group;
+            }
+        }
+
+        /// <summary>
+        /// A panel of the scene file that holds the parts.
+        /// </summary>
+        static GameObject Panel(Component parent, string name, params Component[] parts)
+        {
+            var panel = Blank(parent, name);
+            foreach (var part in parts)
+            {
+                part.transform.SetParent(panel.transform, false);
+            }
+            return panel;
+        }
+
+        /// <summary>
+        /// The item class a list's prefab carries (a list of a class that others of its kind share), given to the items
+        /// already made from it too.
+        /// </summary>
+        static void Items(Assets.Scripts.Scenes.Shared.SimpleList.ListBase list, Type item)
+        {
+            for (int i = 0; i < list.layout.transform.childCount; i++)
+            {
+                list.layout.transform.GetChild(i).gameObject.AddComponent(item);
+            }
+            list.prefabItem.AddComponent(item);
         }
 
         /// <summary>
