@@ -145,6 +145,14 @@ namespace KyVuong.Tests
             return done();
         }
 
+        /// <summary>
+        /// Whether the scene is on screen, loaded and ready.
+        /// </summary>
+        public static bool Shown(SceneIds scene)
+        {
+            return ScreenManager.Active.CurrentSceneId == scene && ScreenManager.Active.CurrentScene.IsReady && !ScreenManager.Active.isSwitching;
+        }
+
         public Account Account(string name)
         {
             lock (Server.Lock)
