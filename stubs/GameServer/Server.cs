@@ -134,6 +134,8 @@ namespace KyVuong.GameServer
             ShopHandlers();
             PaymentHandlers();
             RewardHandlers();
+            FriendHandlers();
+            ProfileHandlers();
         }
 
         /// <summary>

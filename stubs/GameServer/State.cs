@@ -46,6 +46,11 @@ namespace KyVuong.GameServer
         public DateTime LuckyBoxDay;
         public readonly HashSet<string> InvitedFriends = new HashSet<string>();
         public bool RateAppPaid;
+        /// <summary>The account's friends, and the personal info its profile shows.</summary>
+        public readonly List<string> Friends = new List<string>();
+        public string FullName = "", Email = "", HomeTown = "", Status = "";
+        public Genders Gender = Genders.Unknown;
+        public DateTime BirthDate = DateTime.MinValue;
 
         public int Elo(GameIds game)
         {
