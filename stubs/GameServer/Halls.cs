@@ -6,6 +6,7 @@ using System.Linq;
 using Assets.Scripts.API;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.API.Logics;
+using Assets.Scripts.GameLogic.Xiangqi;
 using RevengeStatus = Assets.Scripts.API.ServerData.RevengeGameData.RevengeStatus;
 
 namespace KyVuong.GameServer
@@ -88,8 +89,23 @@ namespace KyVuong.GameServer
                 SendTableInfo(s, table);
             });
 
+            // Leaving during the match loses it, once the player has agreed to
             On(ApiEventTypes.LEAVE_TABLE, (s, p) =>
             {
+                var surrender = p.Read<bool>();
+                var table = s.Account.Table;
+                var match = table != null ? table.Match : null;
+                var guest = match != null ? table.Find(s.Account) : null;
+                if (guest != null && (guest == match.First || guest == match.Second))
+                {
+                    if (!surrender)
+                    {
+                        s.Send(ApiEventTypes.LEAVE_GAME_FAILURE);
+                        return;
+                    }
+                    Tell(s, table, ApiEventTypes.INFOR_RETURN, MoveStateCodes.DAU_HANG, guest.Position);
+                    Finish(s, table, match.Other(guest), FinishGameTypes.WinBySurrender);
+                }
                 Stand(s.Account);
                 s.Send(ApiEventTypes.LEAVE_GAME_RETURN, LeaveTableReasons.PlayerLeaveGame);
             });
@@ -260,12 +276,48 @@ namespace KyVuong.GameServer
         }
 
         /// <summary>
-        /// The table as the one who enters it sees it: who is there, then the match's state (none yet: the table is being set up).
+        /// The table as the one who enters it sees it: the bets it may choose, who is there, then the match's state: none
+        /// (the table is being set up), or the clocks, whose turn it is, the last move and every piece.
         /// </summary>
         void SendTableInfo(Session s, Table table)
         {
+            var options = BetOptions.Where(m => m <= s.Account.Coins).Cast<object>().ToList();
+            s.Send(ApiEventTypes.BET_MONEY_OPTIONS, new object[] { (byte)options.Count }.Concat(options).ToArray());
             s.Send(ApiEventTypes.GET_TABLE_INFO_RETURN, new object[] { table.BetMoney }.Concat(table.Guests.SelectMany(m => GuestData(m, table))).ToArray());
-            s.Send(ApiEventTypes.TABLE_SYNC_RETURN, (byte)0, table.Room.GameTime, table.Room.MoveTime, table.Rule);
+            var room = table.Room;
+            var match = table.Match;
+            if (match == null)
+            {
+                s.Send(ApiEventTypes.TABLE_SYNC_RETURN, (byte)0, room.GameTime, room.MoveTime, table.Rule);
+                return;
+            }
+            var coUp = room.Game == GameIds.CoUp;
+            var spent = DateTime.Now - match.MoveStarted;
+            var data = new List<object> { GameStatus.Playing, room.GameTime, room.MoveTime };
+            if (coUp)
+            {
+                data.Add(table.Rule);
+            }
+            data.AddRange(new object[]
+            {
+                match.First.Position, match.Second.Position, room.MoveTime - spent,
+                match.Remain[0] - (match.Active == match.First ? spent : TimeSpan.Zero),
+                match.Remain[1] - (match.Active == match.Second ? spent : TimeSpan.Zero),
+                match.Active.Position, match.LastFrom, match.LastTo, match.AllowObserverChat
+            });
+            var onBoard = match.Board.GetBoardPieces().ToList();
+            var dead = match.Board.GetDeadPieces(PieceColors.Red).Concat(match.Board.GetDeadPieces(PieceColors.Black)).ToList();
+            for (byte i = 0; i < 32; i++)
+            {
+                var cell = onBoard.FirstOrDefault(m => m.Piece.Index == i);
+                var piece = cell != null ? cell.Piece : dead.First(m => m.Index == i);
+                data.AddRange(new object[] { (byte)(cell != null ? cell.Position.Col : 0), (byte)(cell != null ? Board.ReverseRow(cell.Position.Row) : 0), cell == null });
+                if (coUp)
+                {
+                    data.AddRange(new object[] { piece.Revealed, (byte)(piece.Revealed ? match.Ranks[i] : piece.PosRank) });
+                }
+            }
+            s.Send(ApiEventTypes.TABLE_SYNC_RETURN, data.ToArray());
         }
 
         void Invite(Account owner, string name)

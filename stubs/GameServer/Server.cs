@@ -130,6 +130,7 @@ namespace KyVuong.GameServer
             listener = new TcpListener(IPAddress.Loopback, port);
             AccountHandlers();
             HallHandlers();
+            MatchHandlers();
             MailHandlers();
             ShopHandlers();
             PaymentHandlers();
@@ -145,7 +146,7 @@ namespace KyVuong.GameServer
         {
             State.Seed(Path.Combine(dataDir, "accounts.json"));
             State.EventIds = Regex.Matches(File.ReadAllText(Path.Combine(dataDir, "events.html")), "id=\"eventTitleId(\\d+)\"")
-                .Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         }
 
         public int Port

@@ -98,6 +98,7 @@ namespace KyVuong.GameServer
         public int BetMoney;
         public CoUpRules Rule;
         public bool IsPlaying;
+        public Match Match;
         public readonly List<Guest> Guests = new List<Guest>();
 
         public Guest Owner

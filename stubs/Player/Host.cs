@@ -169,6 +169,17 @@ namespace KyVuong.Player
                 BuildProfile(profile.profile);
             }
 
+            // the table's setup panels, one shown at a time (watching, owner, challenger, play again), and the board's move marker
+            var table = scene as Assets.Scripts.Scenes.InGameNew.GameScene;
+            if (table != null)
+            {
+                var setup = table.tableSetup;
+                setup.states.states = new[] { "observer", "owner", "challenger", "playAgain" }.Select(m => Child(setup, m)).ToArray();
+                setup.states.Apply();
+                // a move marker shows its dot as a child
+                Blank(table.board.prefabMove.transform, "dot");
+            }
+
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
             if (login != null)
             {

@@ -156,7 +156,7 @@ namespace KyVuong.Player
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
             else index = 1;
 
-            var found = Active().Where(g => kind(g) && (g.name == name || ("/" + Path(g)).EndsWith("/" + name))).ToList();
+            var found = Active().Where(g => kind(g) && (g.name == name || ("/" + Path(g)).EndsWith("/" + name) || Label(g) == " " + name)).ToList();
             if (found.Count < index)
             {
                 output.WriteLine("(no " + name + (index > 1 ? " #" + index : "") + " on screen)");
@@ -201,11 +201,19 @@ namespace KyVuong.Player
             return string.Join("/", names);
         }
 
-        // A button's or toggle's caption is the text of its children
+        // A button's or toggle's caption is the text of its children; one without text shows its picture, and where it is one
+        // of a set of alike objects (the pieces on a board), where it stands
         static string Label(GameObject go)
         {
             var text = go.GetComponentsInChildren<Text>().FirstOrDefault(m => !string.IsNullOrEmpty(m.text));
-            return text != null ? " " + text.text : "";
+            if (text != null) return " " + text.text;
+            var image = go.GetComponentsInChildren<Image>().FirstOrDefault(m => m.sprite != null && !string.IsNullOrEmpty(m.sprite.name));
+            var label = image != null ? " " + image.sprite.name : "";
+            var parent = go.transform.parent;
+            var rect = go.transform as RectTransform;
+            if (parent != null && rect != null && Enumerable.Range(0, parent.childCount).Count(i => parent.GetChild(i).gameObject.name == go.name) > 1)
+                label += string.Format(CultureInfo.InvariantCulture, " ({0:0}, {1:0})", rect.anchoredPosition.x + 0f, rect.anchoredPosition.y + 0f);
+            return label;
         }
 
         // Text inside a button, toggle or input field is printed with that control

@@ -778,7 +778,8 @@ namespace UnityEngine
 				if (comp != null) fillMade[type] = comp;
 				return comp;
 			}
-			if (typeof(Object).IsAssignableFrom(type)) return NewAsset(type, name);
+			// a piece of art in a group of them is named after the group too (redSet.general)
+			if (typeof(Object).IsAssignableFrom(type)) return NewAsset(type, depth > 0 ? owner.name + "." + name : name);
 			if (type == typeof(AnimationCurve)) return AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			if (type.IsClass && depth < 7 && SerializableClass(type))
 			{

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Assets.Scripts.API;
 using Assets.Scripts.Common.Extensions;
+using Assets.Scripts.Scenes.InGameNew;
+using Assets.Scripts.Scenes.Root;
 
 namespace Assets.Scripts.Scenes.Shared.EventProcessors
 {
@@ -183,7 +185,14 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
                 var user = Globals.App.User;
                 if (user != null)
                 {
-                    Globals.Net.Out.Reconnect(user.Username, user.Password, null, () => ForceLogin(LINK_LOST));
+                    // back at a table, the match is brought up to date
+                    Globals.Net.Out.Reconnect(user.Username, user.Password, () =>
+                    {
+                        if (ScreenManager.Active.CurrentSceneId == SceneIds.InGame)
+                        {
+                            ScreenManager.Active.GetCurrentScene<GameScene>().Sync();
+                        }
+                    }, () => ForceLogin(LINK_LOST));
                 }
             }
             else if (DateTime.Now >= nextConnectAt)
