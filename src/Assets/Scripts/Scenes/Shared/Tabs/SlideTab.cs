@@ -115,7 +115,7 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
                                          OnAfterShowingTab(newIndex);
                                  },
                              false,
-                             true,
+                             false,
                              false,
                              true);
             }
