@@ -134,6 +134,8 @@ namespace KyVuong.GameServer
             ShopHandlers();
             PaymentHandlers();
             RewardHandlers();
+            TopHandlers();
+            EventHandlers();
         }
 
         /// <summary>
@@ -285,10 +287,19 @@ namespace KyVuong.GameServer
                         }
                         Log("drop {0}: {1}", arg, dropped != null ? "closed" : "not online");
                         break;
+                    case "close":
+                    case "reset":
+                    case "money":
+                    case "event":
+                        if (!Admin(parts[0], arg))
+                        {
+                            Log("? {0}   (close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
+                        }
+                        break;
                     case "":
                         break;
                     default:
-                        Log("? {0}   (notify TEXT | drop NAME)", line);
+                        Log("? {0}   (notify TEXT | drop NAME | close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
                         break;
                 }
             }

@@ -1,5 +1,5 @@
 // Stand-in for the Kỳ Vương game server's web side: the settings page (/settings, JSON whose keys are
-// ServerKeys names) and the news page (/events), both from files in its data folder. "{port}" and "{http}"
+// ServerKeys names), the news page (/events) and the pages and icons of its events, from files in its data folder. "{port}" and "{http}"
 // in them stand for the ports the stand-in listens on, so that they point the client at this machine.
 using System;
 using System.IO;
@@ -51,14 +51,19 @@ namespace KyVuong.GameServer
 
                 var path = context.Request.Url.AbsolutePath.TrimEnd('/');
                 var file = path == "/settings" ? "settings.json" : path == "/events" ? "events.html" : null;
+                // the pages and icons the news page's events name: the data folder's .html and .png files
+                if (path.EndsWith(".html") || path.EndsWith(".png"))
+                {
+                    file = Path.GetFileName(path);
+                }
                 var response = context.Response;
                 if (file != null && File.Exists(Path.Combine(dataDir, file)))
                 {
                     var text = File.ReadAllText(Path.Combine(dataDir, file))
                         .Replace("{port}", server.Port.ToString())
                         .Replace("{http}", httpPort.ToString());
-                    var body = Encoding.UTF8.GetBytes(text);
-                    response.ContentType = file.EndsWith(".json") ? "application/json; charset=utf-8" : "text/html; charset=utf-8";
+                    var body = file.EndsWith(".png") ? File.ReadAllBytes(Path.Combine(dataDir, file)) : Encoding.UTF8.GetBytes(text);
+                    response.ContentType = file.EndsWith(".json") ? "application/json; charset=utf-8" : file.EndsWith(".png") ? "image/png" : "text/html; charset=utf-8";
                     response.OutputStream.Write(body, 0, body.Length);
                 }
                 else

@@ -73,6 +73,13 @@ namespace KyVuong.Player
                     Blank(tiles.transform, "table" + i).AddComponent<Assets.Scripts.Scenes.GameHall.RoomTable>();
                 }
             });
+            // The events' two pages, the list and an event's page, slide in turn (the code opens them, no button does)
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.Events.EventController), scene =>
+            {
+                var events = (Assets.Scripts.Scenes.Events.EventController)scene;
+                events.tabs = Blank(events, "pages").AddComponent<Assets.Scripts.Scenes.Shared.Tabs.SlideTab>();
+                Tabs(events.tabs, new string[0], events.list.gameObject, events.detail.gameObject);
+            });
             // The shop's purchase dialog and the payment dialog, as their prefabs wire them
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shop.PurchaseComfirmationController), typeof(PurchaseConfirmationPrefab));
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Payment.PaymentController), typeof(PaymentPrefab));
@@ -176,6 +183,18 @@ namespace KyVuong.Player
             if (invitation != null)
             {
                 Blank(scene, "btnInvite").AddComponent<Button>().onClick.AddListener(invitation.btnInvite_Clicked);
+            }
+
+            // The leaderboards' two tab bars (the boards; leading or rising) and the main hall's banner ad
+            var top = scene as Assets.Scripts.Scenes.TopPlayers.TopPlayersController;
+            if (top != null)
+            {
+                Tabs(top.tabMainCategories, new[] { "tabRichest", "tabActive", "tabCoTuong", "tabCoUp" });
+                Tabs(top.tabSubCategories, new[] { "tabLeading", "tabRising" });
+            }
+            if (scene.SceneId == SceneIds.MainHall)
+            {
+                Blank(scene, "banner").AddComponent<AdmobController>();
             }
         }
 

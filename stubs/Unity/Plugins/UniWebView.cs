@@ -1,7 +1,8 @@
 // Stand-in for the UniWebView plug-in (global namespace): a web view that shows nothing here but prints the
-// address it would show, "UniWebView <url>", when it loads (at Start when loadOnStart) or is shown. No page
-// is fetched and there is no close button, so OnLoadComplete and OnWebViewShouldClose are never raised.
+// address it would show, "UniWebView <url>", when it loads (at Start when loadOnStart) or is shown. It fetches
+// the page to tell OnLoadComplete whether it loads; there is no close button, so OnWebViewShouldClose is never raised.
 using System;
+using System.Collections;
 using UnityEngine;
 
 public enum UniWebViewTransitionEdge
@@ -61,7 +62,20 @@ public class UniWebView : MonoBehaviour
 	void Start()
 	{
 		if (loadOnStart)
+		{
 			Print();
+			StartCoroutine(Load());
+		}
+	}
+
+	IEnumerator Load()
+	{
+		var page = new WWW(url);
+		yield return page;
+		if (page.error == null && autoShowWhenLoadComplete)
+			shown = true;
+		if (OnLoadComplete != null)
+			OnLoadComplete(this, page.error == null, page.error);
 	}
 
 	void Print()

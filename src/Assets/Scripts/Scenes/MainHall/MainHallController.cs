@@ -71,6 +71,19 @@ namespace Assets.Scripts.Scenes.MainHall
             Globals.Events.ServerSettingsReady += () => UpdateAnnoucements();
         }
 
+        protected override void RegisterPushEvents(ApiPushEvents events)
+        {
+            // a new event on the news page: the announcements' badge shows it
+            events.AdminNotifyNewEventHTML += e =>
+            {
+                if (data != null)
+                {
+                    data.NumberOfUnreadEvent++;
+                }
+                UpdateAnnoucements();
+            };
+        }
+
         private void UpdateAnnoucements()
         {
             btnAnnoucements.disabled = Globals.Settings.Server.IsReviewVersion;

@@ -31,6 +31,13 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
 
             // the key the player's Facebook invitations carry
             PushEvents.FacebookPrivateKeyUpdated += key => Globals.App.User.FacebookPrivateKey = key;
+
+            // the admin's notices: a message scrolls in the marquee, the maintenance to come is told, the server's
+            // reset ends the session, and the coins the admin has given the player show
+            PushEvents.AdminSendMessageToClient += message => UI.Marquee(message);
+            PushEvents.AdminInformPlayers += data => CommonDialogs.SysAlert(string.Format("Máy chủ sẽ tạm dừng để bảo trì sau {0} phút.\r\n{1}", data.RemainingMinutes, data.Content));
+            PushEvents.AdminResetServer += _ => ForceLogin("Máy chủ đã khởi động lại. Vui lòng đăng nhập lại.");
+            PushEvents.AdminChangedMoney += money => Globals.App.User.Coins = money;
         }
 
         private void EndSession()
