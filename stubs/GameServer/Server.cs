@@ -137,6 +137,8 @@ namespace KyVuong.GameServer
             RewardHandlers();
             FriendHandlers();
             ProfileHandlers();
+            TopHandlers();
+            EventHandlers();
         }
 
         /// <summary>
@@ -288,10 +290,19 @@ namespace KyVuong.GameServer
                         }
                         Log("drop {0}: {1}", arg, dropped != null ? "closed" : "not online");
                         break;
+                    case "close":
+                    case "reset":
+                    case "money":
+                    case "event":
+                        if (!Admin(parts[0], arg))
+                        {
+                            Log("? {0}   (close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
+                        }
+                        break;
                     case "":
                         break;
                     default:
-                        Log("? {0}   (notify TEXT | drop NAME)", line);
+                        Log("? {0}   (notify TEXT | drop NAME | close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
                         break;
                 }
             }
