@@ -120,6 +120,27 @@ namespace KyVuong.GameServer
                 }
             });
 
+            // The invite dialog's lists: the players looking for a table in the room, and the player's friends among them
+            On(ApiEventTypes.GET_QUICK_JOIN_PLAYERS_REQUEST, (s, p) =>
+                s.Send(ApiEventTypes.GET_QUICK_JOIN_PLAYERS_RESULT, Looking(s.Account).SelectMany(PlayerData).ToArray()));
+            On(ApiEventTypes.GET_FRIEND_TO_INVITE_REQUEST, (s, p) =>
+                s.Send(ApiEventTypes.GET_FRIEND_TO_INVITE_RESULT, Looking(s.Account).Where(m => s.Account.Friends.Contains(m.Name)).SelectMany(PlayerData).ToArray()));
+
+            // A friend's table: the player joins it, or learns whether the friend is online and at a table
+            On(ApiEventTypes.JOIN_TABLE_BY_FRIEND, (s, p) =>
+            {
+                var friend = State.Find(p.Read<string>());
+                var online = friend != null && Online(friend.Name) != null;
+                var table = online ? friend.Table : null;
+                if (table == null || s.Account.Coins < table.BetMoney)
+                {
+                    s.Send(ApiEventTypes.JOIN_TABLE_BY_FRIEND_FAILURE, online, online && friend.Room != null ? friend.Room.Game : GameIds.None, table != null);
+                    return;
+                }
+                Sit(table, s.Account);
+                SendJoined(s, table);
+            });
+
             // Revenge: the player's recent lost matches in this game, with where each winner is now
             On(ApiEventTypes.GET_REVENGE_LIST_REQUEST, (s, p) =>
             {
@@ -262,6 +283,19 @@ namespace KyVuong.GameServer
             var players = table.Players;
             Func<int, int> elo = i => i < players.Count ? players[i].Account.Elo(table.Room.Game) : 0;
             return new object[] { table.Id, table.BetMoney, elo(0), elo(1), table.IsPlaying };
+        }
+
+        /// <summary>
+        /// The players in the hall of the account's room: logged in, at no table.
+        /// </summary>
+        IEnumerable<Account> Looking(Account account)
+        {
+            return Sessions.Select(m => m.Account).Where(m => m != null && m != account && m.Room == account.Room && m.Table == null).ToList();
+        }
+
+        object[] PlayerData(Account account)
+        {
+            return new object[] { account.Coins, account.Name, account.Avatar, account.Elo(account.Room.Game) };
         }
 
         static object[] GuestData(Guest guest, Table table)

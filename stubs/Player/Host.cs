@@ -80,6 +80,12 @@ namespace KyVuong.Player
                 events.tabs = Blank(events, "pages").AddComponent<Assets.Scripts.Scenes.Shared.Tabs.SlideTab>();
                 Tabs(events.tabs, new string[0], events.list.gameObject, events.detail.gameObject);
             });
+            // The invite dialog's two tabs (players looking for a table, friends) show its one list
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.InGameNew.Dialogs.InvitePlayerDialog), c =>
+            {
+                var dialog = (Assets.Scripts.Scenes.InGameNew.Dialogs.InvitePlayerDialog)c;
+                Tabs(dialog.tabs, new[] { "tabPlayers", "tabFriends" }, dialog.inviteList.gameObject, dialog.inviteList.gameObject);
+            });
             // The shop's purchase dialog and the payment dialog, as their prefabs wire them
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shop.PurchaseComfirmationController), typeof(PurchaseConfirmationPrefab));
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Payment.PaymentController), typeof(PaymentPrefab));
@@ -176,7 +182,7 @@ namespace KyVuong.Player
                 BuildProfile(profile.profile);
             }
 
-            // the table's setup panels, one shown at a time (watching, owner, challenger, play again), and the board's move marker
+            // the table's setup panels, one shown at a time (watching, owner, challenger, play again), the board's move marker and Cờ Úp area
             var table = scene as Assets.Scripts.Scenes.InGameNew.GameScene;
             if (table != null)
             {
@@ -185,6 +191,9 @@ namespace KyVuong.Player
                 setup.states.Apply();
                 // a move marker shows its dot as a child
                 Blank(table.board.prefabMove.transform, "dot");
+                // the board's Cờ Úp area is the scene's one
+                UnityEngine.Object.Destroy(table.board.coupArea.gameObject);
+                table.board.coupArea = table.coupArea;
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;

@@ -202,16 +202,15 @@ namespace KyVuong.Player
         }
 
         // A button's or toggle's caption is the text of its children; one without text shows its picture, and where it is one
-        // of a set of alike objects (the pieces on a board), where it stands
+        // made from a prefab (a piece on the board, a move marker), where it stands
         static string Label(GameObject go)
         {
             var text = go.GetComponentsInChildren<Text>().FirstOrDefault(m => !string.IsNullOrEmpty(m.text));
             if (text != null) return " " + text.text;
             var image = go.GetComponentsInChildren<Image>().FirstOrDefault(m => m.sprite != null && !string.IsNullOrEmpty(m.sprite.name));
             var label = image != null ? " " + image.sprite.name : "";
-            var parent = go.transform.parent;
             var rect = go.transform as RectTransform;
-            if (parent != null && rect != null && Enumerable.Range(0, parent.childCount).Count(i => parent.GetChild(i).gameObject.name == go.name) > 1)
+            if (rect != null && go.name.EndsWith("(Clone)"))
                 label += string.Format(CultureInfo.InvariantCulture, " ({0:0}, {1:0})", rect.anchoredPosition.x + 0f, rect.anchoredPosition.y + 0f);
             return label;
         }

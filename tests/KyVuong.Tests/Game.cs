@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Assets.Scripts.API;
+using Assets.Scripts.API.Enums;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared;
 using KyVuong.GameServer;
@@ -123,6 +124,11 @@ namespace KyVuong.Tests
             return touch.Screen().Any(m => m.Contains(text));
         }
 
+        public System.Collections.Generic.List<string> Screen()
+        {
+            return touch.Screen();
+        }
+
         /// <summary>
         /// The first line of the screen that contains the text, without what the control shows after its name.
         /// </summary>
@@ -190,6 +196,24 @@ namespace KyVuong.Tests
             Send(socket, ApiEventTypes.LOGIN, name, "secret1", "ADR_" + name, "1.0");
             Expect(socket, ApiEventTypes.LOGIN_SUCCESS);
             return socket;
+        }
+
+        public static void JoinRoom(Socket player, GameIds gameId = GameIds.CoTuong, GameModes mode = GameModes.Fast)
+        {
+            Send(player, ApiEventTypes.JOIN_GAME_QUICK_REQUEST, gameId, mode);
+            Expect(player, ApiEventTypes.JOIN_ROOM_SUCCESS);
+        }
+
+        /// <summary>
+        /// The player makes a table in the room (Cờ Tướng, fast unless said) and sits at it as its owner; gives its id.
+        /// </summary>
+        public static int CreateTable(Socket player, int bet, GameModes mode = GameModes.Fast, GameIds gameId = GameIds.CoTuong)
+        {
+            JoinRoom(player, gameId, mode);
+            Send(player, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST, bet, false);
+            var p = Expect(player, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST);
+            p.Read<byte>();
+            return p.Read<int>();
         }
 
         public static void Send(Socket socket, ApiEventTypes type, params object[] data)

@@ -28,10 +28,10 @@ namespace KyVuong.Tests
                 using (var bo = game.Other("bo"))
                 using (var cy = game.Other("cy"))
                 {
-                    var table = CreateTable(bo, 500);
+                    var table = Game.CreateTable(bo, 500);
                     Assert.True(game.WaitFor("[button] 500"));
 
-                    JoinRoom(cy);
+                    Game.JoinRoom(cy);
                     Game.Send(cy, ApiEventTypes.JOIN_TABLE, table);
                     Game.Expect(cy, ApiEventTypes.JOIN_TABLE_SUCCESS);
                     game.Click("tabHot");
@@ -54,7 +54,7 @@ namespace KyVuong.Tests
                 EnterHall(game);
                 using (var bo = game.Other("bo"))
                 {
-                    CreateTable(bo, 500);
+                    Game.CreateTable(bo, 500);
                     Assert.True(game.WaitFor("[button] 500"));
                     game.Click(game.Line("[button] 500"));
                     Assert.True(game.WaitFor("rightPlayer/lblName bo"));
@@ -105,7 +105,7 @@ namespace KyVuong.Tests
                 // the next who plays now sits at it
                 using (var bo = game.Other("bo"))
                 {
-                    JoinRoom(bo);
+                    Game.JoinRoom(bo);
                     Game.Send(bo, ApiEventTypes.AUTO_FIND_TABLE_REQUEST);
                     var p = Game.Expect(bo, ApiEventTypes.JOIN_TABLE_SUCCESS);
                     p.Read<GameIds>();
@@ -126,7 +126,7 @@ namespace KyVuong.Tests
                 EnterHall(game);
                 using (var bo = game.Other("bo"))
                 {
-                    CreateTable(bo, 500, GameModes.Slow);
+                    Game.CreateTable(bo, 500, GameModes.Slow);
                     Game.Run(() => false, 0.5);
                     Assert.False(game.Shows(" 500"));
 
@@ -148,7 +148,7 @@ namespace KyVuong.Tests
                 {
                     lock (game.Server.Lock)
                         game.Server.State.Results.Add(new Result { Game = GameIds.CoTuong, Winner = "bo", Loser = "an", BetMoney = 700 });
-                    JoinRoom(bo);
+                    Game.JoinRoom(bo);
                     EnterHall(game);
                     game.Click("tabRevenge");
                     Assert.True(game.WaitFor("lblName bo"));
@@ -176,7 +176,7 @@ namespace KyVuong.Tests
                 EnterHall(game);
                 using (var bo = game.Other("bo"))
                 {
-                    CreateTable(bo, 500);
+                    Game.CreateTable(bo, 500);
                     Game.Send(bo, ApiEventTypes.INVITE_PLAYER_REQUEST, "an");
                     Assert.True(game.WaitFor("mời bạn chơi Cờ Tướng 500 lượng"));
                     game.Click("btnYes");
@@ -195,7 +195,7 @@ namespace KyVuong.Tests
                 EnterHall(game);
                 using (var bo = game.Other("bo"))
                 {
-                    JoinRoom(bo);
+                    Game.JoinRoom(bo);
                     Game.Send(bo, ApiEventTypes.SEND_CHALLENGE_REQUEST, "an", 800);
                     Assert.True(game.WaitFor("gửi lời thách đấu Cờ Tướng 800 lượng"));
                     game.Click("btnNo");
@@ -236,7 +236,7 @@ namespace KyVuong.Tests
                 EnterHall(game);
                 using (var bo = game.Other("bo"))
                 {
-                    CreateTable(bo, 5000);
+                    Game.CreateTable(bo, 5000);
                     Assert.True(game.WaitFor("[button] 5.000"));
                     Globals.App.User.Coins = game.Account("an").Coins = 1000;
 
@@ -267,24 +267,6 @@ namespace KyVuong.Tests
         {
             game.Click(button);
             Assert.True(game.WaitFor("itemContainer/table1 [button] Tạo bàn"));
-        }
-
-        static void JoinRoom(System.Net.Sockets.Socket player, GameIds gameId = GameIds.CoTuong, GameModes mode = GameModes.Fast)
-        {
-            Game.Send(player, ApiEventTypes.JOIN_GAME_QUICK_REQUEST, gameId, mode);
-            Game.Expect(player, ApiEventTypes.JOIN_ROOM_SUCCESS);
-        }
-
-        /// <summary>
-        /// The player makes a table in the room (Cờ Tướng, fast unless said) and sits at it; gives its id.
-        /// </summary>
-        static int CreateTable(System.Net.Sockets.Socket player, int bet, GameModes mode = GameModes.Fast)
-        {
-            JoinRoom(player, GameIds.CoTuong, mode);
-            Game.Send(player, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST, bet, false);
-            var p = Game.Expect(player, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST);
-            p.Read<byte>();
-            return p.Read<int>();
         }
     }
 }
