@@ -54,8 +54,7 @@ namespace KyVuong.GameServer
                 }
                 foreach (var a in board)
                 {
-                    // the stand-in keeps no friend lists
-                    data.AddRange(new object[] { a.Name, a.Avatar, a.Coins, false, total(a) });
+                    data.AddRange(new object[] { a.Name, a.Avatar, a.Coins, me.Friends.Contains(a.Name), total(a) });
                     if (rising)
                     {
                         data.Add(rise(a));

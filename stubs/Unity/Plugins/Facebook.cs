@@ -138,6 +138,7 @@ namespace Facebook.Unity
 			return new Result(Json.Serialize(answer), null);
 		}
 
+		// A friend's picture is the one kept beside facebook.json (facebook/ID.png; none: a blank one), never fetched from the internet
 		static Dictionary<string, object> Node(Identity who)
 		{
 			return new Dictionary<string, object>
@@ -146,7 +147,7 @@ namespace Facebook.Unity
 				{ "name", who.Name },
 				{ "picture", new Dictionary<string, object>
 					{
-						{ "data", new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + who.Id + "/picture?width=128&height=128" } } },
+						{ "data", new Dictionary<string, object> { { "url", new Uri(Path.Combine(Application.persistentDataPath, "facebook", who.Id + ".png")).AbsoluteUri } } },
 					}
 				},
 			};
