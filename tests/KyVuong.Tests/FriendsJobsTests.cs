@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net.Sockets;
+using Assets.Scripts;
 using Assets.Scripts.API;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.Scenes.Friends;
@@ -53,6 +54,28 @@ namespace KyVuong.Tests
                     game.Click("lstFriends/content/prefabItem(Clone)/btnActionFirst");
                     Assert.True(game.WaitFor("dialog-mail-composer(Clone)/txtTo [input] binh"));
                 }
+            }
+        }
+
+        [Fact]
+        public void AFriendsTableIsJoinedWhenTheFriendSitsAtOne()
+        {
+            using (var game = new Game())
+            using (var bo = game.Other("bo"))
+            {
+                game.Start();
+                game.Register("an", "secret1");
+                Assets.Scripts.API.ServerData.JoinFriendTableFailureData failure = null;
+                Globals.Net.Out.JoinFriendTable("bo", null, data => failure = data);
+                Assert.True(Game.Run(() => failure != null));
+                Assert.True(failure.IsOnline && !failure.IsInTable);
+
+                var table = Game.CreateTable(bo, 50);
+                Assets.Scripts.API.ServerData.JoinTableData joined = null;
+                Globals.Net.Out.JoinFriendTable("bo", data => joined = data);
+                Assert.True(Game.Run(() => joined != null));
+                Assert.Equal(table, joined.TableId);
+                Assert.Equal(game.Account("bo").Table, game.Account("an").Table);
             }
         }
 
