@@ -218,7 +218,8 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
         }
 
         /// <summary>
-        /// Hands a received event to the oldest request waiting for its type, else to its push handler.
+        /// Hands a received event to the newest request waiting for its type, else to its push handler (a request that
+        /// waits without a timeout for the reply only its failure brings, as a table chat does, is still waiting after it went well).
         /// </summary>
         private void Dispatch(ApiEvent e)
         {
@@ -228,7 +229,7 @@ namespace Assets.Scripts.Scenes.Shared.EventProcessors
             }
 
             var out_ = Globals.Net.Out;
-            var scenario = out_.Scenarios.FirstOrDefault(m => m.Scenarios.ContainsKey(e.Type));
+            var scenario = out_.Scenarios.LastOrDefault(m => m.Scenarios.ContainsKey(e.Type));
             if (scenario != null)
             {
                 out_.RemoveRequest(scenario);

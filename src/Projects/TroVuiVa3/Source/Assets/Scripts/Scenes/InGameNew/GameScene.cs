@@ -1200,10 +1200,11 @@ namespace Assets.Scripts.Scenes.InGameNew
 
         private void ShowPlayerPopup(Button activeOwner, TablePlayer player)
         {
-            if (!playerPopupInstance)
+            if (playerPopupInstance)
             {
-                playerPopupInstance = UI.CreatePopup<MenuPopup>(prefabPlayerPopup);
+                Destroy(playerPopupInstance.gameObject);
             }
+            playerPopupInstance = UI.CreatePopup<MenuPopup>(prefabPlayerPopup);
 
             playerPopupInstance.ItemSelected += (index) =>
             {
