@@ -87,6 +87,7 @@ namespace KyVuong.GameServer
                     return;
                 }
                 SendTableInfo(s, table);
+                s.Send(ApiEventTypes.GET_GOLD_BOX_REMAIN_TIME_RETURN, ChestRemain(s.Account));
             });
 
             // Leaving during the match loses it, once the player has agreed to

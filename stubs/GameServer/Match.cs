@@ -363,6 +363,7 @@ namespace KyVuong.GameServer
                 Winner = (winner ?? match.First).Account.Name,
                 Loser = (loser ?? match.Second).Account.Name,
                 Draw = winner == null,
+                Played = PlayTime(match, table.Room),
                 BetMoney = table.BetMoney,
                 Date = DateTime.Now
             });

@@ -139,6 +139,7 @@ namespace KyVuong.GameServer
             ProfileHandlers();
             TopHandlers();
             EventHandlers();
+            TableHandlers();
         }
 
         /// <summary>

@@ -46,6 +46,9 @@ namespace KyVuong.GameServer
         public DateTime LuckyBoxDay;
         public readonly HashSet<string> InvitedFriends = new HashSet<string>();
         public bool RateAppPaid;
+        /// <summary>The gold chests taken on the day last taken.</summary>
+        public int ChestsTaken;
+        public DateTime ChestDay;
         /// <summary>The account's friends, and the personal info its profile shows.</summary>
         public readonly List<string> Friends = new List<string>();
         public string FullName = "", Email = "", HomeTown = "", Status = "";
@@ -141,6 +144,8 @@ namespace KyVuong.GameServer
         public bool Draw;
         public int BetMoney;
         public DateTime Date;
+        /// <summary>How long the match was played (the gold chest counts it).</summary>
+        public TimeSpan Played;
     }
 
     public class State
