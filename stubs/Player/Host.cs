@@ -80,6 +80,20 @@ namespace KyVuong.Player
                 events.tabs = Blank(events, "pages").AddComponent<Assets.Scripts.Scenes.Shared.Tabs.SlideTab>();
                 Tabs(events.tabs, new string[0], events.list.gameObject, events.detail.gameObject);
             });
+            // The table's player popup holds its menu (the profile, the kick); the table's chat its emoticons, each a picture and
+            // the text that stands for it in a message
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.Shared.Popups.MenuPopup), popup =>
+                ((Assets.Scripts.Scenes.Shared.Popups.MenuPopup)popup).items = new[] { "btnProfile", "btnKick" }.Select(m => Blank(popup, m).AddComponent<Button>()).ToArray());
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.InGameNew.GameChat), chat =>
+            {
+                var faces = new[] { (":)", "smile"), (":D", "laugh"), (":(", "sad"), (";)", "wink") };
+                ((Assets.Scripts.Scenes.InGameNew.GameChat)chat).emoticonSet.emoticons = faces.Select((m, i) =>
+                {
+                    var sprite = Sprite.Create(null, new Rect(0, 0, 48, 48), Vector2.zero);
+                    sprite.name = m.Item2;
+                    return new Assets.Scripts.Scenes.InGameNew.Chat.ChatEmoticon { id = i, text = m.Item1, sprite = sprite };
+                }).ToArray();
+            });
             // The shop's purchase dialog and the payment dialog, as their prefabs wire them
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shop.PurchaseComfirmationController), typeof(PurchaseConfirmationPrefab));
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Payment.PaymentController), typeof(PaymentPrefab));
@@ -185,6 +199,18 @@ namespace KyVuong.Player
                 setup.states.Apply();
                 // a move marker shows its dot as a child
                 Blank(table.board.prefabMove.transform, "dot");
+                // an avatar button's picture is the avatar
+                foreach (var player in new[] { table.header.leftPlayer, table.header.rightPlayer })
+                {
+                    player.btnAvatar.targetGraphic = player.imgAvatar;
+                }
+                // the chat's bubbles stand by the players, outside its panel (which hides when closed)
+                var chats = table.chats;
+                foreach (var bubble in new Component[] { chats.leftPlayerMessage, chats.rightPlayerMessage, chats.observerMessage,
+                    chats.leftPlayerEmoticon, chats.rightPlayerEmoticon, chats.observerEmoticon })
+                {
+                    bubble.transform.SetParent(table.transform, false);
+                }
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;
