@@ -263,13 +263,13 @@ namespace KyVuong.Tests
             }
         }
 
-        static void EnterHall(Game game, string button = "btnCoTuongNhanh")
+        internal static void EnterHall(Game game, string button = "btnCoTuongNhanh")
         {
             game.Click(button);
             Assert.True(game.WaitFor("itemContainer/table1 [button] Tạo bàn"));
         }
 
-        static void JoinRoom(System.Net.Sockets.Socket player, GameIds gameId = GameIds.CoTuong, GameModes mode = GameModes.Fast)
+        internal static void JoinRoom(System.Net.Sockets.Socket player, GameIds gameId = GameIds.CoTuong, GameModes mode = GameModes.Fast)
         {
             Game.Send(player, ApiEventTypes.JOIN_GAME_QUICK_REQUEST, gameId, mode);
             Game.Expect(player, ApiEventTypes.JOIN_ROOM_SUCCESS);
@@ -278,7 +278,7 @@ namespace KyVuong.Tests
         /// <summary>
         /// The player makes a table in the room (Cờ Tướng, fast unless said) and sits at it; gives its id.
         /// </summary>
-        static int CreateTable(System.Net.Sockets.Socket player, int bet, GameModes mode = GameModes.Fast)
+        internal static int CreateTable(System.Net.Sockets.Socket player, int bet, GameModes mode = GameModes.Fast)
         {
             JoinRoom(player, GameIds.CoTuong, mode);
             Game.Send(player, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST, bet, false);
