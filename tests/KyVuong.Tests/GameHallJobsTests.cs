@@ -263,7 +263,7 @@ namespace KyVuong.Tests
             }
         }
 
-        static void EnterHall(Game game, string button = "btnCoTuongNhanh")
+        internal static void EnterHall(Game game, string button = "btnCoTuongNhanh")
         {
             game.Click(button);
             Assert.True(game.WaitFor("itemContainer/table1 [button] Tạo bàn"));
