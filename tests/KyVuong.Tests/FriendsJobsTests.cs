@@ -23,7 +23,7 @@ namespace KyVuong.Tests
             {
                 game.Start();
                 game.Register("an", "secret1");
-                using (var binh = Player(game, "binh"))
+                using (var binh = game.Other("binh"))
                 {
                     lock (game.Server.Lock)
                     {
@@ -86,7 +86,7 @@ namespace KyVuong.Tests
             {
                 game.Start();
                 game.Register("an", "secret1");
-                using (var binh = Player(game, "binh"))
+                using (var binh = game.Other("binh"))
                 {
                     OpenFriends(game);
                     game.Click("tabSearch");
@@ -158,17 +158,6 @@ namespace KyVuong.Tests
         {
             game.Click("btnFriends/button");
             Assert.True(Game.Run(() => Game.Shown(SceneIds.Friends)));
-        }
-
-        /// <summary>
-        /// A second player, registered and logged in on its own connection.
-        /// </summary>
-        static Socket Player(Game game, string name)
-        {
-            var socket = game.Connect();
-            socket.Send(new ApiEvent(ApiEventTypes.REGISTER, 0, new object[] { name, "secret1", "ADR_" + name, "1.0" }).Packet);
-            Assert.Equal(ApiEventTypes.LOGIN_SUCCESS, Game.Receive(socket).Type);
-            return socket;
         }
     }
 }

@@ -205,6 +205,16 @@ namespace KyVuong.Tests
         }
 
         /// <summary>
+        /// The player enters the table's room (Cờ Tướng, fast unless said) and sits at the table.
+        /// </summary>
+        public static void JoinTable(Socket player, int table, GameIds gameId = GameIds.CoTuong, GameModes mode = GameModes.Fast)
+        {
+            JoinRoom(player, gameId, mode);
+            Send(player, ApiEventTypes.JOIN_TABLE, table);
+            Expect(player, ApiEventTypes.JOIN_TABLE_SUCCESS);
+        }
+
+        /// <summary>
         /// The player makes a table in the room (Cờ Tướng, fast unless said) and sits at it as its owner; gives its id.
         /// </summary>
         public static int CreateTable(Socket player, int bet, GameModes mode = GameModes.Fast, GameIds gameId = GameIds.CoTuong)

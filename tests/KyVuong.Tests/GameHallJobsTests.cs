@@ -31,9 +31,7 @@ namespace KyVuong.Tests
                     var table = Game.CreateTable(bo, 500);
                     Assert.True(game.WaitFor("[button] 500"));
 
-                    Game.JoinRoom(cy);
-                    Game.Send(cy, ApiEventTypes.JOIN_TABLE, table);
-                    Game.Expect(cy, ApiEventTypes.JOIN_TABLE_SUCCESS);
+                    Game.JoinTable(cy, table);
                     game.Click("tabHot");
                     Assert.True(Game.Run(() => (game.Line("[button] 500") ?? "").Contains("hotRoom")));
 

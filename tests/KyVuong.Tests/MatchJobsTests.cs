@@ -38,9 +38,7 @@ namespace KyVuong.Tests
             using (var bo = AtTable(game))
             using (var cy = game.Other("cy"))
             {
-                Game.JoinRoom(cy);
-                Game.Send(cy, ApiEventTypes.JOIN_TABLE, game.Account("bo").Table.Id);
-                Game.Expect(cy, ApiEventTypes.JOIN_TABLE_SUCCESS);
+                Game.JoinTable(cy, game.Account("bo").Table.Id);
 
                 var anRed = StartMatch(game, bo);
                 var coins = game.Account("an").Coins;
@@ -105,9 +103,7 @@ namespace KyVuong.Tests
                 Assert.True(game.WaitFor("[button] Tạo bàn"));
                 game.Click("btnCreateTable");
                 Assert.True(game.WaitFor("owner/btnSelectBet"));
-                Game.JoinRoom(bo, GameIds.CoUp);
-                Game.Send(bo, ApiEventTypes.JOIN_TABLE, game.Account("an").Table.Id);
-                Game.Expect(bo, ApiEventTypes.JOIN_TABLE_SUCCESS);
+                Game.JoinTable(bo, game.Account("an").Table.Id, GameIds.CoUp);
 
                 game.Click("btnSelectBet");
                 foreach (var entry in new[] { "abc|Số tiền cược không hợp lệ.", "10|Tiền cược tối thiểu là 50 lượng.", "99999|Tiền cược tối đa là 10.100 lượng." })
@@ -137,9 +133,7 @@ namespace KyVuong.Tests
                 game.Start();
                 game.Register("an", "secret1");
                 var table = Game.CreateTable(bo, 50);
-                Game.JoinRoom(cy);
-                Game.Send(cy, ApiEventTypes.JOIN_TABLE, table);
-                Game.Expect(cy, ApiEventTypes.JOIN_TABLE_SUCCESS);
+                Game.JoinTable(cy, table);
                 game.Click("btnCoTuongNhanh");
                 Assert.True(game.WaitFor("[button] 50"));
                 game.Click("50");

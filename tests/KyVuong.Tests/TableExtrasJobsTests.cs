@@ -235,9 +235,7 @@ namespace KyVuong.Tests
             game.Click("btnCreateTable");
             Assert.True(game.WaitFor("leftPlayer/lblName an"));
             var other = game.Other(name);
-            Game.JoinRoom(other);
-            Game.Send(other, ApiEventTypes.JOIN_TABLE, game.Account("an").Table.Id);
-            Game.Expect(other, ApiEventTypes.JOIN_TABLE_SUCCESS);
+            Game.JoinTable(other, game.Account("an").Table.Id);
             Assert.True(game.WaitFor("rightPlayer/lblName " + name));
             return other;
         }
@@ -251,9 +249,7 @@ namespace KyVuong.Tests
             var bo = game.Other("bo");
             var cy = game.Other("cy");
             var table = Game.CreateTable(bo, 500);
-            Game.JoinRoom(cy);
-            Game.Send(cy, ApiEventTypes.JOIN_TABLE, table);
-            Game.Expect(cy, ApiEventTypes.JOIN_TABLE_SUCCESS);
+            Game.JoinTable(cy, table);
             Game.Send(cy, ApiEventTypes.GAME_PLAYER_CHANGE_STATUS_REQUEST, PlayerGameStatus.ReadyForStart);
             Game.Expect(bo, ApiEventTypes.PLAYER_STATUS_RETURN);
             Game.Send(bo, ApiEventTypes.GAME_DEAL_CARD_REQUEST);
