@@ -45,12 +45,7 @@ namespace KyVuong.GameServer
                 other.FriendRequests.Add(me.Name);
                 s.Send(ApiEventTypes.FRIEND_REQUEST_SUCCESS, string.Format("Đã gửi lời mời kết bạn tới {0}.", other.Name));
 
-                var session = Online(other.Name);
-                if (session != null)
-                {
-                    session.Send(ApiEventTypes.FRIEND_REQUEST, me.Name, me.Name);
-                    Log("{0} {1}", other.Name, session.TakeAnswered());
-                }
+                Push(other, ApiEventTypes.FRIEND_REQUEST, me.Name, me.Name);
             });
 
             On(ApiEventTypes.FRIEND_ACCEPT_REQUEST, (s, p) =>

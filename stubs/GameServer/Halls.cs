@@ -32,7 +32,7 @@ namespace KyVuong.GameServer
                 s.Send(ApiEventTypes.GET_HOT_TABLE_LIST_REQUEST, s.Account.Room.Tables.Where(m => m.Players.Count == 2).SelectMany(TableData).ToArray()));
 
             On(ApiEventTypes.GET_BET_MONEY_OPTIONS_REQUEST, (s, p) =>
-                s.Send(ApiEventTypes.GET_BET_MONEY_OPTIONS_REQUEST, BetOptions.Where(m => m <= s.Account.Coins).Cast<object>().ToArray()));
+                s.Send(ApiEventTypes.GET_BET_MONEY_OPTIONS_REQUEST, Affordable(s.Account).ToArray()));
 
             On(ApiEventTypes.CREATE_TABLE_QUICK_REQUEST, (s, p) =>
             {
@@ -201,6 +201,12 @@ namespace KyVuong.GameServer
             On(ApiEventTypes.LEAVE_GAME_REQUEST, (s, p) => s.Send(ApiEventTypes.LEAVE_GAME_SUCCESS));
         }
 
+        /// <summary>The bets the player can afford.</summary>
+        static IEnumerable<object> Affordable(Account account)
+        {
+            return BetOptions.Where(m => m <= account.Coins).Cast<object>();
+        }
+
         Table NewTable(Room room, int bet, CoUpRules rule)
         {
             var table = new Table { Id = ++State.LastTableId, Room = room, BetMoney = bet, Rule = rule };
@@ -222,10 +228,7 @@ namespace KyVuong.GameServer
                 IsObserver = table.Players.Count == 2,
                 Status = table.Owner == null ? PlayerGameStatus.TableOwner : PlayerGameStatus.NotReady
             };
-            foreach (var other in table.Guests)
-            {
-                Push(other.Account, ApiEventTypes.TABLE_JOIN_PUSH, GuestData(guest, table));
-            }
+            Tell(null, table, ApiEventTypes.TABLE_JOIN_PUSH, GuestData(guest, table));
             table.Guests.Add(guest);
             account.Room = table.Room;
             account.Table = table;
@@ -246,18 +249,12 @@ namespace KyVuong.GameServer
             var guest = table.Find(account);
             table.Guests.Remove(guest);
             account.Table = null;
-            foreach (var other in table.Guests)
-            {
-                Push(other.Account, ApiEventTypes.TABLE_LEAVE_PUSH, guest.Position);
-            }
+            Tell(null, table, ApiEventTypes.TABLE_LEAVE_PUSH, guest.Position);
             var heir = table.Players.FirstOrDefault();
             if (guest.Status == PlayerGameStatus.TableOwner && heir != null)
             {
                 heir.Status = PlayerGameStatus.TableOwner;
-                foreach (var other in table.Guests)
-                {
-                    Push(other.Account, ApiEventTypes.PLAYER_STATUS_RETURN, heir.Position, heir.Status);
-                }
+                Tell(null, table, ApiEventTypes.PLAYER_STATUS_RETURN, heir.Position, heir.Status);
             }
             if (heir == null)
             {
@@ -316,7 +313,7 @@ namespace KyVuong.GameServer
         /// </summary>
         void SendTableInfo(Session s, Table table)
         {
-            var options = BetOptions.Where(m => m <= s.Account.Coins).Cast<object>().ToList();
+            var options = Affordable(s.Account).ToList();
             s.Send(ApiEventTypes.BET_MONEY_OPTIONS, new object[] { (byte)options.Count }.Concat(options).ToArray());
             s.Send(ApiEventTypes.GET_TABLE_INFO_RETURN, new object[] { table.BetMoney }.Concat(table.Guests.SelectMany(m => GuestData(m, table))).ToArray());
             var room = table.Room;

@@ -69,10 +69,7 @@ namespace KyVuong.GameServer
                 var wasOwner = guest.Status == PlayerGameStatus.TableOwner;
                 guest.IsObserver = observer;
                 guest.Status = !observer && table.Owner == null ? PlayerGameStatus.TableOwner : PlayerGameStatus.NotReady;
-                foreach (var other in table.Guests)
-                {
-                    Send(s, other.Account, ApiEventTypes.UPDATE_OBSERVER_STATUS, guest.Position, observer);
-                }
+                Tell(s, table, ApiEventTypes.UPDATE_OBSERVER_STATUS, guest.Position, observer);
                 var owner = guest.Status == PlayerGameStatus.TableOwner ? guest : wasOwner ? table.Players.FirstOrDefault() : null;
                 if (owner != null)
                 {

@@ -166,6 +166,7 @@ namespace KyVuong.GameServer
         public void Stop()
         {
             listener.Stop();
+            clock.Dispose();
             lock (Lock)
             {
                 foreach (var session in Sessions.ToList())
@@ -276,12 +277,7 @@ namespace KyVuong.GameServer
                 switch (parts[0])
                 {
                     case "notify":
-                        foreach (var session in Sessions.Where(m => m.Account != null))
-                        {
-                            session.Send(ApiEventTypes.ADMIN_NOTIFY_MESSAGE, arg);
-                            session.TakeAnswered();
-                        }
-                        Log("notify: sent to {0} players", Sessions.Count(m => m.Account != null));
+                        Broadcast(parts[0], ApiEventTypes.ADMIN_NOTIFY_MESSAGE, arg);
                         break;
                     case "drop":
                         var dropped = Online(arg);
