@@ -58,23 +58,30 @@ namespace KyVuong.Tests
         }
 
         [Fact]
-        public void AFriendsTableIsJoinedWhenTheFriendSitsAtOne()
+        public void AFriendsTableIsJoinedFromTheFriendsRowWhenTheFriendSitsAtOne()
         {
             using (var game = new Game())
             using (var bo = game.Other("bo"))
             {
                 game.Start();
                 game.Register("an", "secret1");
-                Assets.Scripts.API.ServerData.JoinFriendTableFailureData failure = null;
-                Globals.Net.Out.JoinFriendTable("bo", null, data => failure = data);
-                Assert.True(Game.Run(() => failure != null));
-                Assert.True(failure.IsOnline && !failure.IsInTable);
+                lock (game.Server.Lock)
+                {
+                    game.Server.State.Find("an").Friends.Add("bo");
+                    game.Server.State.Find("bo").Friends.Add("an");
+                }
+                Game.JoinRoom(bo);
 
-                var table = Game.CreateTable(bo, 50);
-                Assets.Scripts.API.ServerData.JoinTableData joined = null;
-                Globals.Net.Out.JoinFriendTable("bo", data => joined = data);
-                Assert.True(Game.Run(() => joined != null));
-                Assert.Equal(table, joined.TableId);
+                OpenFriends(game);
+                Assert.True(game.WaitFor("lstFriends/content/prefabItem(Clone)/lblActionSecondLabel Vào bàn"));
+                game.Click("lstFriends/content/prefabItem(Clone)/btnActionSecond");
+                Assert.True(game.WaitFor("Không thể vào bàn của bo."));
+                game.Click("dialog-alert(Clone)/btnOK");
+
+                Game.Send(bo, ApiEventTypes.CREATE_TABLE_QUICK_REQUEST, 50, false);
+                Assert.True(Game.Run(() => game.Account("bo").Table != null));
+                game.Click("lstFriends/content/prefabItem(Clone)/btnActionSecond");
+                Assert.True(Game.Run(() => Game.Shown(SceneIds.InGame)));
                 Assert.Equal(game.Account("bo").Table, game.Account("an").Table);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shop;
 using KyVuong.GameServer;
@@ -51,6 +52,26 @@ namespace KyVuong.Tests
                 Assert.Equal(Account.StartCoins + 100 - 5000, account.Coins);
                 Assert.True(account.Items[5] > DateTime.Now.AddDays(9));
                 Assert.Equal(6, ScreenManager.Active.GetCurrentScene<ShopController>().lstAvatar.Items.Count);
+            }
+        }
+
+        [Fact]
+        public void AnItemOfAListBoundAgainIsSelectedOnceATouch()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                game.Register("an", "secret1");
+                OpenAvatars(game);
+                var list = ScreenManager.Active.GetCurrentScene<ShopController>().lstAvatar;
+                var data = list.Items.Select(m => m.Data).ToArray();
+                list.Bind(data);
+                list.Bind(data);
+
+                var selected = 0;
+                list.ItemSelected += item => selected++;
+                game.Click("lstAvatar/content/prefabItem(Clone)#4");
+                Assert.Equal(1, selected);
             }
         }
 

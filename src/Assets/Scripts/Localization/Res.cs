@@ -21,8 +21,6 @@ namespace Assets.Scripts.Localization
                 {
                     case GameIds.CoTuong: return "Cờ Tướng";
                     case GameIds.CoUp: return "Cờ Úp";
-                    case GameIds.DiceSic: return "Tài Xỉu";
-                    case GameIds.TLMN: return "Tiến Lên Miền Nam";
                 }
             }
 

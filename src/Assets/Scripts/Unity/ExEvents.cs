@@ -36,11 +36,12 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Calls the handler with the data when the target is clicked.
+        /// Calls the handler with the data when the target is clicked, in place of the handlers wired before on the
+        /// target (an item handed out again keeps only its new binding).
         /// </summary>
         public static void OnClick<T>(this Component host, Component target, T data, Action<T> handler)
         {
-            AddClick(target, () => handler(data), null, false);
+            AddClick(target, () => handler(data), null, true);
         }
 
         public static void OnClick<T>(this Component host, MonoBehaviour owner, Component target, T data, Action<T> handler)

@@ -11,13 +11,12 @@ namespace Assets.Scripts.API.Enums
 		CO_TUONG = CoTuong,
 		Co_tuong = CoTuong,
 		TuongKy = CoTuong,
+		DiceSic = CoTuong,
 
 		CoUp = 2,
 		CO_UP = CoUp,
 		Co_up = CoUp,
 		Chess = CoUp,
-
-		DiceSic = 3,
-		TLMN = 4
+		TLMN = CoUp
 	}
 }

@@ -53,10 +53,10 @@ namespace Assets.Scripts.Scenes.Friends
                     break;
             }
 
-            item.btnActionFirst.OnClick(() => FirstAction.Raise(item.Data));
+            this.OnClick(item.btnActionFirst, () => FirstAction.Raise(item.Data), null, true);
             if (item.btnActionSecond.gameObject.activeSelf)
             {
-                item.btnActionSecond.OnClick(() => SecondAction.Raise(item.Data));
+                this.OnClick(item.btnActionSecond, () => SecondAction.Raise(item.Data), null, true);
             }
         }
     }

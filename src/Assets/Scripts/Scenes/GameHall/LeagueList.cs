@@ -71,15 +71,15 @@ namespace Assets.Scripts.Scenes.GameHall
             this.OnClick(game.btnAvatar, () =>
             {
                 ViewProfile.Raise(game.GenericData.PlayerName);
-            });
+            }, null, true);
             this.OnClick(game.btnJoin, () =>
             {
                 JoinTable.Raise(game.GenericData);
-            });
+            }, null, true);
             this.OnClick(game.btnChallenge, () =>
             {
                 Challenge.Raise(game);
-            });
+            }, null, true);
         }
     }
 }

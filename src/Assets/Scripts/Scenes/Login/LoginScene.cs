@@ -169,7 +169,6 @@ namespace Assets.Scripts.Scenes.Login
             this.ResetNetwork();
 
             this.debugClickCount = 0;
-            this.btnCall.GetFirstChild<Text>().text = string.Format("Hotline: {0}", Globals.Settings.Hotline);
 
             this.LoadSavedLogin();
             this.lblVersion.text = string.Format("v{0}", Versions.Normalize(Globals.APP_VERSION));
@@ -205,6 +204,7 @@ namespace Assets.Scripts.Scenes.Login
 
         public void ShowHotLine()
         {
+            this.btnCall.GetFirstChild<Text>().text = string.Format("Hotline: {0}", Globals.Settings.Hotline);
             if (!Globals.Settings.Server.IsReviewVersion)
             {
                 if (!this.btnCall.Visibled())

@@ -59,7 +59,7 @@ namespace Assets.Scripts.Scenes.MainHall
             if (news.Length > 0)
             {
                 lstNews.DeselectAll();
-                lstNews.SelectItem(news[0]);
+                lstNews.SelectItem(news[0], true);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Scenes.Profile
     {
         protected override void OnItemBinded(TrophyListItem item)
         {
-            this.OnClick(item.btnTrophy, () => OnItemSelected(item));
+            this.OnClick(item.btnTrophy, () => OnItemSelected(item), null, true);
         }
     }
 
