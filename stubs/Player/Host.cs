@@ -100,6 +100,19 @@ namespace KyVuong.Player
                     return new Assets.Scripts.Scenes.InGameNew.Chat.ChatEmoticon { id = i, text = m.Item1, sprite = sprite };
                 }).ToArray();
             });
+            // The account dialog's three panels, one shown at a time (change the password, link an account, the linked account),
+            // and the debug dialog's tabs (the logs, the settings)
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.Shared.Dialogs.PersonalProfileDialog), c =>
+            {
+                var states = ((Assets.Scripts.Scenes.Shared.Dialogs.PersonalProfileDialog)c).states;
+                states.states = new[] { "changePassword", "changeProfile", "linkedProfile" }.Select(m => Child(c, m)).ToArray();
+                states.Apply();
+            });
+            Engine.RegisterContent(typeof(Assets.Scripts.Scenes.Shared.Dialogs.DebugDialog), c =>
+            {
+                var dialog = (Assets.Scripts.Scenes.Shared.Dialogs.DebugDialog)c;
+                Tabs(dialog.tabs, new[] { "tabLogs", "tabSettings" }, dialog.logs.gameObject, dialog.settings.gameObject);
+            });
             // The shop's purchase dialog and the payment dialog, as their prefabs wire them
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Shop.PurchaseComfirmationController), typeof(PurchaseConfirmationPrefab));
             Engine.RegisterConcrete(typeof(Assets.Scripts.Scenes.Payment.PaymentController), typeof(PaymentPrefab));
@@ -208,18 +221,22 @@ namespace KyVuong.Player
                 // the board's Cờ Úp area is the scene's one
                 UnityEngine.Object.Destroy(table.board.coupArea.gameObject);
                 table.board.coupArea = table.coupArea;
-                // an avatar button's picture is the avatar
+                // an avatar button's picture is the avatar; the result's labels show in its money and Elo animation
                 foreach (var player in new[] { table.header.leftPlayer, table.header.rightPlayer })
                 {
                     player.btnAvatar.targetGraphic = player.imgAvatar;
+                    player.lblDeltaMoney.transform.SetParent(player.moneyEloAnimator.transform, false);
+                    player.lblDeltaElo.transform.SetParent(player.moneyEloAnimator.transform, false);
                 }
-                // the chat's bubbles stand by the players, outside its panel (which hides when closed)
+                // the chat's bubbles stand by the players, outside its panel (which hides when closed); a message's bubble
+                // is kept when it hides, for the next message
                 var chats = table.chats;
                 foreach (var bubble in new Component[] { chats.leftPlayerMessage, chats.rightPlayerMessage, chats.observerMessage,
                     chats.leftPlayerEmoticon, chats.rightPlayerEmoticon, chats.observerEmoticon })
                 {
                     bubble.transform.SetParent(table.transform, false);
                 }
+                chats.leftPlayerMessage.callout.destroyWhenHide = chats.rightPlayerMessage.callout.destroyWhenHide = chats.observerMessage.callout.destroyWhenHide = false;
             }
 
             var login = scene as Assets.Scripts.Scenes.Login.LoginScene;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player: runs the frame loop of the Kỳ Vương client and takes touches as typed lines
-// (screen, click NAME, type NAME TEXT, wait SECONDS, quit); see README.md.
+// (screen, click NAME, type NAME TEXT, wait SECONDS, pause SECONDS, quit); see README.md.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -95,10 +95,15 @@ namespace KyVuong.Player
                     return 0;
                 case "wait":
                     return parts.Length > 1 ? double.Parse(parts[1], CultureInfo.InvariantCulture) : 1;
+                case "pause":
+                    Engine.Pause(true);
+                    Engine.RunFor(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
+                    Engine.Pause(false);
+                    return 0;
                 case "quit":
                     return -1;
                 default:
-                    output.WriteLine("? " + line + "   (screen | click NAME | type NAME TEXT | wait SECONDS | quit)");
+                    output.WriteLine("? " + line + "   (screen | click NAME | type NAME TEXT | wait SECONDS | pause SECONDS | quit)");
                     return 0;
             }
         }
@@ -117,6 +122,8 @@ namespace KyVuong.Player
                 var toggle = Get<Toggle>(go);
                 if (toggle != null) { result.Add(path + " [toggle " + (toggle.isOn ? "on" : "off") + "]" + Label(go)); continue; }
                 if (Get<Button>(go) != null) { result.Add(path + " [button]" + Label(go)); continue; }
+                var slider = Get<Slider>(go);
+                if (slider != null) { result.Add(path + " [slider] " + slider.value.ToString(CultureInfo.InvariantCulture)); continue; }
                 var text = Get<Text>(go);
                 if (text != null && !string.IsNullOrEmpty(text.text) && !InControl(go)) { result.Add(path + " " + text.text); continue; }
                 var tmp = Get<TMPro.TextMeshProUGUI>(go);
@@ -142,8 +149,14 @@ namespace KyVuong.Player
 
         public void Type(string name, string text)
         {
-            var go = Find(name, g => Get<InputField>(g) != null);
+            var go = Find(name, g => Get<InputField>(g) != null || Get<Slider>(g) != null);
             if (go == null) return;
+            var slider = Get<Slider>(go);
+            if (slider != null)
+            {
+                slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                return;
+            }
             var input = Get<InputField>(go);
             input.text = text;
             input.onEndEdit.Invoke(text);

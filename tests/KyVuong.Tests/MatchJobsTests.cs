@@ -58,7 +58,7 @@ namespace KyVuong.Tests
                 Assert.Equal(MoveStateCodes.CHIEU_HET, Game.Expect(cy, ApiEventTypes.INFOR_RETURN).Read<MoveStateCodes>());
                 var winner = anRed ? "an" : "bo";
                 Assert.True(game.WaitFor(winner + " đã chiến thắng."));
-                Assert.True(game.WaitFor("leftPlayer/lblDeltaMoney " + (anRed ? "+50" : "-50") + " lượng"));
+                Assert.True(game.WaitFor("leftPlayer/moneyEloAnimator/lblDeltaMoney " + (anRed ? "+50" : "-50") + " lượng"));
                 Assert.Equal(coins + (anRed ? 50 : -50), game.Account("an").Coins);
                 Assert.True(game.Account(winner).EloCoTuong > 1000);
                 Assert.True(game.WaitFor("playAgain/btnContinue"));
