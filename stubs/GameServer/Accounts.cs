@@ -1,6 +1,6 @@
 // Stand-in for the Kỳ Vương game server: accounts and sessions (log in, register, Facebook, forgotten
 // password, keep-alive, reconnect, password and linked-account changes, log out, the main hall's profile and
-// the daily login bonus).
+// the daily login bonus); a log-in during one's match resumes it.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -148,6 +148,8 @@ namespace KyVuong.GameServer
                 }
                 account.BonusClaimedDay = DateTime.Today;
                 account.Coins += State.DailyBonusAmount[Math.Min(account.ContinuousDays, State.DailyBonusAmount.Length) - 1];
+                // the player is told its coins as they now are
+                s.Send(ApiEventTypes.ADMIN_NOTIFY_USER_GET_NEW_MONEY, account.Coins);
             });
 
             On(ApiEventTypes.GET_BONUS_PERCENT_REQUEST, (s, p) => s.Send(ApiEventTypes.GET_BONUS_PERCENT_REQUEST, 0));
@@ -168,19 +170,27 @@ namespace KyVuong.GameServer
             session.Account = account;
         }
 
+        /// <summary>
+        /// A player whose match still runs at his table is sent back to it (the resume data); else he stands up.
+        /// </summary>
         void LogIn(Session session, Account account, string version)
         {
             Attach(session, account);
-            Stand(account);
-            account.Room = null;
+            var table = account.Table;
+            if (table == null || table.Match == null)
+            {
+                Stand(account);
+                account.Room = null;
+            }
             if (account.LastLoginDay != DateTime.Today)
             {
                 account.ContinuousDays = account.LastLoginDay == DateTime.Today.AddDays(-1) ? account.ContinuousDays + 1 : 1;
                 account.LastLoginDay = DateTime.Today;
             }
-            session.Send(ApiEventTypes.LOGIN_SUCCESS,
-                (sbyte)0, AddMoneyBonusTypes.ZERO_PERCENT, account.Coins, account.Name, version,
-                account.Password, account.CanUpdateProfile, account.EloCoTuong, account.EloCoUp, account.IsFake);
+            var data = new object[] { (sbyte)0, AddMoneyBonusTypes.ZERO_PERCENT, account.Coins, account.Name, version,
+                account.Password, account.CanUpdateProfile, account.EloCoTuong, account.EloCoUp, account.IsFake };
+            session.Send(ApiEventTypes.LOGIN_SUCCESS, account.Table == null ? data
+                : data.Concat(new object[] { table.Room.Game, table.Room.Id, table.Id, table.Room.Mode }).ToArray());
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Kỳ Vương game server: mail between players (and to the admin account, the players' feedback):
-// sending, the inbox of each kind, the sent box, reading and deleting.
+// sending, the inbox of each kind, the sent box, reading and deleting; the system mail the operator's line sends (mail NAME TEXT).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,16 +22,7 @@ namespace KyVuong.GameServer
                     s.Send(ApiEventTypes.SEND_MAIL_FAILURE);
                     return;
                 }
-                State.Mails.Add(new Mail
-                {
-                    Id = (State.Mails.Count + 1).ToString(),
-                    From = s.Account.Name,
-                    To = to.Name,
-                    Subject = subject,
-                    Content = content,
-                    Date = DateTime.Now,
-                    Type = MailBoxTypes.Personal
-                });
+                AddMail(s.Account.Name, to, subject, content, MailBoxTypes.Personal);
                 s.Send(ApiEventTypes.SEND_MAIL_SUCCESS);
             });
 
@@ -79,6 +70,40 @@ namespace KyVuong.GameServer
                     mail.DeletedBySender |= mail.From == s.Account.Name;
                 }
             });
+        }
+
+        /// <summary>
+        /// A new mail, in the recipient's inbox of its kind and in the sender's sent box.
+        /// </summary>
+        void AddMail(string from, Account to, string subject, string content, MailBoxTypes type)
+        {
+            State.Mails.Add(new Mail
+            {
+                Id = (State.Mails.Count + 1).ToString(),
+                From = from,
+                To = to.Name,
+                Subject = subject,
+                Content = content,
+                Date = DateTime.Now,
+                Type = type
+            });
+        }
+
+        /// <summary>
+        /// The operator's line mail NAME TEXT: a system mail from the admin account (the client's default S_adminaccount,
+        /// which the settings page leaves as it is) in the player's inbox; false when there is no such player.
+        /// </summary>
+        bool SystemMail(string arg)
+        {
+            var words = arg.Split(new[] { ' ' }, 2);
+            var to = State.Find(words[0]);
+            if (to == null || words.Length < 2)
+            {
+                return false;
+            }
+            AddMail("admin", to, words[1], words[1], MailBoxTypes.SystemMail);
+            Log("mail {0}: a system mail in the inbox", to.Name);
+            return true;
         }
 
         /// <summary>

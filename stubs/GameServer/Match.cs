@@ -51,6 +51,9 @@ namespace KyVuong.GameServer
     public partial class Server
     {
         static readonly Random Dealer = new Random();
+        /// <summary>How long the client tries to reconnect: the client's default of S_reconnecttime, which the settings page
+        /// leaves as it is.</summary>
+        static readonly TimeSpan ReconnectTime = TimeSpan.FromSeconds(10);
         Timer clock;
 
         void MatchHandlers()
@@ -263,7 +266,7 @@ namespace KyVuong.GameServer
                 s.Send(ApiEventTypes.INFOR_RETURN, MoveStateCodes.LAP_3_LAN, match.Active.Position);
                 return;
             }
-            var played = board.MakeMove(from, to, true);
+            board.MakeMove(from, to, true);
             match.Positions.Add(position);
 
             var mover = match.Active;
@@ -287,10 +290,13 @@ namespace KyVuong.GameServer
                 Reveal(s, table, captured, to);
             }
 
+            // check and mate are worked out after the reveal: a revealed piece attacks as its real rank
             var opponent = board.CurrentTurn;
             var canMove = board.GetBoardPieces().Where(m => m.Piece.Color == opponent).ToList()
                 .Any(m => board.GetAllMoves(m).Any(x => !x.GotChecked));
-            if (played.IsCheckMove)
+            var check = board.GetBoardPieces().Where(m => m.Piece.Color != opponent).ToList()
+                .Any(m => board.GetAllMoves(m).Any(x => x.To.Piece != null && x.To.Piece.Rank == PieceRanks.General));
+            if (check)
             {
                 Tell(s, table, ApiEventTypes.INFOR_RETURN, canMove ? MoveStateCodes.CHIEU : MoveStateCodes.CHIEU_HET, mover.Position);
             }
@@ -361,6 +367,8 @@ namespace KyVuong.GameServer
                 Loser = (loser ?? match.Second).Account.Name,
                 Draw = winner == null,
                 Played = PlayTime(match, table.Room),
+                WinnerElo = before[match.Index(winner ?? match.First)],
+                LoserElo = before[match.Index(loser ?? match.Second)],
                 BetMoney = table.BetMoney,
                 Date = DateTime.Now
             });
@@ -369,7 +377,8 @@ namespace KyVuong.GameServer
         }
 
         /// <summary>
-        /// The clocks: the player to move who has run out of time for the move or the match loses it.
+        /// The clocks: the player to move who has run out of time for the move or the match loses it; a player whose connection
+        /// closed keeps his seat during a match, and leaves a table without one when he is not back within the reconnect time.
         /// </summary>
         void Tick()
         {
@@ -385,6 +394,12 @@ namespace KyVuong.GameServer
                         Finish(null, table, match.Other(match.Active), FinishGameTypes.WinByTime);
                         Log("table {0}: {1} ran out of time", table.Id, match.Active.Account.Name);
                     }
+                }
+                foreach (var account in State.Accounts.Where(m => m.Table != null && m.Table.Match == null && Online(m.Name) == null
+                    && DateTime.Now - m.Dropped > ReconnectTime).ToList())
+                {
+                    Log("table {0}: {1} left, not back", account.Table.Id, account.Name);
+                    Stand(account);
                 }
             }
         }

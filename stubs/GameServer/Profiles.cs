@@ -15,8 +15,9 @@ namespace KyVuong.GameServer
         // (2, 3 and 4 are free: every player has them), the others wands
         static readonly byte[] FreeAvatars = { 2, 3, 4 };
         const byte FirstWand = 9;
-        // A big win is a win of more than this bet (AchievementLogics' BigWin trophy)
+        // A big win is a win of more than this bet (AchievementLogics' BigWin trophy), a fast win one in less than this time
         const int BigWinBet = 100000;
+        static readonly TimeSpan FastWinTime = TimeSpan.FromMinutes(3);
 
         void ProfileHandlers()
         {
@@ -43,10 +44,9 @@ namespace KyVuong.GameServer
                 {
                     var r = Played(a, game);
                     var rank = State.Accounts.Count(m => m.Elo(game) > a.Elo(game)) + 1;
-                    // no level in these games; the record keeps neither a match's length nor the Elo it was played at,
-                    // so no fast or tough wins
+                    // no level in these games
                     data.AddRange(new object[] { game, r.Won, r.Won + r.Lost + r.Drawn, r.MoneyEarn, r.BestHand, 0, 0, rank,
-                        r.Streak, r.BigWins, 0, 0, a.Elo(game), r.Lost, r.Drawn, rank });
+                        r.Streak, r.BigWins, r.FastWins, r.ToughWins, a.Elo(game), r.Lost, r.Drawn, rank });
                 }
                 s.Send(ApiEventTypes.GET_MY_ACHIVEMENT_STATS_SUCCESS, data.ToArray());
             });
@@ -60,7 +60,7 @@ namespace KyVuong.GameServer
                 }
                 var r = Played(a, null);
                 s.Send(ApiEventTypes.GET_OTHER_PROFILE_SUCCESS, a.Avatar, a.Coins, 0, r.Won, r.Lost,
-                    State.Accounts.Count(m => m.Coins > a.Coins) + 1, r.Streak, r.BigWins, 0);
+                    State.Accounts.Count(m => m.Coins > a.Coins) + 1, r.Streak, r.BigWins, r.FastWins);
             });
 
             On(ApiEventTypes.GET_MY_ITEMS_REQUEST, (s, p) =>
@@ -110,7 +110,7 @@ namespace KyVuong.GameServer
         /// </summary>
         class Record
         {
-            public int Won, Lost, Drawn, MoneyEarn, BestHand, BigWins;
+            public int Won, Lost, Drawn, MoneyEarn, BestHand, BigWins, FastWins, ToughWins;
             /// <summary>The most wins in a row.</summary>
             public int Streak;
         }
@@ -128,6 +128,8 @@ namespace KyVuong.GameServer
                 record.MoneyEarn += m.Draw ? 0 : won ? m.BetMoney : -m.BetMoney;
                 record.BestHand = won ? Math.Max(record.BestHand, m.BetMoney) : record.BestHand;
                 record.BigWins += won && m.BetMoney > BigWinBet ? 1 : 0;
+                record.FastWins += won && m.Played < FastWinTime ? 1 : 0;
+                record.ToughWins += won && m.LoserElo > m.WinnerElo ? 1 : 0;
                 run = won ? run + 1 : 0;
                 record.Streak = Math.Max(record.Streak, run);
             }

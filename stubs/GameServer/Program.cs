@@ -1,5 +1,5 @@
 // Stand-in for the Kỳ Vương game server: starts its TCP side and its web side on 127.0.0.1 and takes an
-// operator's lines on standard input (notify TEXT, drop NAME); see README.md.
+// operator's lines on standard input (notify TEXT, drop NAME, mail NAME TEXT, …); see README.md.
 using System;
 using System.IO;
 

@@ -205,6 +205,10 @@ namespace KyVuong.GameServer
                     lock (Lock)
                     {
                         Sessions.Remove(session);
+                        if (session.Account != null)
+                        {
+                            session.Account.Dropped = DateTime.Now;
+                        }
                     }
                     session.Close();
                 }) { IsBackground = true }.Start();
@@ -287,6 +291,12 @@ namespace KyVuong.GameServer
                         }
                         Log("drop {0}: {1}", arg, dropped != null ? "closed" : "not online");
                         break;
+                    case "mail":
+                        if (!SystemMail(arg))
+                        {
+                            Log("? {0}   (mail NAME TEXT)", line);
+                        }
+                        break;
                     case "close":
                     case "reset":
                     case "money":
@@ -299,7 +309,7 @@ namespace KyVuong.GameServer
                     case "":
                         break;
                     default:
-                        Log("? {0}   (notify TEXT | drop NAME | close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
+                        Log("? {0}   (notify TEXT | drop NAME | mail NAME TEXT | close MINUTES TEXT | reset | money NAME AMOUNT | event ID)", line);
                         break;
                 }
             }

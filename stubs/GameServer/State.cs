@@ -40,6 +40,8 @@ namespace KyVuong.GameServer
         /// <summary>Where the player is: the room, and the table in it, if any.</summary>
         public Room Room;
         public Table Table;
+        /// <summary>When the player's connection last closed (a table without a match is left after the reconnect time).</summary>
+        public DateTime Dropped;
         /// <summary>The rewards taken: the day each daily task's bonus was claimed (task id → day), the day the lucky box
         /// was opened, the Facebook friends invited (by name, as the client sends them), the app rating's bonus.</summary>
         public readonly Dictionary<byte, DateTime> TaskClaimedDays = new Dictionary<byte, DateTime>();
@@ -144,8 +146,11 @@ namespace KyVuong.GameServer
         public bool Draw;
         public int BetMoney;
         public DateTime Date;
-        /// <summary>How long the match was played (the gold chest counts it).</summary>
+        /// <summary>How long the match was played (the gold chest and the fast wins count it).</summary>
         public TimeSpan Played;
+        /// <summary>Each side's Elo before the match (a win against a higher Elo is a tough win).</summary>
+        public int WinnerElo;
+        public int LoserElo;
     }
 
     public class State

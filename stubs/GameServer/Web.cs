@@ -1,5 +1,5 @@
 // Stand-in for the Kỳ Vương game server's web side: the settings page (/settings, JSON whose keys are
-// ServerKeys names), the news page (/events) and the pages and icons of its events, from files in its data folder. "{port}" and "{http}"
+// ServerKeys names; the same as android.conf, the client's fallback), the news page (/events) and the pages and icons of its events, from files in its data folder. "{port}" and "{http}"
 // in them stand for the ports the stand-in listens on, so that they point the client at this machine.
 using System;
 using System.IO;
@@ -50,7 +50,7 @@ namespace KyVuong.GameServer
                 }
 
                 var path = context.Request.Url.AbsolutePath.TrimEnd('/');
-                var file = path == "/settings" ? "settings.json" : path == "/events" ? "events.html" : null;
+                var file = path == "/settings" || path == "/android.conf" ? "settings.json" : path == "/events" ? "events.html" : null;
                 // the pages and icons the news page's events name: the data folder's .html and .png files
                 if (path.EndsWith(".html") || path.EndsWith(".png"))
                 {
