@@ -9,6 +9,7 @@ using Assets.Scripts.GameLogic.Xiangqi;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared;
 using KyVuong.GameServer;
+using UnityEngine;
 using Xunit;
 
 namespace KyVuong.Tests
@@ -232,6 +233,27 @@ namespace KyVuong.Tests
                 Assert.True(Game.Run(() => ScreenManager.Active.CurrentSceneId == SceneIds.GameHall));
                 Assert.True(game.WaitFor("Bạn cần có tối thiểu 50 lượng để chơi tiếp."));
                 Assert.Equal(10, game.Account("an").Coins);
+            }
+        }
+
+        [Fact]
+        public void APlayerWhoQuitsMidMatchAndLogsInAgainIsBackAtTheTable()
+        {
+            using (var game = new Game())
+            using (var bo = AtTable(game))
+            {
+                var anRed = StartMatch(game, bo);
+                Play(game, bo, Mate[0], anRed);
+
+                // the app is closed mid-match, started again, and the player logs in
+                Engine.Quit();
+                Assert.True(Game.Run(() => { lock (game.Server.Lock) return game.Server.Online("an") == null; }));
+                game.Start();
+                game.LogIn("an", "secret1");
+                Assert.True(Game.Run(() => Game.Shown(SceneIds.InGame)));
+                Assert.True(game.WaitFor("rightPlayer/lblName bo"));
+                Assert.True(game.WaitFor("horse " + At(7, 0, !anRed)));
+                Play(game, bo, Mate[1], !anRed);
             }
         }
 
