@@ -294,9 +294,7 @@ namespace KyVuong.GameServer
             var opponent = board.CurrentTurn;
             var canMove = board.GetBoardPieces().Where(m => m.Piece.Color == opponent).ToList()
                 .Any(m => board.GetAllMoves(m).Any(x => !x.GotChecked));
-            var check = board.GetBoardPieces().Where(m => m.Piece.Color != opponent).ToList()
-                .Any(m => board.GetAllMoves(m).Any(x => x.To.Piece != null && x.To.Piece.Rank == PieceRanks.General));
-            if (check)
+            if (board.IsInCheck(opponent))
             {
                 Tell(s, table, ApiEventTypes.INFOR_RETURN, canMove ? MoveStateCodes.CHIEU : MoveStateCodes.CHIEU_HET, mover.Position);
             }

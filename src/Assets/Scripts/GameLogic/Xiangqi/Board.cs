@@ -237,6 +237,14 @@ namespace Assets.Scripts.GameLogic.Xiangqi
             return piece;
         }
 
+        /// <summary>
+        /// Whether the general of the given colour is in check as the pieces stand now (a revealed piece with its real rank).
+        /// </summary>
+        public bool IsInCheck(PieceColors color)
+        {
+            return IsInCheck(GetGrid(), color);
+        }
+
         private void Setup(bool revealed)
         {
             var onBoard = new BoardPiece[pieces.Length];
