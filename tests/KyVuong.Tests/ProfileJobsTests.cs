@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Assets.Scripts;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.Scenes.Root;
@@ -84,6 +85,22 @@ namespace KyVuong.Tests
                 game.Click("ProfileController/btnBack");
                 Assert.True(Game.Run(() => Game.Shown(SceneIds.MainHall)));
                 Assert.Equal(5, Globals.App.User.AvatarId);
+            }
+        }
+
+        [Fact]
+        public void TheSettingsPageNamesTheTrophies()
+        {
+            using (var game = new Game(dir => File.WriteAllText(Path.Combine(dir, "settings.json"), File.ReadAllText(Path.Combine(dir, "settings.json"))
+                .Replace("\"port\"", "\"trophiesinfo\": \"[{\\\"id\\\":0,\\\"name\\\":\\\"Đại phú\\\",\\\"desc\\\":\\\"Thắng những ván cược lớn.\\\"}]\", \"port\""))))
+            {
+                game.Start();
+                game.Register("an", "secret1");
+                OpenProfile(game);
+                game.Click("tabAchievements");
+                game.Click("btnTrophy");
+                Assert.True(game.WaitFor("prefabTrophyDialog(Clone)/lblTitle Đại phú"));
+                Assert.True(game.Shows("prefabTrophyDialog(Clone)/lblDescription Thắng những ván cược lớn."));
             }
         }
 

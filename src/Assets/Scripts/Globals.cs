@@ -698,6 +698,10 @@ namespace Assets.Scripts
                     // ItemInfo List
                     case ServerKeys.itemsinfo:
                         return JSON.mJson.Deserialize<Threads.ServerData.ItemInfo>(value);
+
+                    // TrophyInfo List
+                    case ServerKeys.trophiesinfo:
+                        return JSON.mJson.Deserialize<Threads.ServerData.TrophyInfo>(value);
                         
                     // TheCaoRates
                     case ServerKeys.thecaovmsrates:
@@ -1804,7 +1808,10 @@ namespace Assets.Scripts
                         mainThemeAudioSource.volume = value;
                         if (value > 0)
                         {
-                            mainThemeAudioSource.Play();
+                            if (!mainThemeAudioSource.isPlaying)
+                            {
+                                mainThemeAudioSource.Play();
+                            }
                         }
                         else
                         {
