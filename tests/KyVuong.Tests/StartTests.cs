@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Scenes.Root;
+using Assets.Scripts.Scenes.Shared;
 using KyVuong.Player;
 using UnityEngine;
 using Xunit;
@@ -23,6 +25,26 @@ namespace KyVuong.Tests
             Assert.Contains(screen, l => l.EndsWith("LoginScene/tabs/tabLogin [button]"));
             Assert.Contains(screen, l => l.EndsWith("LoginScene/register/txtPasswordRetype [input] "));
             Assert.Contains(screen, l => l.EndsWith("LoginScene/btnLoginRegister [button] Đăng ký"));
+        }
+
+        [Fact]
+        public void PreloadingTheScenesStillOpensEachOne()
+        {
+            ScreenManager.PRELOAD = true;
+            try
+            {
+                using (var game = new Game())
+                {
+                    game.Start();
+                    game.Register("an", "secret1");
+                    game.Click("btnAvatar");
+                    Assert.True(Game.Run(() => Game.Shown(SceneIds.Profile)));
+                }
+            }
+            finally
+            {
+                ScreenManager.PRELOAD = false;
+            }
         }
     }
 }

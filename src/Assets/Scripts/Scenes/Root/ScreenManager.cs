@@ -85,6 +85,7 @@ namespace Assets.Scripts.Scenes.Root
             while (loadOrder.Count > 0)
             {
                 var     id         = loadOrder[0];
+                loadingSceneId = id;
                 loadOrder.RemoveAt(0);
                 var name = GetSceneName(id);
                 var     req        = Resources.LoadAsync("scenes/" + name);
@@ -98,7 +99,7 @@ namespace Assets.Scripts.Scenes.Root
              
                 cache[id] = scene;
 
-                foreach (var m in callbacks.Where(m => m.Key == id))
+                foreach (var m in callbacks.Where(m => m.Key == id).ToList())
                 {
                     callbacks.Remove(m);
                     m.Value.Raise(scene);
@@ -112,6 +113,7 @@ namespace Assets.Scripts.Scenes.Root
             while (loadOrder.Count > 0)
             {
                 var id = loadOrder[0];
+                loadingSceneId = id;
                 
                 loadOrder.RemoveAt(0);
                 
@@ -135,7 +137,7 @@ namespace Assets.Scripts.Scenes.Root
              
                 cache[id] = scene;
 
-                foreach (var m in callbacks.Where(m => m.Key == id))
+                foreach (var m in callbacks.Where(m => m.Key == id).ToList())
                 {
                     callbacks.Remove(m);
                     m.Value.Raise(scene);
