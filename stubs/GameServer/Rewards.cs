@@ -105,11 +105,12 @@ namespace KyVuong.GameServer
             {
                 var key = p.Read<byte>();
                 p.Read<string>();
-                // the client sends the friends' names (not their ids)
+                // the client sends the friends' ids, then their names (as many, with no count)
+                var friends = p.ReadContinuousArray<string>();
                 var invited = 0;
-                foreach (var name in p.ReadContinuousArray<string>())
+                foreach (var id in friends.Take(friends.Length / 2))
                 {
-                    if (key == facebookKey && s.Account.InvitedFriends.Add(name))
+                    if (key == facebookKey && s.Account.InvitedFriends.Add(id))
                     {
                         invited++;
                     }

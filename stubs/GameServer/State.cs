@@ -43,7 +43,7 @@ namespace KyVuong.GameServer
         /// <summary>When the player's connection last closed (a table without a match is left after the reconnect time).</summary>
         public DateTime Dropped;
         /// <summary>The rewards taken: the day each daily task's bonus was claimed (task id → day), the day the lucky box
-        /// was opened, the Facebook friends invited (by name, as the client sends them), the app rating's bonus.</summary>
+        /// was opened, the Facebook friends invited (by id), the app rating's bonus.</summary>
         public readonly Dictionary<byte, DateTime> TaskClaimedDays = new Dictionary<byte, DateTime>();
         public DateTime LuckyBoxDay;
         public readonly HashSet<string> InvitedFriends = new HashSet<string>();

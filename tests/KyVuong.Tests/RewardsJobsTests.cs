@@ -98,7 +98,7 @@ namespace KyVuong.Tests
             {
                 var account = Enter(game, "{\"id\":\"100\",\"name\":\"An\",\"friends\":[{\"id\":\"201\",\"name\":\"Bình\"},{\"id\":\"202\",\"name\":\"Chi\"},{\"id\":\"203\",\"name\":\"Dũng\"}]}");
                 lock (game.Server.Lock)
-                    account.InvitedFriends.Add("Chi");
+                    account.InvitedFriends.Add("202");
 
                 OpenReward(game, FacebookInvitation);
                 Assert.True(game.WaitFor("lstFacebook/content/prefabItem(Clone) [button] Dũng"));
@@ -108,7 +108,7 @@ namespace KyVuong.Tests
                 game.Click("btnInvite");
                 Assert.True(game.WaitFor("Bạn được thưởng 500 lượng cho 2 lời mời thành công."));
                 Assert.Equal(Account.StartCoins + 100 + 500, account.Coins);
-                Assert.Equal(new[] { "Bình", "Chi", "Dũng" }, account.InvitedFriends.OrderBy(m => m));
+                Assert.Equal(new[] { "201", "202", "203" }, account.InvitedFriends.OrderBy(m => m));
             }
         }
 

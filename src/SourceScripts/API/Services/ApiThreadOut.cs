@@ -36,7 +36,8 @@ namespace Assets.Scripts.API
 
         public bool HasEvent(ApiEventTypes type)
         {
-            return eventQueue.Any(m => m.Type == type);
+            lock (lo)
+                return eventQueue.Any(m => m.Type == type);
         }
 
         public bool BypassQueue { get; set; }
@@ -2724,6 +2725,7 @@ namespace Assets.Scripts.API
             var tempParams = new List<object>();
             tempParams.Add(privateKey);
             tempParams.Add(playerFacebookId);
+            tempParams.AddRange(friendFacebookIds);
             tempParams.AddRange(friendFacebookNames);
 
             var request = new ApiEvent(ApiEventTypes.FACEBOOK_INVITE_FRIENDS_REQUEST

@@ -183,7 +183,7 @@ namespace Assets.Scripts.Scenes.Rewards
                                 item.id = row["id"].ToString();
                                 item.name = row["name"].ToString();
 
-                                if (invitedFriends.Any(m => string.Compare(m, item.name, StringComparison.OrdinalIgnoreCase) == 0)) continue;
+                                if (invitedFriends.Any(m => string.Compare(m, item.id, StringComparison.OrdinalIgnoreCase) == 0)) continue;
 
                                 var picture = row["picture"] as Dictionary<string, object>;
                                 picture = picture["data"] as Dictionary<string,object>;
