@@ -24,4 +24,8 @@ public class AdmobController : MonoBehaviour
     {
         this.bannerView.Hide();
     }
+    private void OnDestroy()
+    {
+        this.bannerView.Destroy();
+    }
 }

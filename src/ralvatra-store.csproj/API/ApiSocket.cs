@@ -76,10 +76,10 @@ namespace Assets.Scripts.API {
         /// Shutdown server
         /// </summary>
         public void Shutdown() {
-            if (this.client != null && this.client.Connected) {
+            if (this.client != null) {
                 try {
                     Globals.Debug.Log("Tcp shutting down...");
-                    this.client.Shutdown(SocketShutdown.Both);
+                    if (this.client.Connected) this.client.Shutdown(SocketShutdown.Both);
                     this.client.Close();
                 }
                 catch {

@@ -49,5 +49,9 @@ namespace GoogleMobileAds.Api
 		public void Hide()
 		{
 		}
+
+		public void Destroy()
+		{
+		}
 	}
 }

@@ -59,7 +59,7 @@ namespace Assets.Scripts.Scenes.Login
              * - must have special characters (symbols) and
              * - must have at least one special character (symbol)
              */
-            if (Regex.Match(password, @".[!,@,#,$,%,^,&,*,?,_,~,-,£,(,)]", RegexOptions.ECMAScript).Success)
+            if (Regex.Match(password, @"[!,@,#,$,%,^,&,*,?,_,~,-,£,(,)]", RegexOptions.ECMAScript).Success)
                 score++;
 
             return (PasswordScore)score;
@@ -82,7 +82,7 @@ namespace Assets.Scripts.Scenes.Login
                 return true;
             }
 
-            if (username.IndexOf(password, System.StringComparison.OrdinalIgnoreCase) >= 0)
+            if (password.IndexOf(username, System.StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 return true;
             }

@@ -13,6 +13,7 @@ namespace Assets.Scripts.Scenes.Root
         {
             callout.options.Message = message;
             callout.options.Duration = duration;
+            callout.options.Target = null;
             callout.options.UseTargetPos = false;//By default.
 
             callout.Show(callout.options);

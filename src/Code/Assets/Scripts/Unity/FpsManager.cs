@@ -43,6 +43,9 @@ namespace Assets.Scripts {
                         forceList.RemoveAt(i);
                     }
                 }
+                if (forceList.Count == 0) {
+                    Reset();
+                }
             }
 
             if (lowingFps) {

@@ -187,7 +187,7 @@ namespace Assets.Scripts.Scenes.Root {
             Globals.App.IsClosed = true;
             Globals.Settings.Save();
             Globals.Net.StopNetwork(true);
-            Application.logMessageReceived -= GlobalLog;
+            Application.logMessageReceivedThreaded -= GlobalLog;
         }
 
         void OnApplicationPause(bool isPaused) {
