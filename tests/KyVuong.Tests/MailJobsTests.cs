@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.API.Enums;
+using Assets.Scripts.Scenes.Mailbox;
 using Assets.Scripts.Scenes.MainHall;
 using Assets.Scripts.Scenes.Root;
 using Assets.Scripts.Scenes.Shared;
@@ -65,8 +66,11 @@ namespace KyVuong.Tests
 
                 game.Click("btnMessages/button");
                 Assert.True(game.WaitFor("lstInbox/content/7"));
+                var inbox = ScreenManager.Active.GetCurrentScene<MailboxController>().lstInbox;
+                Assert.True(inbox.newAlert.activeSelf);
                 game.Click("lstInbox/content/7");
                 Assert.True(game.WaitFor("prefabReader(Clone)/lblContent"));
+                Assert.False(inbox.newAlert.activeSelf);
                 game.Click("prefabReader(Clone)/dialog/btnClose");
                 game.Click("MailboxController/btnBack");
                 Assert.True(Game.Run(() => Game.Shown(SceneIds.MainHall)));

@@ -81,6 +81,13 @@ namespace KyVuong.Tests
                 game.Click("btnChangeAvatar");
                 Assert.True(Game.Run(() => an.Avatar == 5));
 
+                // a birth date in another form is refused: the stored one stays
+                game.Click("btnEdit");
+                game.Type("fldBirthDate/edit", "1990-05-20");
+                game.Click("btnSave");
+                Assert.True(game.WaitFor("Ngày sinh không hợp lệ."));
+                Assert.Equal(new DateTime(1990, 5, 20), an.BirthDate);
+
                 game.Click("ProfileController/btnBack");
                 Assert.True(Game.Run(() => Game.Shown(SceneIds.MainHall)));
                 Assert.Equal(5, Globals.App.User.AvatarId);

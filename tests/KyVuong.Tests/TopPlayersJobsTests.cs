@@ -1,7 +1,11 @@
 using System;
 using Assets.Scripts.API.Enums;
 using Assets.Scripts.Scenes;
+using Assets.Scripts.Scenes.MainHall;
 using Assets.Scripts.Scenes.Profile;
+using Assets.Scripts.Scenes.Root;
+using Assets.Scripts.Scenes.Shared;
+using Assets.Scripts.Scenes.TopPlayers;
 using KyVuong.GameServer;
 using Xunit;
 
@@ -60,6 +64,44 @@ namespace KyVuong.Tests
                 game.Click("tabRising");
                 Assert.True(game.WaitFor("player/lblPosition 1"));
                 Assert.True(game.Shows("player/lblValue 11"));
+            }
+        }
+
+        [Fact]
+        public void ANameChangedAfterTheBoardIsLeftIsNotWrittenOnTheLeftScenes()
+        {
+            // scenes are not kept once left (ScreenManager's USE_CACHE off): the scene left is destroyed
+            ScreenManager.USE_CACHE = false;
+            try
+            {
+                using (var game = new Game())
+                {
+                    game.Start();
+                    game.Click("btnLoginFacebook");
+                    Assert.True(game.WaitFor("lblUserName fb_"));
+                    var hall = ScreenManager.Active.GetCurrentScene<MainHallController>().lblUserName;
+                    game.Click("btnTopRanks");
+                    Assert.True(Game.Run(() => Game.Shown(SceneIds.TopPlayers)));
+                    var board = ScreenManager.Active.GetCurrentScene<TopPlayersController>().player.lblUserName;
+                    game.Click("TopPlayersController/btnBack");
+                    Assert.True(Game.Run(() => Game.Shown(SceneIds.MainHall) && board == null));
+
+                    // the Facebook account takes the name binh
+                    game.Click("footer/btnOptions");
+                    game.Click("btnProfile");
+                    game.Type("changeProfile/txtUsername", "binh");
+                    game.Type("changeProfile/txtPassword", "linked1");
+                    game.Type("changeProfile/txtPasswordRetype", "linked1");
+                    game.Click("btnChangeProfile");
+                    Assert.True(game.WaitFor("Tài khoản liên kết đã được tạo thành công."));
+                    Assert.True(game.Shows("MainHallController/lblUserName binh"));
+                    Assert.StartsWith("fb_", board.text);
+                    Assert.StartsWith("fb_", hall.text);
+                }
+            }
+            finally
+            {
+                ScreenManager.USE_CACHE = true;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Assets.Scripts.Scenes.Mailbox
                 if (inboxData.IsRead)
                 {
                     unreadCount += 1;
-                    newAlert.Hide();
+                    newAlert.Show();
                 }
                 else
                 {
@@ -51,7 +51,7 @@ namespace Assets.Scripts.Scenes.Mailbox
             if(inboxData != null && !inboxData.IsRead)
             {
                 unreadCount += 1;
-                newAlert.Hide();
+                newAlert.Show();
             }
         }
     }

@@ -132,12 +132,18 @@ namespace Assets.Scripts.Scenes.Profile
 		}
 
 		/// <summary>
-		/// Saves what the fields' editors hold (UPDATE_PROFILE_REQUEST), then shows it.
+		/// Saves what the fields' editors hold (UPDATE_PROFILE_REQUEST), then shows it; a birth date not in the
+		/// form dd/MM/yyyy is refused (an empty one clears it).
 		/// </summary>
 		public void Save()
 		{
 			DateTime birthDate;
-			DateTime.TryParseExact(fldBirthDate.GetEditValue(), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out birthDate);
+			if (!DateTime.TryParseExact(fldBirthDate.GetEditValue(), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out birthDate)
+				&& !string.IsNullOrEmpty(fldBirthDate.GetEditValue()))
+			{
+				UI.Toast("Ngày sinh không hợp lệ. Vui lòng nhập theo dạng ngày/tháng/năm.");
+				return;
+			}
 			var form = new ProfileForm
 			{
 				FullName = fldFullName.GetEditValue(),

@@ -25,7 +25,12 @@ namespace Assets.Scripts.Scenes.InGameNew
 
         void Awake()
         {
-            Globals.Events.BonusPercentChanged += (percent) => { UpdateBonusPercent(percent); };
+            Globals.Events.BonusPercentChanged += UpdateBonusPercent;
+        }
+
+        void OnDestroy()
+        {
+            Globals.Events.BonusPercentChanged -= UpdateBonusPercent;
         }
 
         public void ShowBonusPercent()

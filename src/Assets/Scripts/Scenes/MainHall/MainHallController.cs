@@ -67,8 +67,18 @@ namespace Assets.Scripts.Scenes.MainHall
             btnCoUpCham.OnClick(() => JoinGame(GameIds.CoUp, GameModes.Slow));
             Globals.Events.EloCoTuongChanged += (value) => lblEloCoTuong.text = Globals.Formats.Number(value);
             Globals.Events.EloCoUpChanged += (value) => lblEloCoUp.text = Globals.Formats.Number(value);
-            Globals.Events.PlayerNameChanged += (name) => lblUserName.text = name;
+            Globals.Events.PlayerNameChanged += UpdateUserName;
             Globals.Events.ServerSettingsReady += () => UpdateAnnoucements();
+        }
+
+        private void UpdateUserName(string name)
+        {
+            lblUserName.text = name;
+        }
+
+        protected override void OnSceneDestroy()
+        {
+            Globals.Events.PlayerNameChanged -= UpdateUserName;
         }
 
         protected override void RegisterPushEvents(ApiPushEvents events)
@@ -180,6 +190,7 @@ namespace Assets.Scripts.Scenes.MainHall
                     }
                 }
             }
+            www.Dispose();
         }
 
         DailyNews[] GetNewsToShow(DailyNews[] news)

@@ -61,9 +61,12 @@ namespace Assets.Scripts.Scenes.TopPlayers
                 this.ViewProfile(Globals.App.User.Username);
             });
 
-            Globals.Events.PlayerNameChanged += (name) => {
-                player.lblUserName.text = name;
-            };
+            Globals.Events.PlayerNameChanged += UpdateUserName;
+        }
+
+        private void UpdateUserName(string name)
+        {
+            player.lblUserName.text = name;
         }
 
         private void UpdateTitle(string title)
@@ -115,6 +118,7 @@ namespace Assets.Scripts.Scenes.TopPlayers
         }
 
         protected override void OnSceneDestroy() {
+            Globals.Events.PlayerNameChanged -= UpdateUserName;
             this.lstPlayers.Clear();
             base.OnSceneDestroy();
         }
