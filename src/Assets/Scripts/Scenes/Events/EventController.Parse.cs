@@ -58,6 +58,7 @@ namespace Assets.Scripts.Scenes.Events
                     }
                 }
             }
+            www.Dispose();
 
             Globals.Net.Out.GetEventHTML(GetEvents_Success);
         }

@@ -91,7 +91,7 @@ namespace Assets.Scripts.Scenes.GameHall
 
             if (table1.GenericData.TableId < 0)
             {
-                return 1;
+                return table2.GenericData.TableId < 0 ? 0 : 1;
             }
             if (table2.GenericData.TableId < 0)
             {
@@ -415,7 +415,7 @@ namespace Assets.Scripts.Scenes.GameHall
         {
             if (table1.TableId < 0)
             {
-                return 1;
+                return table2.TableId < 0 ? 0 : 1;
             }
             if (table2.TableId < 0)
             {

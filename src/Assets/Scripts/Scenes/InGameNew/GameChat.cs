@@ -160,7 +160,7 @@ namespace Assets.Scripts.Scenes.InGameNew
                     ShowObserverChat(string.Format("{0}: {1}", player.PlayerName, message));
                     if (this.GameState.IsLocalPlaying())
                     {
-                        btnForbidObserverChat.Hide();
+                        btnForbidObserverChat.Show();
                     }
                     else
                     {

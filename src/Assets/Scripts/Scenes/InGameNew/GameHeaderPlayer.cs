@@ -134,7 +134,9 @@ namespace Assets.Scripts.Scenes.InGameNew {
             HideMoneyElo();
         }
         public void ShowResultDraw() {
-            ShowMoneyElo();
+            if (Data != null) {
+                ShowMoneyElo();
+            }
         }
         public void ShowResultWinning(bool playAnimation = true) {
             if (Data != null) {

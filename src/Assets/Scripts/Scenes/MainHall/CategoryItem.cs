@@ -19,7 +19,7 @@ namespace Assets.Scripts.Scenes.MainHall
         {
             if (disabled)
             {
-                chains.Hide();
+                chains.Show();
                 icon.color = icon.color.Alpha(0.5372549f);
 
                 button.targetGraphic = chains;

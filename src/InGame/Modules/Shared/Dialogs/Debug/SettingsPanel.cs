@@ -124,9 +124,9 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs.Debug
             txtAccount4.text = Globals.Settings.DebugAccount4;
             txtAccount5.text = Globals.Settings.DebugAccount5;
             
-            btnUseServer1.Text(txtServerIP1.text == Globals.Settings.ServerIP ? "Active" : "Use");
-            btnUseServer2.Text(txtServerIP2.text == Globals.Settings.ServerIP ? "Active" : "Use");
-            btnUseServer3.Text(txtServerIP3.text == Globals.Settings.ServerIP ? "Active" : "Use");
+            btnUseServer1.Text(txtServerIP1.text == Globals.Settings.ServerIP || txtServerIP1.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
+            btnUseServer2.Text(txtServerIP2.text == Globals.Settings.ServerIP || txtServerIP2.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
+            btnUseServer3.Text(txtServerIP3.text == Globals.Settings.ServerIP || txtServerIP3.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
         }
         public void Save()
         {

@@ -118,6 +118,7 @@ namespace Assets.Scripts.Scenes.TopPlayers
                     }
 
                     imgMoney.Show();
+                    lblMoney.Show();
                     lblMoney.color = Globals.Resource.colors.normalText;
                     lblMoney.text = Globals.Formats.Coins(data.Money);
 
@@ -149,6 +150,7 @@ namespace Assets.Scripts.Scenes.TopPlayers
                     }
 
                     imgMoney.Show();
+                    lblMoney.Show();
                     lblMoney.color = Globals.Resource.colors.normalText;
                     lblMoney.text = Globals.Formats.Coins(data.Money);
 
