@@ -104,7 +104,8 @@ namespace Assets.Scripts.Effects
 
         private static CanvasGroup AcquireGroup(GameObject go)
         {
-            return go.GetComponent<CanvasGroup>() ?? go.AddComponent<CanvasGroup>();
+            var group = go.GetComponent<CanvasGroup>();
+            return group != null ? group : go.AddComponent<CanvasGroup>();
         }
 
         private static TransitionBase Fade(GameObject go, CanvasGroup group, float alpha, float duration, AnimationCurve curve, float delay, Action callback, bool hideAtEnd)

@@ -189,7 +189,7 @@ namespace Assets.Scripts.Scenes.Shared.SimpleList
 
         protected virtual void RegisterEvents(ListItemBase item)
         {
-            this.OnClick(item, () => ItemSelected.Raise(item), null, true);
+            this.OnClick(item, () => OnItemSelected(item), null, true);
         }
 
         public void SetNoDataMessage(string message)

@@ -55,6 +55,8 @@ namespace Assets.Scripts.Scenes.Shared
         public void Restart()
         {
             remain = total;
+            deadline = DateTime.Now.Add(remain);
+            isTimedout = false;
             Resume();
             InvokeCallback();
         }
@@ -92,7 +94,8 @@ namespace Assets.Scripts.Scenes.Shared
         {
             this.total = total;
             this.remain = total;
-            this.enabled = enabled;
+            this.enabled = false;
+            isTimedout = false;
             if (enabled)
                 Resume();
             InvokeCallback();
@@ -109,8 +112,8 @@ namespace Assets.Scripts.Scenes.Shared
         public TimeSpan GetRemain()
         {
             if (enabled)
-                return remain;
-            return deadline.Subtract(DateTime.Now);
+                return deadline.Subtract(DateTime.Now);
+            return remain;
        }
     }
 }

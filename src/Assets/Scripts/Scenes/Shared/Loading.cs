@@ -67,6 +67,7 @@ namespace Assets.Scripts.Scenes.Shared
             }
             else if (phase == Phases.Running || phase == Phases.Stopping)
             {
+                phase = Phases.Running;
                 runToAtLast = Time.time + maxAlive;
             }
 

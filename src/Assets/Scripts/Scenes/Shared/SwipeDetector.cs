@@ -136,7 +136,7 @@ namespace Assets.Scripts.Scenes.Shared
                 EventSystem.current.SetSelectedGameObject(gameObject);
                 Vector2 origin = new Vector2(1, 0);
                 float angle = Vector2.Angle(origin, stop - start);
-                if (Vector3.Cross(start, stop).z < 0)
+                if (Vector3.Cross(origin, stop - start).z < 0)
                     angle = 360 - angle;
 
                 if (angle >= 45 && angle < 135)

@@ -155,7 +155,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform horizontal offset from right
+        /// Gets the RectTransform right edge position
         /// </summary>
         /// <returns>
         /// The right.
@@ -165,7 +165,7 @@ namespace Assets.Scripts.Unity
         /// </param>
         public static float Right(this RectTransform r)
         {
-            return r.ParentWidth() - (r.Left() + r.Width());
+            return r.Left() + r.Width();
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical offset from bottom
+        /// Gets the RectTransform bottom edge position
         /// </summary>
         /// <returns>
         /// The bottom.
@@ -190,7 +190,7 @@ namespace Assets.Scripts.Unity
         /// </param>
         public static float Bottom(this RectTransform r)
         {
-            return r.ParentHeight() - (r.Top() + r.Height());
+            return r.Top() + r.Height();
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical from top offset and horizontal from right offset
+        /// Gets the RectTransform vertical from top offset and horizontal right position
         /// </summary>
         /// <returns>
         /// The top right.
@@ -375,7 +375,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical from bottom offset and horizontal from left offset
+        /// Gets the RectTransform vertical bottom position and horizontal from left offset
         /// </summary>
         /// <returns>
         /// The bottom left.
@@ -389,7 +389,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical from bottom offset and horizontal from right offset
+        /// Gets the RectTransform vertical bottom position and horizontal right position
         /// </summary>
         /// <returns>
         /// The bottom right.
@@ -403,7 +403,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical from bottom offset and horizontal center position
+        /// Gets the RectTransform vertical bottom position and horizontal center position
         /// </summary>
         /// <returns>
         /// The bottom center.
@@ -431,7 +431,7 @@ namespace Assets.Scripts.Unity
         }
 
         /// <summary>
-        /// Gets the RectTransform vertical middle position and horizontal from right offset
+        /// Gets the RectTransform vertical middle position and horizontal right position
         /// </summary>
         /// <returns>
         /// The middle right.
@@ -1435,7 +1435,7 @@ namespace Assets.Scripts.Unity
         {
             VAnchors vertical = r.VAnchor();
             if(vertical == VAnchors.Stretch) 
-                return r.Top() + (r.PivotY() * r.Height());
+                return r.ParentHeight() - r.Top() - ((1f - r.PivotY()) * r.Height());
 
             return (r.anchorMin.y * r.ParentHeight()) + r.AnchorPosY();
         }
@@ -1453,7 +1453,7 @@ namespace Assets.Scripts.Unity
         {
             VAnchors vertical = r.VAnchor();
             if(vertical == VAnchors.Stretch) 
-                r.Top(y - (r.PivotY() * r.Height()));
+                r.Top(r.ParentHeight() - y - ((1f - r.PivotY()) * r.Height()));
             else
                 r.AnchorPosY(y - (r.anchorMin.y * r.ParentHeight()));
         }
@@ -1716,7 +1716,7 @@ namespace Assets.Scripts.Unity
             float right = r.Right();
             float top = r.Top();
             callback(r);
-            r.FromRight(right);
+            r.Right(right);
             r.Top(top);
         }
 
@@ -1735,7 +1735,7 @@ namespace Assets.Scripts.Unity
             float bottom = r.Bottom();
             callback(r);
             r.Left(left);
-            r.FromBottom(bottom);
+            r.Bottom(bottom);
         }
 
         /// <summary>
@@ -1752,8 +1752,8 @@ namespace Assets.Scripts.Unity
             float right = r.Right();
             float bottom = r.Bottom();
             callback(r);
-            r.FromRight(right);
-            r.FromBottom(bottom);
+            r.Right(right);
+            r.Bottom(bottom);
         }
 
         /// <summary>
@@ -1789,7 +1789,7 @@ namespace Assets.Scripts.Unity
             float bottom = r.Bottom();
             callback(r);
             r.Center(center);
-            r.FromBottom(bottom);
+            r.Bottom(bottom);
         }
 
         /// <summary>

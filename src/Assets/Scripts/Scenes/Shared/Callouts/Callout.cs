@@ -15,6 +15,7 @@ namespace Assets.Scripts.Scenes.Shared.Callouts
         public uiFitTextContainer fitText;
         public CalloutOptions options;
         bool hiding = false;
+        bool flipping = false;
         public bool destroyWhenHide = true;
 
         public void Show(string message)
@@ -62,11 +63,13 @@ namespace Assets.Scripts.Scenes.Shared.Callouts
             var rt = GetComponent<RectTransform>();
             var bound = ExRectTransformCanvasGetter.CanvasBound(rt, ExRectTransform.Bound(rt));
 
-            if (bound.yMin < 0)
+            if (bound.yMin < 0 && !flipping)
             {
                 options.Alignment = Flip(options.Alignment);
 
+                flipping = true;
                 Apply();
+                flipping = false;
             }
         }
 
@@ -280,7 +283,7 @@ namespace Assets.Scripts.Scenes.Shared.Callouts
         {
             switch (options.Alignment)
             {
-                case CalloutAlignments.MiddleCenter: return 0.5f;
+                case CalloutAlignments.MiddleCenter: case CalloutAlignments.TopCenter: case CalloutAlignments.BottomCenter: return 0.5f;
                 case CalloutAlignments.TopLeft: case CalloutAlignments.BottomLeft: return 0;
                 case CalloutAlignments.TopRight: case CalloutAlignments.BottomRight: return 1;
                 default: return 0;
@@ -292,8 +295,8 @@ namespace Assets.Scripts.Scenes.Shared.Callouts
             switch (options.Alignment)
             {
                 case CalloutAlignments.MiddleCenter: return 0.5f;
-                case CalloutAlignments.TopLeft: case CalloutAlignments.TopRight: return 0;
-                case CalloutAlignments.BottomLeft: case CalloutAlignments.BottomRight: return 1;
+                case CalloutAlignments.TopLeft: case CalloutAlignments.TopCenter: case CalloutAlignments.TopRight: return 0;
+                case CalloutAlignments.BottomLeft: case CalloutAlignments.BottomCenter: case CalloutAlignments.BottomRight: return 1;
                 default: return 0;
             }
         }

@@ -26,7 +26,7 @@ namespace Assets.Scripts.Scenes.Shared.Layouts
         private RectTransform scrollRectContent;
 
 
-        private Page page = new Page();
+        private Page page = null;
 
         public void Init(
             ScrollRect scrollRect,

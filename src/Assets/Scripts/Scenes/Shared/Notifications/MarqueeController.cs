@@ -116,7 +116,7 @@ namespace Assets.Scripts.Scenes.Shared.Notifications
                 this.gameObject.SetActive(false);
                 this.Resume(this.posY, WIDTH_PREFERRED);
             }
-            else
+            else if (!this.movingTransition)
             {
                 this.currentCoroutine = StartCoroutine(Process());
             }

@@ -86,9 +86,9 @@ namespace Assets.Scripts.Scenes.Shared.Notifications
 			item.gameObject.FadeOut(0.25f, null, 0f, () => Destroy(item.gameObject));
 			for (var i = 0; i < index; i++)
 			{
-				var rect = item.GetComponent<RectTransform>();
-				item.gameObject.MoveTo(rect.AnchorPos().AddY(oldSpace + itemSpacing), 0.25f);
-				item.gameObject.FadeTo((i + max - items.Count) / max, 0.25f);
+				var rect = items[i].GetComponent<RectTransform>();
+				items[i].gameObject.MoveTo(rect.AnchorPos().AddY(-(oldSpace + itemSpacing)), 0.25f);
+				items[i].gameObject.FadeTo((float)(i + max - items.Count) / max, 0.25f);
 			}
 		}
 

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
                 OnShowingTab(this.selectedIndex);
             if (!singlePanel && selectedIndex >= 0 && selectedIndex < panels.Length)
                 ShowPanel(panels[selectedIndex], oldIndex, selectedIndex);
-            else if (panels.Length > 0)
+            else if (singlePanel && panels.Length > 0)
                 ShowPanel(panels[0], oldIndex, selectedIndex);
             oldIndex = selectedIndex;
         }
