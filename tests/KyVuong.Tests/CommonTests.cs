@@ -1,10 +1,18 @@
 using System;
+using System.Collections.Generic;
+using System.Threading;
 using Assets.Scripts;
 using Assets.Scripts.Common;
 using Assets.Scripts.Common.Extensions;
+using Assets.Scripts.Scenes.Shared;
+using Assets.Scripts.Scenes.Shared.Callouts;
 using Assets.Scripts.Scenes.Shared.Dialogs;
+using Assets.Scripts.Scenes.Shared.Layouts;
+using Assets.Scripts.Scenes.Shared.Tabs;
 using Assets.Scripts.Scenes.Login;
+using Assets.Scripts.Unity;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -94,6 +102,172 @@ namespace KyVuong.Tests
             Assert.Equal("Elo: 1.650", Globals.Formats.FullElo(1650));
             Assert.Equal("Chuyên nghiệp", Globals.Formats.EloRank(1650));
             Assert.Equal("CN", Globals.Formats.EloRank(1650, false));
+        }
+
+        // ---- shared UI parts: the count-down timer, the rect helpers, the callout, tabs, the optimized list, swipes ----
+
+        [Fact]
+        public void ACountDownTimerCountsFromWhenItIsSetAndRestarted()
+        {
+            int timeouts = 0;
+            var timer = new CountDownTimer<object>(null, (target, remain, total) => { }, () => timeouts++);
+
+            timer.SetTime(TimeSpan.FromSeconds(60), true);
+            timer.Update();
+            Assert.Equal(0, timeouts);
+
+            // paused it keeps what was left; running it counts down
+            timer.Pause();
+            var paused = timer.GetRemain();
+            Thread.Sleep(50);
+            Assert.Equal(paused, timer.GetRemain());
+            timer.Resume();
+            Thread.Sleep(50);
+            Assert.True(timer.GetRemain() < paused);
+
+            // timed out, restarted while running, it counts its whole time again and times out again
+            timer.SetTime(TimeSpan.FromMilliseconds(100), true);
+            Thread.Sleep(300);
+            timer.Update();
+            Assert.Equal(1, timeouts);
+            timer.Restart();
+            Assert.True(timer.GetRemain() > TimeSpan.Zero);
+            Thread.Sleep(300);
+            timer.Update();
+            Assert.Equal(2, timeouts);
+
+            timer.SetTime(TimeSpan.FromMilliseconds(100), true);
+            Thread.Sleep(300);
+            timer.Update();
+            Assert.Equal(3, timeouts);
+        }
+
+        static RectTransform Rect(string name, Transform parent, float width, float height)
+        {
+            var rect = (RectTransform)new GameObject(name).transform;
+            rect.SetParent(parent, false);
+            rect.sizeDelta = new Vector2(width, height);
+            return rect;
+        }
+
+        [Fact]
+        public void RectEdgesAndPivotReadAsTheyAreSet()
+        {
+            var parent = Rect("parent", null, 400, 300);
+            try
+            {
+                // a popup's top right corner at its target's bottom right one, as a menu opens
+                var target = Rect("target", parent, 100, 40);
+                var popup = Rect("popup", parent, 80, 60);
+                popup.Pos(Anchors.TopRight, Anchors.BottomRight, target);
+                Assert.Equal(target.Left() + 100, popup.Left() + 80);
+                Assert.Equal(target.Top() + 40, popup.Top());
+
+                // the pivot of a rect stretched from 20 above the bottom to 50 below the top, at its top edge
+                var stretched = Rect("stretched", parent, 100, 0);
+                stretched.pivot = new Vector2(0.5f, 1f);
+                stretched.VAnchor(VAnchors.Stretch);
+                stretched.offsetMin = new Vector2(stretched.offsetMin.x, 20);
+                stretched.offsetMax = new Vector2(stretched.offsetMax.x, -50);
+                Assert.Equal(250f, stretched.PivotPosY());
+                stretched.PivotPosY(200);
+                Assert.Equal(100f, stretched.Top());
+                Assert.Equal(200f, stretched.PivotPosY());
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(parent.gameObject);
+            }
+        }
+
+        [Fact]
+        public void ACalloutCentredOnItsTargetOrAboveOrBelowIt()
+        {
+            var canvas = Rect("canvas", null, 640, 1136);
+            try
+            {
+                var callout = new GameObject("callout").AddComponent<Callout>();
+                callout.transform.SetParent(canvas, false);
+                var button = Rect("button", canvas, 200, 40);
+                var rt = callout.GetComponent<RectTransform>();
+
+                // on a button at the top of the screen it runs past the top, as it would flipped
+                button.TopLeft(0, 100);
+                callout.Show(new CalloutOptions { Target = button, Message = "Đã lưu.", Alignment = CalloutAlignments.MiddleCenter, Duration = 0 });
+                Assert.Equal(20f, rt.Middle());
+                Assert.Equal(200f, rt.Center());
+
+                // centred below or above its target, it turns about its middle
+                button.TopLeft(500, 100);
+                callout.Show(new CalloutOptions { Target = button, Message = "Đã lưu.", Alignment = CalloutAlignments.TopCenter, Duration = 0 });
+                Assert.Equal(new Vector2(0.5f, 0f), rt.pivot);
+                callout.Show(new CalloutOptions { Target = button, Message = "Đã lưu.", Alignment = CalloutAlignments.BottomCenter, Duration = 0 });
+                Assert.Equal(new Vector2(0.5f, 1f), rt.pivot);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(canvas.gameObject);
+            }
+        }
+
+        [Fact]
+        public void NoTabHidesEveryPanel()
+        {
+            var bar = new GameObject("tabs").AddComponent<TabBase>();
+            try
+            {
+                bar.tabs = new[] { new GameObject("tab1").AddComponent<Button>(), new GameObject("tab2").AddComponent<Button>() };
+                bar.panels = new[] { new GameObject("panel1"), new GameObject("panel2") };
+                bar.InitTab(0);
+                Assert.True(bar.panels[0].activeSelf);
+                bar.NoTab();
+                Assert.False(bar.panels[0].activeSelf);
+                Assert.False(bar.panels[1].activeSelf);
+            }
+            finally
+            {
+                foreach (var tab in bar.tabs) UnityEngine.Object.DestroyImmediate(tab.gameObject);
+                foreach (var panel in bar.panels) UnityEngine.Object.DestroyImmediate(panel);
+                UnityEngine.Object.DestroyImmediate(bar.gameObject);
+            }
+        }
+
+        [Fact]
+        public void AListOfOneItemShowsItWhenScrolled()
+        {
+            var scroll = new GameObject("list").AddComponent<ScrollRect>();
+            try
+            {
+                var tile = Rect("tile", scroll.content, 100, 50);
+                var bound = new List<int>();
+                new OptimizedLayout().Init(scroll, new List<RectTransform> { tile }, (item, index) => bound.Add(index),
+                    countFunc: () => 1, sizeFunc: () => 6, posFunc: index => new Vector2(0, index * 50), indexFunc: y => 0);
+                scroll.normalizedPosition = new Vector2(0f, 0.5f);
+                Assert.Equal(new[] { 0 }, bound);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(scroll.gameObject);
+            }
+        }
+
+        [Fact]
+        public void AnUpwardSwipeThatDriftsSidewaysIsUp()
+        {
+            var swiper = new GameObject("swiper").AddComponent<SwipeDetector>();
+            try
+            {
+                var swiped = new List<SwipeDirection>();
+                swiper.Swiped += direction => swiped.Add(direction);
+                swiper.OnBeginDrag(new PointerEventData(EventSystem.current) { position = new Vector2(100, 900) });
+                swiper.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(20, 100) });
+                swiper.OnEndDrag(new PointerEventData(EventSystem.current) { position = new Vector2(120, 1000), pointerDrag = swiper.gameObject });
+                Assert.Equal(new[] { SwipeDirection.Up }, swiped);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(swiper.gameObject);
+            }
         }
     }
 }

@@ -24,6 +24,28 @@ namespace KyVuong.Tests
         }
 
         [Fact]
+        public void ANoticeWaitsWhileTheOneBeforeScrolls()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                game.Register("an", "secret1");
+                game.Server.Operator("notify Tối nay có giải đấu");
+                Assert.True(game.WaitFor("marquee-notice(Clone)/txtContent Tối nay có giải đấu"));
+                var text = RootScene.Active.marquee.txtContent.rectTransform;
+                Assert.True(Game.Run(() => text.anchoredPosition.x < 400));
+                var x = text.anchoredPosition.x;
+
+                // the first scrolls on (it is not started again) and the second waits its turn
+                game.Server.Operator("notify Giải đấu bắt đầu lúc 20 giờ");
+                Game.Run(() => false, 0.3);
+                Assert.True(text.anchoredPosition.x < x);
+                Assert.True(game.Shows("marquee-notice(Clone)/txtContent Tối nay có giải đấu"));
+                Assert.True(game.WaitFor("marquee-notice(Clone)/txtContent Giải đấu bắt đầu lúc 20 giờ"));
+            }
+        }
+
+        [Fact]
         public void MaintenanceMoneyNewEventsAndAResetAreTold()
         {
             using (var game = new Game())
