@@ -117,6 +117,20 @@ namespace KyVuong.Tests
         }
 
         /// <summary>
+        /// From the main hall, a Facebook account makes its linked login (the account dialog's change-profile panel).
+        /// </summary>
+        public void LinkAccount(string name, string password)
+        {
+            Click("footer/btnOptions");
+            Click("btnProfile");
+            Type("changeProfile/txtUsername", name);
+            Type("changeProfile/txtPassword", password);
+            Type("changeProfile/txtPasswordRetype", password);
+            Click("btnChangeProfile");
+            Assert.True(WaitFor("Tài khoản liên kết đã được tạo thành công."));
+        }
+
+        /// <summary>
         /// Whether a line of the screen contains the text.
         /// </summary>
         public bool Shows(string text)

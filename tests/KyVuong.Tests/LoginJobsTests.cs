@@ -190,13 +190,7 @@ namespace KyVuong.Tests
                 Assert.True(game.WaitFor("lblUserName fb_"));
                 var facebookId = Globals.App.User.Username.Substring(3);
 
-                game.Click("footer/btnOptions");
-                game.Click("btnProfile");
-                game.Type("changeProfile/txtUsername", "binh");
-                game.Type("changeProfile/txtPassword", "linked1");
-                game.Type("changeProfile/txtPasswordRetype", "linked1");
-                game.Click("btnChangeProfile");
-                Assert.True(game.WaitFor("Tài khoản liên kết đã được tạo thành công."));
+                game.LinkAccount("binh", "linked1");
                 Assert.True(game.Shows("lblUserName binh"));
 
                 game.LogOut();

@@ -87,13 +87,7 @@ namespace KyVuong.Tests
                     Assert.True(Game.Run(() => Game.Shown(SceneIds.MainHall) && board == null));
 
                     // the Facebook account takes the name binh
-                    game.Click("footer/btnOptions");
-                    game.Click("btnProfile");
-                    game.Type("changeProfile/txtUsername", "binh");
-                    game.Type("changeProfile/txtPassword", "linked1");
-                    game.Type("changeProfile/txtPasswordRetype", "linked1");
-                    game.Click("btnChangeProfile");
-                    Assert.True(game.WaitFor("Tài khoản liên kết đã được tạo thành công."));
+                    game.LinkAccount("binh", "linked1");
                     Assert.True(game.Shows("MainHallController/lblUserName binh"));
                     Assert.StartsWith("fb_", board.text);
                     Assert.StartsWith("fb_", hall.text);
