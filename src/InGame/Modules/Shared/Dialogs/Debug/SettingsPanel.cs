@@ -124,9 +124,10 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs.Debug
             txtAccount4.text = Globals.Settings.DebugAccount4;
             txtAccount5.text = Globals.Settings.DebugAccount5;
             
-            btnUseServer1.Text(txtServerIP1.text == Globals.Settings.ServerIP || txtServerIP1.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
-            btnUseServer2.Text(txtServerIP2.text == Globals.Settings.ServerIP || txtServerIP2.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
-            btnUseServer3.Text(txtServerIP3.text == Globals.Settings.ServerIP || txtServerIP3.text == Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort ? "Active" : "Use");
+            var serverWithPort = Globals.Settings.ServerIP + ":" + Globals.Settings.ServerPort;
+            btnUseServer1.Text(txtServerIP1.text == Globals.Settings.ServerIP || txtServerIP1.text == serverWithPort ? "Active" : "Use");
+            btnUseServer2.Text(txtServerIP2.text == Globals.Settings.ServerIP || txtServerIP2.text == serverWithPort ? "Active" : "Use");
+            btnUseServer3.Text(txtServerIP3.text == Globals.Settings.ServerIP || txtServerIP3.text == serverWithPort ? "Active" : "Use");
         }
         public void Save()
         {
