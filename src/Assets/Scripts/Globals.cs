@@ -14,8 +14,8 @@ using Logics = Assets.Scripts.API.Logics;
 using JSON = Assets.Scripts.Common.JSON;
 using Versions = Assets.Scripts.Common.Versions;
 
-using Threads = Assets.Scripts.API;
-using InEvents = Assets.Scripts.Scenes.Shared.EventProcessors;
+using API = Assets.Scripts.API;
+using EventProcessors = Assets.Scripts.Scenes.Shared.EventProcessors;
 using Callouts = Assets.Scripts.Scenes.Shared.Callouts;
 using Scenes = Assets.Scripts.Scenes;
 using SceneIds = Assets.Scripts.Scenes.Shared.SceneIds;
@@ -170,7 +170,7 @@ namespace Assets.Scripts
 
             public event Action<int> BonusPercentChanged;
 
-            public void RaiseBonusPercentChaned(int percent)
+            public void RaiseBonusPercentChanged(int percent)
             {
                 BonusPercentChanged.Raise(percent);
             }
@@ -229,8 +229,8 @@ namespace Assets.Scripts
 
             public ShoppingLookupItem GetAvatar(byte id)
             {
-                var obj = avatars.FirstOrDefault(m => m.id == id);
-                return obj ?? GetAvatar(knownItems.DEFAULT_AVATAR);
+                var avatar = avatars.FirstOrDefault(m => m.id == id);
+                return avatar ?? GetAvatar(knownItems.DEFAULT_AVATAR);
             }
 
             public ShoppingLookupItem[] GetFreeAvatars()
@@ -250,8 +250,8 @@ namespace Assets.Scripts
 
             public Sprite GetWandImage(byte id)
             {
-                var obj = GetWand(id);
-                return obj != null ? obj.value : null;
+                var wand = GetWand(id);
+                return wand != null ? wand.value : null;
             }
 
             public TrophyLookupItem GetTrophy(Logics.AchievementLogics.TrophyTypes id)
@@ -261,8 +261,8 @@ namespace Assets.Scripts
 
             public Sprite GetTrophyImage(Logics.AchievementLogics.TrophyTypes type, byte id)
             {
-                var obj = trophies.FirstOrDefault(m => m.id == type);
-                return obj == null ? null : obj.GetLevelImage(id);
+                var trophy = trophies.FirstOrDefault(m => m.id == type);
+                return trophy == null ? null : trophy.GetLevelImage(id);
             }
 
             public AudioClip GetMusic(string name)
@@ -272,28 +272,28 @@ namespace Assets.Scripts
 
             public void UpdateTrophies()
             {
-                foreach (var obj in Globals.Settings.TrophiesInfo)
+                foreach (var info in Globals.Settings.TrophiesInfo)
                 {
-                    var item = trophies.FirstOrDefault(r => (byte)r.id == obj.Id);
+                    var item = trophies.FirstOrDefault(r => (byte)r.id == info.Id);
                     if (item != null)
                     {
-                        item.name = obj.Name;
-                        item.description = obj.Description;
+                        item.name = info.Name;
+                        item.description = info.Description;
                     }
                 }
             }
 
             public void UpdateItems()
             {
-                foreach (var obj in Globals.Settings.ItemsInfo)
+                foreach (var info in Globals.Settings.ItemsInfo)
                 {
-                    var item = avatars.FirstOrDefault(r => r.id == obj.Id) ?? wands.FirstOrDefault(r => r.id == obj.Id);
+                    var item = avatars.FirstOrDefault(r => r.id == info.Id) ?? wands.FirstOrDefault(r => r.id == info.Id);
                     if (item != null)
                     {
-                        item.name = obj.Name;
-                        item.description = obj.Description;
-                        item.price = obj.Price;
-                        item.duration = obj.Days;
+                        item.name = info.Name;
+                        item.description = info.Description;
+                        item.price = info.Price;
+                        item.duration = info.Days;
                     }
                 }
             }
@@ -697,17 +697,17 @@ namespace Assets.Scripts
                         
                     // ItemInfo List
                     case ServerKeys.itemsinfo:
-                        return JSON.mJson.Deserialize<Threads.ServerData.ItemInfo>(value);
+                        return JSON.mJson.Deserialize<API.ServerData.ItemInfo>(value);
 
                     // TrophyInfo List
                     case ServerKeys.trophiesinfo:
-                        return JSON.mJson.Deserialize<Threads.ServerData.TrophyInfo>(value);
+                        return JSON.mJson.Deserialize<API.ServerData.TrophyInfo>(value);
                         
                     // TheCaoRates
                     case ServerKeys.thecaovmsrates:
                     case ServerKeys.thecaovnprates:
                     case ServerKeys.thecaovterates:
-                        return JSON.mJson.Deserialize<Threads.ServerData.TheCaoRate>(value);
+                        return JSON.mJson.Deserialize<API.ServerData.TheCaoRate>(value);
                         
                     default:
                         return value;
@@ -1208,18 +1208,18 @@ namespace Assets.Scripts
             // TROPHIES
             // ============================================
 
-            public List<Threads.ServerData.TrophyInfo> TrophiesInfo
+            public List<API.ServerData.TrophyInfo> TrophiesInfo
             {
                 get { return GetList(ServerKeys.trophiesinfo, GetDefaultTrophiesInfo()); }
                 set { Set(ServerKeys.trophiesinfo, value); }
             }
 
-            private List<Threads.ServerData.TrophyInfo> GetDefaultTrophiesInfo()
+            private List<API.ServerData.TrophyInfo> GetDefaultTrophiesInfo()
             {
-                var result = new List<Threads.ServerData.TrophyInfo>();
-                result.Add(new Threads.ServerData.TrophyInfo { Id = 1, Name = "Thần tốc", Description = "Danh hiệu vinh danh những trận thắng nhanh dưới 3 phút." });
-                result.Add(new Threads.ServerData.TrophyInfo { Id = 0, Name = "Thần tài", Description = "Danh hiệu vinh danh những trận thắng lớn trên 100.000 lượng." });
-                result.Add(new Threads.ServerData.TrophyInfo { Id = 2, Name = "Trảm tướng", Description = "Danh hiệu vinh danh những trận thắng trước cao thủ hơn điểm Elo." });
+                var result = new List<API.ServerData.TrophyInfo>();
+                result.Add(new API.ServerData.TrophyInfo { Id = 1, Name = "Thần tốc", Description = "Danh hiệu vinh danh những trận thắng nhanh dưới 3 phút." });
+                result.Add(new API.ServerData.TrophyInfo { Id = 0, Name = "Thần tài", Description = "Danh hiệu vinh danh những trận thắng lớn trên 100.000 lượng." });
+                result.Add(new API.ServerData.TrophyInfo { Id = 2, Name = "Trảm tướng", Description = "Danh hiệu vinh danh những trận thắng trước cao thủ hơn điểm Elo." });
                 return result;
             }
 
@@ -1227,41 +1227,41 @@ namespace Assets.Scripts
             // ITEMS
             // ============================================
 
-            public List<Threads.ServerData.ItemInfo> ItemsInfo
+            public List<API.ServerData.ItemInfo> ItemsInfo
             {
                 get { return GetList(ServerKeys.itemsinfo, GetDefaultItemsInfo()); }
                 set { Set(ServerKeys.itemsinfo, value); }
             }
 
-            private List<Threads.ServerData.ItemInfo> GetDefaultItemsInfo()
+            private List<API.ServerData.ItemInfo> GetDefaultItemsInfo()
             {
-                var result = new List<Threads.ServerData.ItemInfo>();
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 0, Name = "Tuyệt thế giai nhân", Description = "Phần thưởng dành cho người nạp tiền nhiều nhất", Days = 7, Price = -1 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 1, Name = "Kỳ vương", Description = "Phần thưởng dành cho người thắng nhiều tiền nhất", Days = 7, Price = -1 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 2, Name = "Kiều nữ", Description = string.Empty, Days = -1, Price = 0 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 3, Name = "Tửu quỷ", Description = string.Empty, Days = -1, Price = 0 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 4, Name = "Quân sư quạt mo", Description = string.Empty, Days = -1, Price = 0 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 5, Name = "Mỹ nhân", Description = string.Empty, Days = 10, Price = 5000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 6, Name = "Lãng tử", Description = string.Empty, Days = 10, Price = 5000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 7, Name = "Hổ tướng", Description = string.Empty, Days = 10, Price = 10000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 8, Name = "Dị nhân", Description = string.Empty, Days = 10, Price = 50000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 9, Name = "Chống đuổi", Description = "Bảo vệ bạn không bị chủ bàn đuổi khỏi bàn", Days = 7, Price = 20000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 10, Name = "Cấm luận cờ", Description = "Không cho phép người xem luận về ván cờ bạn đang chơi", Days = 7, Price = 20000 });
-                result.Add(new Threads.ServerData.ItemInfo() { Id = 11, Name = "Luận cờ", Description = "Cho phép bạn bình luận về ván cờ đang xem", Days = 7, Price = 20000 });
+                var result = new List<API.ServerData.ItemInfo>();
+                result.Add(new API.ServerData.ItemInfo() { Id = 0, Name = "Tuyệt thế giai nhân", Description = "Phần thưởng dành cho người nạp tiền nhiều nhất", Days = 7, Price = -1 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 1, Name = "Kỳ vương", Description = "Phần thưởng dành cho người thắng nhiều tiền nhất", Days = 7, Price = -1 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 2, Name = "Kiều nữ", Description = string.Empty, Days = -1, Price = 0 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 3, Name = "Tửu quỷ", Description = string.Empty, Days = -1, Price = 0 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 4, Name = "Quân sư quạt mo", Description = string.Empty, Days = -1, Price = 0 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 5, Name = "Mỹ nhân", Description = string.Empty, Days = 10, Price = 5000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 6, Name = "Lãng tử", Description = string.Empty, Days = 10, Price = 5000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 7, Name = "Hổ tướng", Description = string.Empty, Days = 10, Price = 10000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 8, Name = "Dị nhân", Description = string.Empty, Days = 10, Price = 50000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 9, Name = "Chống đuổi", Description = "Bảo vệ bạn không bị chủ bàn đuổi khỏi bàn", Days = 7, Price = 20000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 10, Name = "Cấm luận cờ", Description = "Không cho phép người xem luận về ván cờ bạn đang chơi", Days = 7, Price = 20000 });
+                result.Add(new API.ServerData.ItemInfo() { Id = 11, Name = "Luận cờ", Description = "Cho phép bạn bình luận về ván cờ đang xem", Days = 7, Price = 20000 });
 
                 return result;
             }
 
-            public void UpdateItems(Threads.ServerData.ShoppingItemInfoData[] data)
+            public void UpdateItems(API.ServerData.ShoppingItemInfoData[] data)
             {
                 var items = ItemsInfo;
-                foreach (var obj in data)
+                foreach (var itemData in data)
                 {
-                    var item = items.FirstOrDefault(m => m.Id == obj.ID);
+                    var item = items.FirstOrDefault(m => m.Id == itemData.ID);
                     if (item != null)
                     {
-                        item.Days = obj.DaysToLive;
-                        item.Price = obj.Price;
+                        item.Days = itemData.DaysToLive;
+                        item.Price = itemData.Price;
                     }
                 }
                 ItemsInfo = items;
@@ -1387,7 +1387,7 @@ namespace Assets.Scripts
             // Money Card Change Rates
             // ============================================
 
-            public List<Threads.ServerData.TheCaoRate> GetTheCaoRates(Enums.TelecomProviders provider)
+            public List<API.ServerData.TheCaoRate> GetTheCaoRates(Enums.TelecomProviders provider)
             {
                 switch (provider)
                 {
@@ -1405,16 +1405,16 @@ namespace Assets.Scripts
             // 80dk100k - tỷ lệ đổi 3.5%
             // 150dk200k - tỷ lệ đổi 4.5%
             // 350dk500k - tỷ lệ đổi 5.5%
-            private List<Threads.ServerData.TheCaoRate> TheCaoVMSDefaultRates()
+            private List<API.ServerData.TheCaoRate> TheCaoVMSDefaultRates()
             {
-                return new List<Threads.ServerData.TheCaoRate>
+                return new List<API.ServerData.TheCaoRate>
                 {
-                    new Threads.ServerData.TheCaoRate { Amount = 10000, Rate = 3f },
-                    new Threads.ServerData.TheCaoRate { Amount = 20000, Rate = 3f },
-                    new Threads.ServerData.TheCaoRate { Amount = 50000, Rate = 3f },
-                    new Threads.ServerData.TheCaoRate { Amount = 100000, Rate = 3.5f },
-                    new Threads.ServerData.TheCaoRate { Amount = 200000, Rate = 4.5f },
-                    new Threads.ServerData.TheCaoRate { Amount = 500000, Rate = 5.5f }
+                    new API.ServerData.TheCaoRate { Amount = 10000, Rate = 3f },
+                    new API.ServerData.TheCaoRate { Amount = 20000, Rate = 3f },
+                    new API.ServerData.TheCaoRate { Amount = 50000, Rate = 3f },
+                    new API.ServerData.TheCaoRate { Amount = 100000, Rate = 3.5f },
+                    new API.ServerData.TheCaoRate { Amount = 200000, Rate = 4.5f },
+                    new API.ServerData.TheCaoRate { Amount = 500000, Rate = 5.5f }
                 };
             }
 
@@ -1425,7 +1425,7 @@ namespace Assets.Scripts
             // 80dk100k - tỷ lệ đổi 3.5%
             // 150dk200k - tỷ lệ đổi 4.5%
             // 350dk500k - tỷ lệ đổi 5.5%
-            private List<Threads.ServerData.TheCaoRate> TheCaoVNPDefaultRates()
+            private List<API.ServerData.TheCaoRate> TheCaoVNPDefaultRates()
             {
                 return TheCaoVMSDefaultRates();
             }
@@ -1437,16 +1437,16 @@ namespace Assets.Scripts
             // 80dk100k - tỷ lệ đổi 3%
             // 150dk200k - tỷ lệ đổi 4%
             // 350dk500k - tỷ lệ đổi 5%
-            private List<Threads.ServerData.TheCaoRate> TheCaoVTEDefaultRates()
+            private List<API.ServerData.TheCaoRate> TheCaoVTEDefaultRates()
             {
-                return new List<Threads.ServerData.TheCaoRate>
+                return new List<API.ServerData.TheCaoRate>
                 {
-                    new Threads.ServerData.TheCaoRate { Amount = 10000, Rate = 2.5f },
-                    new Threads.ServerData.TheCaoRate { Amount = 20000, Rate = 2.5f },
-                    new Threads.ServerData.TheCaoRate { Amount = 50000, Rate = 2.5f },
-                    new Threads.ServerData.TheCaoRate { Amount = 100000, Rate = 3f },
-                    new Threads.ServerData.TheCaoRate { Amount = 200000, Rate = 4f },
-                    new Threads.ServerData.TheCaoRate { Amount = 500000, Rate = 5f }
+                    new API.ServerData.TheCaoRate { Amount = 10000, Rate = 2.5f },
+                    new API.ServerData.TheCaoRate { Amount = 20000, Rate = 2.5f },
+                    new API.ServerData.TheCaoRate { Amount = 50000, Rate = 2.5f },
+                    new API.ServerData.TheCaoRate { Amount = 100000, Rate = 3f },
+                    new API.ServerData.TheCaoRate { Amount = 200000, Rate = 4f },
+                    new API.ServerData.TheCaoRate { Amount = 500000, Rate = 5f }
                 };
             }
 
@@ -1457,16 +1457,16 @@ namespace Assets.Scripts
             // 80dk - tỷ lệ đổi 1%
             // 150dk - tỷ lệ đổi 1%
             // 350dk - tỷ lệ đổi 1%    
-            private List<Threads.ServerData.TheCaoRate> TheCaoDefaultRates()
+            private List<API.ServerData.TheCaoRate> TheCaoDefaultRates()
             {
-                return new List<Threads.ServerData.TheCaoRate>
+                return new List<API.ServerData.TheCaoRate>
                 {
-                    new Threads.ServerData.TheCaoRate { Amount = 10000, Rate = 1f },
-                    new Threads.ServerData.TheCaoRate { Amount = 20000, Rate = 1f },
-                    new Threads.ServerData.TheCaoRate { Amount = 50000, Rate = 1f },
-                    new Threads.ServerData.TheCaoRate { Amount = 100000, Rate = 1f },
-                    new Threads.ServerData.TheCaoRate { Amount = 200000, Rate = 1f },
-                    new Threads.ServerData.TheCaoRate { Amount = 500000, Rate = 1f }
+                    new API.ServerData.TheCaoRate { Amount = 10000, Rate = 1f },
+                    new API.ServerData.TheCaoRate { Amount = 20000, Rate = 1f },
+                    new API.ServerData.TheCaoRate { Amount = 50000, Rate = 1f },
+                    new API.ServerData.TheCaoRate { Amount = 100000, Rate = 1f },
+                    new API.ServerData.TheCaoRate { Amount = 200000, Rate = 1f },
+                    new API.ServerData.TheCaoRate { Amount = 500000, Rate = 1f }
                 };
             }
         }
@@ -1485,13 +1485,13 @@ namespace Assets.Scripts
                 }
             }
 
-            public Threads.ApiClient Client { get; private set; }
+            public API.ApiClient Client { get; private set; }
             
-            public Threads.ApiThreadIn In { get; private set; }
+            public API.ApiThreadIn In { get; private set; }
             
-            public Threads.ApiThreadOut Out { get; private set; }
+            public API.ApiThreadOut Out { get; private set; }
             
-            public InEvents.OutEventProcessor OutEvents { get; private set; }
+            public EventProcessors.OutEventProcessor OutEvents { get; private set; }
             
             public int ReconnectCount { get; set; }
             
@@ -1501,13 +1501,13 @@ namespace Assets.Scripts
 
             public NetworkManager()
             {
-                In = new Threads.ApiThreadIn();
-                Out = new Threads.ApiThreadOut();
-                OutEvents = new InEvents.OutEventProcessor();
+                In = new API.ApiThreadIn();
+                Out = new API.ApiThreadOut();
+                OutEvents = new EventProcessors.OutEventProcessor();
 
                 In.Completed += () =>
                 {
-                    if (In.Status == Threads.ApiThreadIn.ThreadStatus.ClosedByError)
+                    if (In.Status == API.ApiThreadIn.ThreadStatus.ClosedByError)
                     {
                         OutEvents.ForceLogin("Mất kết nối đến máy chủ. Vui lòng đăng nhập lại.");
                     }
@@ -1529,7 +1529,7 @@ namespace Assets.Scripts
                 Debug.Log("START NETWORK");
                 StopNetwork();
 
-                Client = new Threads.ApiClient(clientIndex);
+                Client = new API.ApiClient(clientIndex);
                 Client.Connect(Globals.Settings.ServerIP, Globals.Settings.ServerPort, client =>
                 {
                     if (clientIndex == client.ClientIndex)
@@ -1596,7 +1596,7 @@ namespace Assets.Scripts
 
             public bool IsPaused { get; set; }
 
-            public void Login(Threads.ServerData.LoginData data)
+            public void Login(API.ServerData.LoginData data)
             {
                 Globals.Settings.NeverLogin = false;
                 User = new UserInfo(data);
@@ -1611,12 +1611,12 @@ namespace Assets.Scripts
 
             public class UserInfo
             {
-                public UserInfo(Threads.ServerData.LoginData data)
+                public UserInfo(API.ServerData.LoginData data)
                 {
                     Data = data;
                 }
                 
-                public Threads.ServerData.RateAppContent RateAppContent { get; set; }
+                public API.ServerData.RateAppContent RateAppContent { get; set; }
 
                 public string Username
                 {
@@ -1661,7 +1661,7 @@ namespace Assets.Scripts
                     }
                 }
 
-                public Threads.ServerData.LoginData Data { get; set; }
+                public API.ServerData.LoginData Data { get; set; }
 
                 public int EloCoTuong
                 {
@@ -1721,7 +1721,7 @@ namespace Assets.Scripts
                 public void UpdateBonusPercent(int value)
                 {
                     bonusPercent = value;
-                    Globals.events.RaiseBonusPercentChaned(value);
+                    Globals.events.RaiseBonusPercentChanged(value);
 
                     // round to hour
                     var now = DateTime.Now;

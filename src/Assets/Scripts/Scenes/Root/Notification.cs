@@ -19,8 +19,7 @@ namespace Assets.Scripts.Scenes.Root
 
         public void SetPos(float y)
         {
-            RectTransform rt = GetComponent<RectTransform>();
-            rt.AnchorPosY(y);
+            GetComponent<RectTransform>().AnchorPosY(y);
         }
 
         public void Show(ToastOptions options)
@@ -44,11 +43,10 @@ namespace Assets.Scripts.Scenes.Root
         {
             Transitions.FadeIn(gameObject, 0.25f);
             yield return new WaitForSeconds(waitTime);
-            var hideAction = new Action(() =>
+            Transitions.FadeOut(gameObject, 0.25f, null, 0f, () =>
             {
                 this.Hide();
-            });
-            Transitions.FadeOut(gameObject, 0.25f, null, 0f, hideAction, false);
+            }, false);
         }
     }
 }

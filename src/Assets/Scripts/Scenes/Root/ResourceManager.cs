@@ -31,7 +31,7 @@ namespace Assets.Scripts.Scenes.Root
 
         public T Acquire<T>(string name) where T : UnityEngine.Object
         {
-            return (T)(object)Acquire(name);
+            return (T)Acquire(name);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Assets.Scripts.Scenes.Root
 
         public void Acquire<T>(string name, Action<T> callback) where T : UnityEngine.Object
         {
-            Acquire(name, (data) => { callback.Raise((T)(object)data); });
+            Acquire(name, (data) => { callback.Raise((T)data); });
         }
 
         public T Create<T>(string name, GameObject target)

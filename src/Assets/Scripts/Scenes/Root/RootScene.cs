@@ -46,24 +46,21 @@ namespace Assets.Scripts.Scenes.Root {
 
         Toast AcquireToast() {
             var prefab = ResourceManager.Active.Acquire<GameObject>("prefabs/callout-toast");
-            var _toast = ExGameObject.Create<Toast>(layers.Notifications, prefab);
-            return _toast;
+            return ExGameObject.Create<Toast>(layers.Notifications, prefab);
         }
 
         public Shared.Loading loading => _loading ?? (_loading = AcquireLoading());
 
         Shared.Loading AcquireLoading() {
             var prefab = ResourceManager.Active.Acquire<GameObject>("prefabs/loading");
-            var _loading = ExGameObject.Create<Shared.Loading>(layers.Loading, prefab);
-            return _loading;
+            return ExGameObject.Create<Shared.Loading>(layers.Loading, prefab);
         }
 
         public MarqueeController marquee => _marquee ?? (_marquee = AcquireMarquee());
 
         MarqueeController AcquireMarquee() {
             var prefab = ResourceManager.Active.Acquire<GameObject>("prefabs/marquee-notice");
-            var _marquee = ExGameObject.Create<MarqueeController>(layers.Marquee, prefab);
-            return _marquee;
+            return ExGameObject.Create<MarqueeController>(layers.Marquee, prefab);
         }
 
         public OutGameSettings settings => _settings ?? (_settings = AcquireSettings());
@@ -79,8 +76,7 @@ namespace Assets.Scripts.Scenes.Root {
 
         SpriteIndexer AcquireSprites() {
             var prefab = ResourceManager.Active.Acquire<GameObject>("prefabs/sprites");
-            var sprites = ExGameObject.Create<SpriteIndexer>(layers.Sprites, prefab);
-            return sprites;
+            return ExGameObject.Create<SpriteIndexer>(layers.Sprites, prefab);
         }
 
         void Awake() {

@@ -6,7 +6,7 @@ namespace Assets.Scripts.Scenes.Root
     public class Toast : MonoBehaviour
     {
         public Callout callout;
-        private const float CANVAS_HEIGHT = 1136;
+        private const float CANVAS_HEIGHT = Globals.CANVAS_HEIGHT;
         private const float DEFAULT_DURATION = 4;
 
         public void Show(string message, float duration = DEFAULT_DURATION)

@@ -5,6 +5,6 @@ namespace Assets.Scripts.Scenes.Root
         public string        Message;
         public float         Duration = 4;
         public float         Y;
-        public ToastAlignments Algiment;
+        public ToastAlignments Alignment;
     }
 }
