@@ -1,5 +1,5 @@
 // Stand-in for the Kỳ Vương game server: the events of the news page (State.EventIds) as each player has them,
-// read or not (Account.ReadEvents), and the admin's pushes of job 63 that the operator's lines send
+// read or not (Account.ReadEvents), and the admin's pushes that the operator's lines send
 // (close MINUTES TEXT, reset, money NAME AMOUNT, event ID).
 using System;
 using System.Collections.Generic;

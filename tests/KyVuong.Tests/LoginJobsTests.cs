@@ -12,7 +12,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The Login screen's jobs (1–11), from the client against the game server stand-in.
+    /// The Login screen's jobs, from the client against the game server stand-in.
     /// </summary>
     public class LoginJobsTests
     {
@@ -108,7 +108,7 @@ namespace KyVuong.Tests
         {
             using (var game = new Game())
             {
-                var device = game.Start();
+                game.Start();
                 game.Register("an", "secret1");
 
                 var account = game.Account("an");
@@ -138,7 +138,7 @@ namespace KyVuong.Tests
         {
             using (var game = new Game())
             {
-                var device = game.Start();
+                game.Start();
                 game.Register("an", "secret1");
                 game.LogOut();
 

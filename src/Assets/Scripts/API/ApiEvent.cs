@@ -172,14 +172,14 @@ namespace Assets.Scripts.API
 			}
         }
 
-        public static void ToStream(BinaryWriter br, object[] data)
+        public static void ToStream(BinaryWriter bw, object[] data)
         {
             foreach (var d in data)
             {
                 if (d == null)
                     continue;
 
-                ApiEvent.ToStream(br, d, d.GetType());
+                ApiEvent.ToStream(bw, d, d.GetType());
             }
         }
 
@@ -249,7 +249,7 @@ namespace Assets.Scripts.API
 
         public static ApiEvent FromPacket(byte[] data, int offset = 0)
         {
-            if (data.Length - offset < 3)
+            if (data.Length - offset < HEADER_LENGTH)
             {
                 return null;
             }
@@ -303,8 +303,7 @@ namespace Assets.Scripts.API
         internal static Int64 ReadInt64(BinaryReader br)
         {
             byte[] bytes = br.ReadBytes(8);
-            Int64 l64 = (((Int64)bytes[0]) << 56) | (((Int64)bytes[1]) << 48) | (((Int64)bytes[2]) << 40) | (((Int64)bytes[3]) << 32) | (((Int64)bytes[4]) << 24) | (((Int64)bytes[5]) << 16) | (((Int64)bytes[6]) << 8) | (Int64)(bytes[7]);
-            return l64;
+            return (((Int64)bytes[0]) << 56) | (((Int64)bytes[1]) << 48) | (((Int64)bytes[2]) << 40) | (((Int64)bytes[3]) << 32) | (((Int64)bytes[4]) << 24) | (((Int64)bytes[5]) << 16) | (((Int64)bytes[6]) << 8) | (Int64)(bytes[7]);
         }
 
         internal static string ReadString(BinaryReader br)
@@ -318,15 +317,13 @@ namespace Assets.Scripts.API
         internal static DateTime ReadDateTime(BinaryReader br)
         {
             long unixtimestamp = ApiEvent.ReadInt64(br);
-            var datetime = unixtimestamp.FromUnixTime();
-            return datetime;
+            return unixtimestamp.FromUnixTime();
         }
 
         internal static TimeSpan ReadSeconds(BinaryReader br)
         {
             var totalseconds = ReadInt32(br);
-            var timespan = TimeSpan.FromSeconds(totalseconds);
-            return timespan;
+            return TimeSpan.FromSeconds(totalseconds);
         }
 
         internal static TimeSpan ReadMilliseconds(BinaryReader br)

@@ -409,8 +409,8 @@ namespace Assets.Scripts.API
             var scenarios = new ApiEventScenarios(true, ApiEventTypes.FRIEND_ACCEPT_REQUEST_SUCCESS, response =>
             {
                 var p = new ApiEventParser(response);
-                var nofifyString = p.Read<string>();
-                success.Raise(nofifyString);
+                var notifyString = p.Read<string>();
+                success.Raise(notifyString);
             });
 
             AcceptFriendRequest(username, scenarios);
@@ -435,8 +435,8 @@ namespace Assets.Scripts.API
             var scenarios = new ApiEventScenarios(true, ApiEventTypes.FRIEND_ACCEPT_REQUEST_SUCCESS, response =>
             {
                 var p = new ApiEventParser(response);
-                var nofifyString = p.Read<string>();
-                success.Raise(nofifyString);
+                var notifyString = p.Read<string>();
+                success.Raise(notifyString);
             });
 
             RejectFriendRequest(username, scenarios);
@@ -469,7 +469,7 @@ namespace Assets.Scripts.API
                         var p = new ApiEventParser(response);
                         var joinTableData = p.Parse<JoinTableData>(m =>
                         {
-                            m.GameId = p.Read<Api.GameIds>( Api.GameIds.CO_TUONG);
+                            m.GameId = p.Read<Api.GameIds>( Api.GameIds.CoTuong);
                             m.RoomId = p.Read<byte>(0);
                             m.TableId = p.Read<int>(0);
                             m.GameMode = p.Read<Api.GameModes>( Api.GameModes.Slow);
@@ -484,7 +484,7 @@ namespace Assets.Scripts.API
                         var failureData = p.Parse<JoinFriendTableFailureData>(m =>
                         {
                             m.IsOnline = p.Read<bool>();
-                            m.GameId =  p.Read<Api.GameIds>( Api.GameIds.CO_TUONG);
+                            m.GameId =  p.Read<Api.GameIds>( Api.GameIds.CoTuong);
                             m.IsInTable = p.Read<bool>();
                         });
                         failure.Raise(failureData);
@@ -1052,8 +1052,8 @@ namespace Assets.Scripts.API
                     ApiEventTypes.GAME_CO_TUONG_OFFER, response =>
                     {
                         var p = new ApiEventParser(response);
-                        var ofer = p.Read<Api.ChessOfferCodes>( Api.ChessOfferCodes.DRAW_REQUEST);
-                        success.Raise(ofer);
+                        var offer = p.Read<Api.ChessOfferCodes>( Api.ChessOfferCodes.DRAW_REQUEST);
+                        success.Raise(offer);
                     }
                 }
             };
@@ -1130,7 +1130,7 @@ namespace Assets.Scripts.API
                 var p = new ApiEventParser(response);
                 var mainProfileData = p.Parse<MainProfileData>(m =>
                 {
-                    m.NubmerOfUnreadMail = p.Read<byte>();
+                    m.NumberOfUnreadMail = p.Read<byte>();
                     m.ActiveAvatar = p.Read<byte>();
                     m.NumberOfUnreadEvent = p.Read<int>();
                     m.ContinuousDays = p.Read<sbyte>();
@@ -1286,19 +1286,19 @@ namespace Assets.Scripts.API
         #endregion
 
         #region Send Mail
-        public void SendMail(string receipt, string subject, string content, ApiEventScenarios scenarios = null)
+        public void SendMail(string recipient, string subject, string content, ApiEventScenarios scenarios = null)
         {
             var request = new ApiEvent(ApiEventTypes.SEND_MAIL_REQUEST
                 , 0
                 , new object[] {
                     subject
                     ,content
-                    ,receipt
+                    ,recipient
                 }
             );
             AddRequest(request, scenarios);
         }
-        public void SendMail(string receipt
+        public void SendMail(string recipient
             , string subject
             , string content
             , Action success
@@ -1319,7 +1319,7 @@ namespace Assets.Scripts.API
                     }
                 }
             };
-            SendMail(receipt, subject, content, scenarios);
+            SendMail(recipient, subject, content, scenarios);
         }
         #endregion
 
@@ -3344,13 +3344,13 @@ namespace Assets.Scripts.API
                     ApiEventTypes.GET_RATE_APP_CONTENT_RESULT, response =>
                     {
                         var p = new ApiEventParser(response);
-                        var dataArray = p.Parse<RateAppContent>(m=>{
+                        var rateAppContent = p.Parse<RateAppContent>(m=>{
                             m.Rated= p.Read<bool>();
                             m.Bonus= p.Read<int>();
                             m.Title= p.Read<string>();
                             m.Content = p.Read<string>();
                         });
-                        success.Raise(dataArray);
+                        success.Raise(rateAppContent);
                     }
                 }
             };

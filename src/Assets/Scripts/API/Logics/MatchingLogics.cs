@@ -47,8 +47,8 @@ namespace Assets.Scripts.API.Logics
 			float a = 400 * Mathf.Log10((float)k - 1);
 			float p = Mathf.Pow(10, 9 / Mathf.Log10(player.Elo) - 4);
 
-			result.MinElo = Mathf.RoundToInt(player.Elo - p * a * 3);
-			result.MaxElo = Mathf.RoundToInt(player.Elo + p * a * 2.5f);
+			result.MinElo = Mathf.RoundToInt(player.Elo - p * a * LOWER_ELO_RATIO);
+			result.MaxElo = Mathf.RoundToInt(player.Elo + p * a * UPPER_ELO_RATIO);
 			result.AverageElo = player.Elo;
 			return result;
 		}
@@ -96,8 +96,8 @@ namespace Assets.Scripts.API.Logics
 			float a = 400 * Mathf.Log10((float)k - 1);
 			float p = Mathf.Pow(10, 9 / Mathf.Log10(table.Elo) - 4);
 
-			result.MinElo = Mathf.RoundToInt(table.Elo - p * a * 3);
-			result.MaxElo = Mathf.RoundToInt(table.Elo + p * a * 2.5f);
+			result.MinElo = Mathf.RoundToInt(table.Elo - p * a * LOWER_ELO_RATIO);
+			result.MaxElo = Mathf.RoundToInt(table.Elo + p * a * UPPER_ELO_RATIO);
 			result.AverageElo = table.Elo;
 			return result;
 		}

@@ -2,7 +2,7 @@ namespace Assets.Scripts.API.ServerData
 {
 	public class MainProfileData
 	{
-		public byte NubmerOfUnreadMail;
+		public byte NumberOfUnreadMail;
 		public byte ActiveAvatar;
 		public int NumberOfUnreadEvent;
 		public sbyte ContinuousDays;

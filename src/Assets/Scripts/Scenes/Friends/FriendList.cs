@@ -33,7 +33,7 @@ namespace Assets.Scripts.Scenes.Friends
             {
                 case ItemType.Friend:
                     item.lblActionFirstLabel.text = "Gửi thư";
-                    if (item.Data.IsOnline && (item.Data.GameId == GameIds.DiceSic || item.Data.GameId == GameIds.TLMN))
+                    if (item.Data.IsOnline && (item.Data.GameId == GameIds.CoTuong || item.Data.GameId == GameIds.CoUp))
                     {
                         item.btnActionSecond.gameObject.SetActive(true);
                         item.lblActionSecondLabel.text = "Vào bàn";

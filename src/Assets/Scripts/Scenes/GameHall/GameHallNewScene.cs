@@ -402,12 +402,12 @@ namespace Assets.Scripts.Scenes.GameHall
             p = GetParams<GameHallParams>();
             gameModeController.Init(String.Format("{0} {1}", Res.Text(p.GameId), Res.Text(GameModes.Fast)),
                 String.Format("{0} {1}", Res.Text(p.GameId), Res.Text(GameModes.Slow)),
-                p.GameMode == GameModes.Fast, p.GameId == GameIds.TuongKy);
+                p.GameMode == GameModes.Fast, p.GameId == GameIds.CoTuong);
 
             waitingRoom.RoomType = RoomTypes.Waiting;
-            waitingRoom.GameState = p.GameId == GameIds.TuongKy ? 0 : 1;
+            waitingRoom.GameState = p.GameId == GameIds.CoTuong ? 0 : 1;
             hotRoom.RoomType = RoomTypes.Hot;
-            hotRoom.GameState = p.GameId == GameIds.TuongKy ? 0 : 1;
+            hotRoom.GameState = p.GameId == GameIds.CoTuong ? 0 : 1;
             Resume(true);
         }
 

@@ -716,7 +716,7 @@ namespace Assets.Scripts.Scenes.InGameNew
                 return false;
             }
 
-            if (this.GameState.GameId != GameIds.Chess)
+            if (this.GameState.GameId != GameIds.CoUp)
             {
                 return false;
             }

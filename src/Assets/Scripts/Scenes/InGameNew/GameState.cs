@@ -181,7 +181,7 @@ namespace Assets.Scripts.Scenes.InGameNew
         public void Reset(GameIds gameId)
         {
             GameId = gameId;
-            Board = new Board(gameId == GameIds.Co_tuong);
+            Board = new Board(gameId == GameIds.CoTuong);
             Board.ViolateRule += () =>
             {
                 Globals.Debug.Log("VIOLATE CHESS RULE");
@@ -597,7 +597,7 @@ namespace Assets.Scripts.Scenes.InGameNew
                 var ptype = pieces[i];
                 var piece = Board.ParsePiece((byte)i, ptype);
 
-                if (GameId == GameIds.Co_tuong)
+                if (GameId == GameIds.CoTuong)
                 {
                     piece.TrueRank = piece.PosRank;
                     piece.Revealed = true;
@@ -629,7 +629,7 @@ namespace Assets.Scripts.Scenes.InGameNew
         /// </summary>
         public void ResetBoard()
         {
-            if (GameId == GameIds.Co_tuong)
+            if (GameId == GameIds.CoTuong)
             {
                 Board.Reset();
             }
@@ -1250,7 +1250,7 @@ namespace Assets.Scripts.Scenes.InGameNew
         /// </summary>
         public bool IsCoTuong()
         {
-            return GameId == GameIds.Co_tuong;
+            return GameId == GameIds.CoTuong;
         }
 
         /// <summary>
@@ -1258,7 +1258,7 @@ namespace Assets.Scripts.Scenes.InGameNew
         /// </summary>
         public bool IsCoUp()
         {
-            return GameId == GameIds.Co_up;
+            return GameId == GameIds.CoUp;
         }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace Assets.Scripts.Scenes.MainHall
             lblEloCoTuong.text = Globals.Formats.Number(Globals.App.User.EloCoTuong);
             lblEloCoUp.text = Globals.Formats.Number(Globals.App.User.EloCoUp);
             btnFriends.ShowNotice(data.NumberOfFriendRequests > 0);
-            btnMessages.ShowNotice(data.NubmerOfUnreadMail > 0);
+            btnMessages.ShowNotice(data.NumberOfUnreadMail > 0);
 
             UpdateAnnoucements();           
 

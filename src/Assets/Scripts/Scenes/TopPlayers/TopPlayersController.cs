@@ -101,10 +101,10 @@ namespace Assets.Scripts.Scenes.TopPlayers
                     CommonDialogs.Profile(username);
                     break;
                 case TopPlayersData.TopCategory.CO_TUONG:
-                    CommonDialogs.Profile(username, GameIds.CO_TUONG);
+                    CommonDialogs.Profile(username, GameIds.CoTuong);
                     break;
                 case TopPlayersData.TopCategory.CO_UP:
-                    CommonDialogs.Profile(username, GameIds.CO_UP);
+                    CommonDialogs.Profile(username, GameIds.CoUp);
                     break;
             }
         }
