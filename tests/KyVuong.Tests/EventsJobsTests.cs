@@ -7,7 +7,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The event announcements (job 62), from the client against the game server stand-in.
+    /// The event announcements, from the client against the game server stand-in.
     /// </summary>
     public class EventsJobsTests
     {

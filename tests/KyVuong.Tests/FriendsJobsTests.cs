@@ -11,7 +11,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The Friends scene's jobs (45–46), from the client against the game server stand-in; the other player is played
+    /// The Friends scene's jobs, from the client against the game server stand-in; the other player is played
     /// through the project's own ApiEvent classes.
     /// </summary>
     public class FriendsJobsTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The game hall's jobs (18–26), from the client against the game server stand-in; the other players speak the
+    /// The game hall's jobs, from the client against the game server stand-in; the other players speak the
     /// protocol through the project's ApiEvent.
     /// </summary>
     public class GameHallJobsTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The mailbox's jobs (48–49), from the client against the game server stand-in.
+    /// The mailbox's jobs, from the client against the game server stand-in.
     /// </summary>
     public class MailJobsTests
     {

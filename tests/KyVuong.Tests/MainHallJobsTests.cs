@@ -13,7 +13,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The main hall's jobs (12–17), from the client against the game server stand-in.
+    /// The main hall's jobs, from the client against the game server stand-in.
     /// </summary>
     public class MainHallJobsTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The table and the match (jobs 27–38), from the client against the game server stand-in; the other players speak
+    /// The table and the match, from the client against the game server stand-in; the other players speak
     /// the protocol through the project's ApiEvent.
     /// </summary>
     public class MatchJobsTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The system notices (job 63): the admin's pushes, sent by the stand-in's operator lines, reach the client.
+    /// The system notices: the admin's pushes, sent by the stand-in's operator lines, reach the client.
     /// </summary>
     public class NoticesJobsTests
     {

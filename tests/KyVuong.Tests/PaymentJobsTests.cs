@@ -11,7 +11,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The payment dialog's jobs (54–56), from the client against the game server stand-in: every payment answers unpaid.
+    /// The payment dialog's jobs, from the client against the game server stand-in: every payment answers unpaid.
     /// </summary>
     public class PaymentJobsTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The Profile scene's jobs (50–51), from the client against the game server stand-in.
+    /// The Profile scene's jobs, from the client against the game server stand-in.
     /// </summary>
     public class ProfileJobsTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The Rewards scene's jobs (57–60), from the client against the game server stand-in.
+    /// The Rewards scene's jobs, from the client against the game server stand-in.
     /// </summary>
     public class RewardsJobsTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The shop's jobs (52–53), from the client against the game server stand-in.
+    /// The shop's jobs, from the client against the game server stand-in.
     /// </summary>
     public class ShopJobsTests
     {

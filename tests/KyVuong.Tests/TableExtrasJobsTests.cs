@@ -12,7 +12,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The rest of the table's jobs (39–44): switching tables, kicking, chat, forbidding the observers' comments, the gold
+    /// The rest of the table's jobs: switching tables, kicking, chat, forbidding the observers' comments, the gold
     /// chest and buying a missing wand, from the client against the game server stand-in; the other players speak the protocol.
     /// </summary>
     public class TableExtrasJobsTests

@@ -12,7 +12,7 @@ using Xunit;
 namespace KyVuong.Tests
 {
     /// <summary>
-    /// The leaderboards (job 61), from the client against the game server stand-in.
+    /// The leaderboards, from the client against the game server stand-in.
     /// </summary>
     public class TopPlayersJobsTests
     {

@@ -46,7 +46,7 @@ namespace KyVuong.Tests
 
             Assert.Equal(32, board.GetBoardPieces().Count());
             var general = board.GetBoardPieceAt(new BoardPosition(9, 4)).Piece;
-            Assert.Equal((PieceColors.Red, PieceRanks.General, (byte)0), (general.Color, general.Rank, general.Index));
+            Assert.Equal((PieceColors.Red, PieceRanks.General, RedGeneral), (general.Color, general.Rank, general.Index));
             var canon = board.GetBoardPieceAt(new BoardPosition(2, 7)).Piece;
             Assert.Equal((PieceColors.Black, PieceRanks.Canon, (byte)26), (canon.Color, canon.Rank, canon.Index));
             Assert.Equal(9, Board.ReverseRow(0));

@@ -366,11 +366,11 @@ namespace Assets.Scripts.Scenes.GameHall
 
             waitingRoom.Clear();
             waitingRoom.RoomType = RoomTypes.Waiting;
-            waitingRoom.GameState = p.GameId == GameIds.CoUp ? (byte)0 : (byte)1;
+            waitingRoom.GameState = p.GameId == GameIds.CoUp ? 0 : 1;
 
             hotRoom.Clear();
             hotRoom.RoomType = RoomTypes.Hot;
-            hotRoom.GameState = p.GameId == GameIds.CoUp ? (byte)0 : (byte)1;
+            hotRoom.GameState = p.GameId == GameIds.CoUp ? 0 : 1;
 
             revengeRoom.Clear();
             

@@ -466,7 +466,7 @@ namespace Assets.Scripts.Scenes.GameHall
         private int GetOwnerElo(RoomTableData table)
         {
             if (table.NumberOfPlayers > 0)
-                return (int)table.Player1Elo;
+                return table.Player1Elo;
             return 0;
         }
 
@@ -474,8 +474,8 @@ namespace Assets.Scripts.Scenes.GameHall
         {
             switch (table.NumberOfPlayers)
             {
-                case 2: return (int)(table.Player1Elo + table.Player2Elo) / 2;
-                case 1: return (int)table.Player1Elo;
+                case 2: return (table.Player1Elo + table.Player2Elo) / 2;
+                case 1: return table.Player1Elo;
             }
             return 0;
         }
@@ -485,7 +485,7 @@ namespace Assets.Scripts.Scenes.GameHall
             switch (table.NumberOfPlayers)
             {
                 case 2: return Mathf.RoundToInt(Mathf.Sqrt((float)((table.Player1Elo * table.Player1Elo + table.Player2Elo * table.Player2Elo) / 2)));
-                case 1: return (int)table.Player1Elo;
+                case 1: return table.Player1Elo;
             }
             return 0;
         }

@@ -58,7 +58,7 @@ namespace Assets.Scripts.Scenes.InGameNew
 
         /// <summary>
         /// The set of Black pieces.
-        /// This set contains all required sprites for Black pieces in the game. Please check GameSpriteSet for more information.
+        /// This set contains all required sprites for Black pieces in the game. Please check GamePieceSet for more information.
         /// We will use the object name (2 char -- color + rank) to get the sprite. E.g Black General is "NT".
         /// The color of the object name is for both the exact sprite and its color.
         /// S stands for Spain (yellow) piece.
@@ -67,7 +67,7 @@ namespace Assets.Scripts.Scenes.InGameNew
 
         /// <summary>
         /// The set of Red pieces.
-        /// This set contains all required sprites for Red pieces in the game. Please check GameSpriteSet for more information.
+        /// This set contains all required sprites for Red pieces in the game. Please check GamePieceSet for more information.
         /// We will use the object name (2 char -- color + rank) to get the sprite. E.g Red General is "DT".
         /// The color of the object name is only for the move container when a red piece is selected.
         /// </summary>
@@ -672,7 +672,7 @@ namespace Assets.Scripts.Scenes.InGameNew
             Vector2 fromPos = target.GetComponent<RectTransform>().AnchorPos();
             Vector2 distPos = toPos - fromPos;
 
-            float time = this.animations.moveTime * Mathf.Sqrt((float)distPos.magnitude / 1136f);
+            float time = this.animations.moveTime * Mathf.Sqrt(distPos.magnitude / Globals.CANVAS_HEIGHT);
 
             if (time < this.animations.minMoveTime)
             {

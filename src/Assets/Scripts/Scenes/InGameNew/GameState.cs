@@ -315,7 +315,7 @@ namespace Assets.Scripts.Scenes.InGameNew
             {
                 if (IsDraw()) return string.Empty;
                 return LastGamePlayers.Where(m => m.Position == WinnerPosition)
-                    .Select(m => m.PlayerName).FirstOrDefault(); ;
+                    .Select(m => m.PlayerName).FirstOrDefault();
             }
         }
 
@@ -328,7 +328,7 @@ namespace Assets.Scripts.Scenes.InGameNew
             {
                 if (IsDraw()) return string.Empty;
                 return LastGamePlayers.Where(m => m.Position != WinnerPosition)
-                    .Select(m => m.PlayerName).FirstOrDefault(); ;
+                    .Select(m => m.PlayerName).FirstOrDefault();
             }
         }
 

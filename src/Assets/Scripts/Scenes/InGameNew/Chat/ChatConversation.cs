@@ -21,7 +21,7 @@ namespace Assets.Scripts.Scenes.InGameNew.Chat
             var messageComponent = messageLayout.AddItem<TMPro.TextMeshProUGUI>(prefabChatMessage, false);
             if(Globals.App.IsMe(playerName))
             {
-                messageComponent.text = $"<#13D6D3>{"Bạn"}:</color> {message}";
+                messageComponent.text = $"<#13D6D3>Bạn:</color> {message}";
             }
             else
             {

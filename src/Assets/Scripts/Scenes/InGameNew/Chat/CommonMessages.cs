@@ -63,7 +63,7 @@ namespace Assets.Scripts.Scenes.InGameNew.Chat
                             messages.Add("Sẵn sàng chưa, bắt đầu nhé");
                         }
 
-                        if (state.GameId == GameTypes.Co)
+                        if (state.GameId == API.Enums.GameIds.CoUp)
                         {
                             messages.Add("Thích lật hay không lật quân ăn đây?");
                         }
@@ -74,7 +74,7 @@ namespace Assets.Scripts.Scenes.InGameNew.Chat
                         {
                             messages.Add("Bắt đầu thôi, còn chờ gì nữa?");
                         }
-                        if (state.GameId == GameTypes.Co)
+                        if (state.GameId == API.Enums.GameIds.CoUp)
                         {
                             if (state.CoUpRule == API.Enums.CoUpRules.CoLat)
                             {

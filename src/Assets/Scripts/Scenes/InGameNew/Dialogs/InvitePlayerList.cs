@@ -48,20 +48,20 @@ namespace Assets.Scripts.Scenes.InGameNew.Dialogs
 
         private int CompareItems(ListItemBase m1, ListItemBase m2)
         {
-            InvitePlayerListItem itemm1 = (InvitePlayerListItem)m1;
-            InvitePlayerListItem itemm2 = (InvitePlayerListItem)m2;
+            InvitePlayerListItem item1 = (InvitePlayerListItem)m1;
+            InvitePlayerListItem item2 = (InvitePlayerListItem)m2;
 
             return MatchingLogics.ComparePlayers(
                 matchingTableRange,
                 new MatchingPlayer()
                 {
-                    Money = itemm1.GenericData.Data.Coins,
-                    Elo = itemm1.GenericData.Data.Elo
+                    Money = item1.GenericData.Data.Coins,
+                    Elo = item1.GenericData.Data.Elo
                 }, 
                 new MatchingPlayer()
                 {
-                    Money = itemm2.GenericData.Data.Coins,
-                    Elo = itemm2.GenericData.Data.Elo
+                    Money = item2.GenericData.Data.Coins,
+                    Elo = item2.GenericData.Data.Elo
                 }
             );
         }
