@@ -106,11 +106,11 @@ namespace Assets.Scripts.Scenes.Events
             }
 
             var detailBound = detailHtml.CanvasBound(detailHtml.Bound());
-            float screenWidth = 1136 * ((float)UniWebViewHelper.screenWidth / (float)UniWebViewHelper.screenHeight); // treat screen height as base     
+            float screenWidth = Globals.CANVAS_HEIGHT * ((float)UniWebViewHelper.screenWidth / (float)UniWebViewHelper.screenHeight); // treat screen height as base     
             UniWebViewEdgeInsets edge = new UniWebViewEdgeInsets(
-                15 + (int)(detailBound.yMin * (float)UniWebViewHelper.screenHeight / 1136),
+                15 + (int)(detailBound.yMin * (float)UniWebViewHelper.screenHeight / Globals.CANVAS_HEIGHT),
                 15 + (int)(detailBound.xMin * (float)UniWebViewHelper.screenWidth / screenWidth),
-                15 + (int)((1136 - (detailBound.yMax - 5)) * (float)UniWebViewHelper.screenHeight / 1136),
+                15 + (int)((Globals.CANVAS_HEIGHT - (detailBound.yMax - 5)) * (float)UniWebViewHelper.screenHeight / Globals.CANVAS_HEIGHT),
                 15 + (int)(detailBound.xMin * (float)UniWebViewHelper.screenWidth / screenWidth));           
             webView.insets = edge;        
         }
@@ -209,10 +209,10 @@ namespace Assets.Scripts.Scenes.Events
             {
                 if (events.ContainsKey(e.EventId))
                 {
-                    var e2 = events[e.EventId];
-                    e2.DateTime = e.Datetime;
-                    e2.UnRead = e.Unread;
-                    eventsWithData.Add(e2);
+                    var eventDetail = events[e.EventId];
+                    eventDetail.DateTime = e.Datetime;
+                    eventDetail.UnRead = e.Unread;
+                    eventsWithData.Add(eventDetail);
                 }
             }
 

@@ -117,39 +117,39 @@ namespace Assets.Scripts.Scenes.Mailbox
             }
         }
 
-        void lst_ItemSelected(MailListItem obj)
+        void lst_ItemSelected(MailListItem item)
         {
-            var inboxData = obj.Data as InboxData;
+            var inboxData = item.Data as InboxData;
 
             // cập nhật trạng thái đã đọc nếu là thư đến
             if (inboxData != null)
             {
                 if (!inboxData.IsRead)
                 {
-                    obj.List.UpdateStatus(obj, isRead: true);
+                    item.List.UpdateStatus(item, isRead: true);
                 }
             }
 
-            if (!obj.Data.FullyLoaded)
+            if (!item.Data.FullyLoaded)
             {
                 UI.StartLoading();
-                Globals.Net.Out.GetMail(obj.Data.MailId, mail =>
+                Globals.Net.Out.GetMail(item.Data.MailId, mail =>
                 {
-                    obj.Data.Date = mail.Date;
-                    obj.Data.From = mail.From;
-                    obj.Data.To = mail.To;
-                    obj.Data.Subject = mail.Subject;
-                    obj.Data.Content = mail.Content;
-                    obj.Data.FullyLoaded = true;
+                    item.Data.Date = mail.Date;
+                    item.Data.From = mail.From;
+                    item.Data.To = mail.To;
+                    item.Data.Subject = mail.Subject;
+                    item.Data.Content = mail.Content;
+                    item.Data.FullyLoaded = true;
 
-                    ReadMail(obj.Data);
+                    ReadMail(item.Data);
 
                     UI.FinishLoading();
                 });
             }
             else
             {
-                ReadMail(obj.Data);
+                ReadMail(item.Data);
             }
         }
     }

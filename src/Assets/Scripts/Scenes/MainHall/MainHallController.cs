@@ -135,9 +135,7 @@ namespace Assets.Scripts.Scenes.MainHall
                 {
                     Globals.App.User.IsNewAccount = false;
 
-                    var onClose = new Action(() => ShowNews());
-
-                    CommonDialogs.Alert("Bạn đăng ký nhiều hơn 1 tài khoản trên cùng 1 thiết bị. Các tài khoản đăng ký sau sẽ không được áp dụng bất cứ loại điểm thưởng nào.", ok: onClose);
+                    CommonDialogs.Alert("Bạn đăng ký nhiều hơn 1 tài khoản trên cùng 1 thiết bị. Các tài khoản đăng ký sau sẽ không được áp dụng bất cứ loại điểm thưởng nào.", ok: () => ShowNews());
                 }
                 else
                 {

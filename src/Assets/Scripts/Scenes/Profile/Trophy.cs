@@ -50,7 +50,7 @@ namespace Assets.Scripts.Scenes.Profile
             lblName.text = trophy.name;
             lblLevel.text = GetLevelTitle(type, level);
 
-            if ((byte) level == (byte) TrophyLevels.None)
+            if (level == TrophyLevels.None)
             {
                 imgTrophyNew.color = imgTrophyNew.color.Alpha(37 / 100f);
                 lblName.color = Resource.colors.disabledText;
@@ -102,7 +102,7 @@ namespace Assets.Scripts.Scenes.Profile
             {
                 var level = GetLevel(points);
 
-                if ((byte) level == (byte) TrophyLevels.None)
+                if (level == TrophyLevels.None)
                 {
                     imgTrophy.color = imgTrophy.color.Alpha(37 / 100f);
                 }

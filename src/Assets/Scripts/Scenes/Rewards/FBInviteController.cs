@@ -302,11 +302,11 @@ namespace Assets.Scripts.Scenes.Rewards
 
         IEnumerator GetFBPicture(string urlString)
         {
-            var url = new WWW(urlString);
+            var www = new WWW(urlString);
 
-            yield return url;
+            yield return www;
 
-            imgAvatar.sprite = Sprite.Create(url.texture, new Rect(0,0,url.texture.width,url.texture.height),new Vector2(0.5f,0.5f));
+            imgAvatar.sprite = Sprite.Create(www.texture, new Rect(0,0,www.texture.width,www.texture.height),new Vector2(0.5f,0.5f));
         }
 
         public bool Checked

@@ -30,9 +30,9 @@ namespace Assets.Scripts.Scenes.Rewards
         protected override void OnAwake()
         {
             base.OnAwake();
-            foreach (var uiToggle in boxes)
+            foreach (var box in boxes)
             {
-                uiToggle.OnOff(false);
+                box.OnOff(false);
             }
             lblNotice.text = "Hãy chọn một chiếc hộp may mắn.";
             clicked = false;

@@ -119,9 +119,9 @@ namespace Assets.Scripts.Scenes.Rewards
                 datas.Add(new RewardData()
                 {
                     Type = t,
-                    Icon = Manager.GetImage((RewardListItemType)t),
-                    Title = Manager.GetTitle((RewardListItemType)t),
-                    Description = Manager.GetDescription((RewardListItemType)t)
+                    Icon = Manager.GetImage(t),
+                    Title = Manager.GetTitle(t),
+                    Description = Manager.GetDescription(t)
                 });
             }
 

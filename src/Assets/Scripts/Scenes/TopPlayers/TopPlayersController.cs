@@ -173,7 +173,7 @@ namespace Assets.Scripts.Scenes.TopPlayers
                     case TopPlayersData.TopCategory.CO_TUONG:
                     case TopPlayersData.TopCategory.CO_UP:
                         this.Show(this.player.lblElo, this.player.lblValue, this.player.imgRank, this.player.lblRank);
-                        Assets.Scripts.Unity.ExRectTransform.Width(this.player.lblValue.GetComponent<RectTransform>(), 70);
+                        this.player.lblValue.GetComponent<RectTransform>().Width(70);
                         int value = data.Mine.TotalPoint <= 0 ? ServerConstants.DEFAULT_ELO : data.Mine.TotalPoint;
                         this.player.lblValue.text = Globals.Formats.Number(value);
                         this.player.lblRank.text = Globals.Formats.EloRank(value);
