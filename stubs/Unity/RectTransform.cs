@@ -74,8 +74,7 @@ namespace UnityEngine
 		{
 			var ps = ParentRect.size;
 			var s = sizeDelta;
-			int i = (int)axis;
-			if (i == 0) s.x = size - ps.x * (anchorMax.x - anchorMin.x);
+			if (axis == Axis.Horizontal) s.x = size - ps.x * (anchorMax.x - anchorMin.x);
 			else s.y = size - ps.y * (anchorMax.y - anchorMin.y);
 			sizeDelta = s;
 		}

@@ -259,7 +259,7 @@ namespace KyVuong.Tests
 
         public static ApiEvent Receive(Socket socket)
         {
-            var header = Read(socket, 3);
+            var header = Read(socket, ApiEvent.HEADER_LENGTH);
             var body = Read(socket, ((header[0] << 8) | header[1]) - 1);
             return ApiEvent.FromPacket(header.Concat(body).ToArray());
         }

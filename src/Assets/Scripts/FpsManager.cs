@@ -82,10 +82,10 @@ namespace Assets.Scripts {
         }
 
         public void DoSmooth(float period = 0) {
-            Application.targetFrameRate = 60;
-            var lerpCount2 = period == 0 ? highRate : (int)(60f * period);
-            if (lerpCount < lerpCount2) {
-                lerpCount = lerpCount2;
+            Application.targetFrameRate = highRate;
+            var smoothFrames = period == 0 ? highRate : (int)(60f * period);
+            if (lerpCount < smoothFrames) {
+                lerpCount = smoothFrames;
             }
             lowingFps = true;
         }

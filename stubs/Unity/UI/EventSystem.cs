@@ -32,7 +32,7 @@ namespace UnityEngine.EventSystems
 			m_CurrentSelected = selected;
 		}
 
-		public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults)
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
 		}

@@ -19,7 +19,7 @@ namespace Assets.Scripts.Scenes.Shared
         private Phases phase = Phases.Stopped;
         private float waitUntil;
         private float runToAtLeast;
-        private float runToAtLast;
+        private float runToAtMost;
         public float minAlive = 0.5f;
         public float maxAlive = 10f;
 
@@ -35,7 +35,7 @@ namespace Assets.Scripts.Scenes.Shared
 
                     break;
                 case Phases.Running:
-                    if (Time.time >= runToAtLast)
+                    if (Time.time >= runToAtMost)
                     {
                         StopActually();
                     }
@@ -68,7 +68,7 @@ namespace Assets.Scripts.Scenes.Shared
             else if (phase == Phases.Running || phase == Phases.Stopping)
             {
                 phase = Phases.Running;
-                runToAtLast = Time.time + maxAlive;
+                runToAtMost = Time.time + maxAlive;
             }
 
             this.Show();
@@ -80,7 +80,7 @@ namespace Assets.Scripts.Scenes.Shared
             phase = Phases.Running;
             loading.Show();
             runToAtLeast = Time.time + minAlive;
-            runToAtLast = Time.time + maxAlive;
+            runToAtMost = Time.time + maxAlive;
         }
 
         public void Stop()

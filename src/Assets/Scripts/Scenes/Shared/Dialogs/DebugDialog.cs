@@ -49,8 +49,8 @@ namespace Assets.Scripts.Scenes.Shared.Dialogs
         }
         public void ShowFPS(bool value)
         {
-            var cam = Camera.main.GetComponent<FpsManager>();
-            if (cam) cam.DebugDisplaying = value;
+            var fpsManager = Camera.main.GetComponent<FpsManager>();
+            if (fpsManager) fpsManager.DebugDisplaying = value;
         }
 
         public override void Open()

@@ -70,8 +70,7 @@ namespace Assets.Scripts.Scenes.Shared.Layouts
             {
                 
 
-                var container1 = cc.GetComponent<RectTransform>(this);
-                container1.Height(0);
+                cc.GetComponent<RectTransform>(this).Height(0);
 
                 this.itemContainer.Hide();
                 this.sepratorContainer.Hide();

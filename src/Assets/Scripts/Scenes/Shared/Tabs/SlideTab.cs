@@ -45,7 +45,6 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
             {
                 var rt = cache.GetComponent<RectTransform>(this);
                 var pos = rt.AnchorPos().AddX(-rt.Width()).UpdateY(0);
-                var curve = this.curve;
                 panel.MoveTo(pos, 0.25f, curve, 0f, () =>
                 {
                     panel.Hide();
@@ -56,7 +55,6 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
             {
                 var rt = cache.GetComponent<RectTransform>(this);
                 var pos = rt.AnchorPos().AddX(rt.Width()).UpdateY(0);
-                var curve = this.curve;
                 panel.MoveTo(pos, 0.25f, curve, 0f, () =>
                 {
                     panel.Hide();
@@ -84,7 +82,6 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
                 var panelRect = cache.GetComponent<RectTransform>(this);
                 cache.GetComponent<RectTransform>(panel)
                       .AnchorPosX(2*panelRect.Width());
-                var curve = this.curve;
                 panel.MoveTo(panelRect.AnchorPos().UpdateY(0).UpdateX(0),
                              0.25f, 
                              curve, 
@@ -104,7 +101,6 @@ namespace Assets.Scripts.Scenes.Shared.Tabs
                 var panelRect = cache.GetComponent<RectTransform>(this);
                 cache.GetComponent<RectTransform>(panel)
                      .AnchorPosX(-2 * panelRect.Width());
-                var curve = this.curve;
                 panel.MoveTo(panelRect.AnchorPos().UpdateX(0).UpdateY(0),
                              0.25f, 
                              curve, 
