@@ -1,7 +1,6 @@
 using Assets.Scripts.Effects;
 using Assets.Scripts.Forms;
 using Assets.Scripts.Unity;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

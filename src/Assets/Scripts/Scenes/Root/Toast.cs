@@ -6,7 +6,6 @@ namespace Assets.Scripts.Scenes.Root
     public class Toast : MonoBehaviour
     {
         public Callout callout;
-        private const float CANVAS_HEIGHT = Globals.CANVAS_HEIGHT;
         private const float DEFAULT_DURATION = 4;
 
         public void Show(string message, float duration = DEFAULT_DURATION)
@@ -66,7 +65,7 @@ namespace Assets.Scripts.Scenes.Root
 
         private Vector2 GetBottomPos(float bottom)
         {
-            return new Vector2(GetCanvasWidth() / 2, CANVAS_HEIGHT - bottom);
+            return new Vector2(GetCanvasWidth() / 2, Globals.CANVAS_HEIGHT - bottom);
         }
 
         private Vector2 GetMiddlePos(float middle)
@@ -76,7 +75,7 @@ namespace Assets.Scripts.Scenes.Root
 
         private float GetCanvasWidth()
         {
-            return CANVAS_HEIGHT * Screen.width / Screen.height;
+            return Globals.CANVAS_HEIGHT * Screen.width / Screen.height;
         }
     }
 }
